@@ -1,0 +1,12 @@
+namespace Core.Network
+{
+    /// <summary>
+    /// SaveCurrent is what OnSendFriendsComplete reports when no action is passed.
+    /// </summary>
+    public enum LinkSocialNetworkAction
+    {
+        Restore,
+        SaveCurrent,
+    }
+
+}

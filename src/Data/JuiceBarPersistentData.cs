@@ -1,0 +1,10 @@
+namespace Data
+{
+    /// <summary>
+    /// Holds no state yet.
+    /// </summary>
+    public class JuiceBarPersistentData
+    {
+        public JuiceBarPersistentData() { }
+    }
+}

@@ -1,0 +1,17 @@
+using Core.Analytics;
+using Core.Quests;
+using Core.Timer;
+using Data;
+using Newtonsoft.Json;
+
+namespace Logic.Facades
+{
+	/// <summary>
+	/// Adds a persisted claimed flag to the common sport quest data.
+	/// </summary>
+	public class SportLaneQuestData : SportQuestData
+	{
+		[JsonProperty]
+		public bool isQuestClaimed;
+	}
+}

@@ -1,0 +1,53 @@
+using System;
+using Data;
+using Data.Room;
+using Data.Room.Grid;
+using Logic.ResolveEvents;
+using Logic.Rooms;
+using Presentation.Rooms;
+using Data.Tutorials;
+using Logic.Quests;
+using UnityEngine;
+using UnityEngine.Events;
+using View.UI;
+using Prime31;
+using Logic.Facades;
+using Core;
+
+namespace Presentation.Facades
+{
+    /// <summary>
+    /// Turns storage-full events into a warning from the player profile presenter.
+    /// </summary>
+    public class PresentationResolve : MonoBehaviour
+    {
+        protected GUIRoot _gui;
+        protected PresentationPlayerProfileBase playerProfile;
+        
+        public GUIRoot gui { get { return GetGUI(); } }
+
+        void Awake () {
+            playerProfile = GetComponent<PresentationPlayerProfileBase>();
+            EventSystem.StaticEvent<StorageIsFull.Delegate>.Event += StorageIsFull;
+        }
+
+        void OnDestroy() { 
+            EventSystem.StaticEvent<StorageIsFull.Delegate>.Event -= StorageIsFull;
+        }        
+        private void StorageIsFull()
+        {
+            playerProfile.WarnStorageIsFull();
+        }
+
+        /// <summary>
+        /// The GUI root is looked up by name on first use and cached; it must exist under
+        /// "_GUIRoot" when first requested.
+        /// </summary>
+        private GUIRoot GetGUI() {
+            if (_gui != null) return _gui;
+            _gui = GameObject.Find("_GUIRoot").GetComponent<GUIRoot>();
+            return _gui;
+        }
+                
+    }
+}
