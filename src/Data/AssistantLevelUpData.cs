@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJSON;
 using Data;
 using Data.Person;
 using Data.Room;

@@ -8,7 +8,6 @@ using Data.Room;
 using FileSystem;
 using UnityEngine;
 using EquipmentUpgradeInfo = Data.Estate.Upgrades.EquipmentUpgradeInfo;
-using UnityEngine.Profiling;
 using Data.IAP;
 
 namespace Data

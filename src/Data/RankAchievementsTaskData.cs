@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using SimpleJSON;
 using Data;
 using Data.Estate;
 using Logic.Core;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using AppodealAds.Unity.Api;
 using AppodealAds.Unity.Common;
-using UnityEngine.Advertisements;
 
 namespace Core.Advertisement
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Core.Advertisement;
 using Data.PlayerProfile;
 using Core.Advertisement.Public;
-using DG.Tweening;
 using Data.Van.Public;
 using Data.Quests;
 using Data.Person.Info;

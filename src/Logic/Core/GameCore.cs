@@ -19,7 +19,6 @@ namespace Logic.Core
 	using Logic.Serialization;
 	using Logic.Shop;
 	using Logic.Statistics;
-	using UnityEngine.Scripting;
 	using View.UI;
 	using Exercise = Data.Exercise;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Bridge;
 using Data.Room;
 using Data.Timer;
-using DG.Tweening;
 using Logic.Facades.Interfaces.Club;
 using Presentation.Base;
 using Presentation.Facades.Interfaces.Club;

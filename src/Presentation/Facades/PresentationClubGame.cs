@@ -28,7 +28,6 @@ using Presentation.InputControllers;
 using Data.ResourcesRelated;
 using Presentation.Services;
 using View.UI.PopupWindow.ConfirmationWindow;
-using LZ4;
 
 namespace Presentation.Facades {
     [AddComponentMenu("Kingdom/Presentation/Facades/Presentation Club Game")]

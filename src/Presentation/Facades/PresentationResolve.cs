@@ -10,7 +10,6 @@ using Logic.Quests;
 using UnityEngine;
 using UnityEngine.Events;
 using View.UI;
-using Prime31;
 using Logic.Facades;
 using Core;
 

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.EventSystems.RaycastResult (Unity engine), for building and running off-engine.
+namespace UnityEngine.EventSystems
+{
+    // What a pointer ray hit, and where.
+    public struct RaycastResult
+    {
+        public float distance;
+        public Vector3 worldPosition;
+        public Vector3 worldNormal;
+
+        public GameObject gameObject { get; set; }
+    }
+}

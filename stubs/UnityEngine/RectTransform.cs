@@ -1,0 +1,35 @@
+// Stand-in for UnityEngine.RectTransform (Unity engine), for building and running the game off-engine.
+namespace UnityEngine
+{
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta = new Vector2(100f, 100f);
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchoredPosition
+        {
+            get { return new Vector2(localPosition.x, localPosition.y); }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
+
+        public Rect rect
+        {
+            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+        }
+
+        internal override void CopyLayoutFrom(Transform other)
+        {
+            base.CopyLayoutFrom(other);
+            var rt = other as RectTransform;
+            if (rt != null)
+            {
+                sizeDelta = rt.sizeDelta;
+                anchorMin = rt.anchorMin;
+                anchorMax = rt.anchorMax;
+                pivot = rt.pivot;
+            }
+        }
+    }
+}
