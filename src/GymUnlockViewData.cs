@@ -4,7 +4,6 @@ using Core;
 using Core.Timer;
 using Data;
 using JetBrains.Annotations;
-using Presentation.Data;
 using Presentation.Providers;
 using UnityEngine;
 

@@ -167,7 +167,7 @@ namespace Data
 			{
 				// Only equipment is linked here. Other estate subtypes still get their exercises
 				// array in BindExercisesToEstateTypes.
-				if(keyValuePair.Value.itemType == EstateType.Subtype.Equipment)
+				if(keyValuePair.Value.itemType == EstateType.Subtype.Training)
 				{
 					EstateType equipment = keyValuePair.Value;
 					foreach (int exerciseId in keyValuePair.Value.exercisesIds)
@@ -208,7 +208,7 @@ namespace Data
 		{
 			foreach (KeyValuePair<int, EstateType> keyValuePair in estateTypes)
 			{
-				if(keyValuePair.Value.itemType == EstateType.Subtype.Equipment)
+				if(keyValuePair.Value.itemType == EstateType.Subtype.Training)
 				{
 					// Equipment prices come from the equipment shop, and decor prices come from
 					// the decor shop below. Estate types with no matching row keep whatever price

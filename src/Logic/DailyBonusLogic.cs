@@ -6,17 +6,12 @@ using Data;
 using Logic.Player;
 using Logic.Serialization;
 using Presentation.Quests;
-using View.Common.Tooltips;
 using View.UI;
-using View.UI.Shop;
-using Logic.Collections;
 using UnityEngine;
 using Core.Analytics;
 using Logic.ResolveEvents;
 using Logic.RankAchievementEvents;
-using Logic.Impressions;
 using Logic.Quests;
-using Core.ObjectModel;
 using Core;
 
 namespace Logic

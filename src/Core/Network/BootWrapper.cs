@@ -1,6 +1,5 @@
 using UnityEngine;
 using Core.Advertisement;
-using Core.Advertisement.Public;
 using Core.IAP;
 using Core.Network.Core;
 

@@ -49,7 +49,7 @@ namespace Data.Person
                 return;
 
             assistantState = newAssistantState;
-            EventSystem.StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Send(this);
+            global::Core.EventSystem.StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Send(this);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Data.Person;
-using Data.Staff;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

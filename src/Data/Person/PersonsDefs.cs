@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using Core.Advertisement;
 using Data.PlayerProfile;
-using Core.Advertisement.Public;
-using Data.Van.Public;
 using Data.Quests;
 using Data.Person.Info;
 

@@ -3,12 +3,9 @@ using UnityEngine;
 using Data.Person;
 using Data.Person.Info;
 using Data.Quests;
-using Data.Room.Public;
 
 using GameAnalyticsSDK;
 using Core.Advertisement;
-using Core.Advertisement.Public;
-using Data.Person.Helpers;
 using Core.Network;
 using Core.SocialAPI;
 

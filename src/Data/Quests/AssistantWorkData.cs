@@ -1,11 +1,8 @@
 using Logic.Quests;
 using UnityEngine;
-using Core.Balance;
 using Core.Assets;
 using Core;
 using Core.Timer;
-using Core.Game;
-using Services;
 using Data.Person;
 using System;
 using Data.PlayerProfile;

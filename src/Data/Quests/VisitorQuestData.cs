@@ -1,8 +1,6 @@
 using UnityEngine;
 using Data.Person;
 using Core.Timer;
-using Core.Game;
-using Services;
 using Newtonsoft.Json;
 
 namespace Data.Quests {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using View.Quests;
 using Newtonsoft.Json;
 using Core;
 

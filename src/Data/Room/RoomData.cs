@@ -1,5 +1,4 @@
 using UnityEngine;
-using Logic.StateMachine;
 using Core.Timer;
 using Newtonsoft.Json;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Logic.StateMachine;
 using Newtonsoft.Json;
 
 namespace Data.Room

@@ -156,7 +156,7 @@ namespace Logic.Characters
 			StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Send(this, false, new Data.Room.CharacterDestination(spawnRoomZoneName));
 			// Start Entering chain of tasks
 			Enter(needEnterTask);
-			Logic.Sound.instance.NewVisitor();
+			Sound.instance.NewVisitor();
 		}
 
 		public virtual bool CanUseEquipment(Equipment equipment, int tier)
@@ -179,7 +179,7 @@ namespace Logic.Characters
 					var task = new TaskExercise(this, equipment, exercise, customDuration);
 					// The skip prompt is raised once the exercise reaches thirty seconds
 					// remaining.
-					task.on30SecToFinish += delegate { StaticEvent<CharacterReadyToSkipExerciseEvent.Delegate, Person, Data.Estate.Equipment, Exercise>.Send(this, equipment, exercise); };
+					task.on30SecToFinish += delegate { StaticEvent<CharacterReadyToSkipExerciseEvent.Delegate, Person, Equipment, Exercise>.Send(this, equipment, exercise); };
 					SetTask(task);
 
 					// Returns true once the exercise task is handed over, even if SetTask did not

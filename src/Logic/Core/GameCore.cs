@@ -417,8 +417,8 @@ namespace Logic.Core
 							var subject = string.Format("{0} save game loading failed (Player id: {1})", Application.productName, profileId != string.Empty ? profileId : "<none>");
 							var headerText = string.Format("Hello {0}!\n\n", Application.companyName);
 							global::Core.PersistentCore.instance.ContactSupport(subject, headerText);
-							global::Core.PersistentCore.Quit(bForceExit: true);
-						}, Loc.Get("ContactSupportButton"), () => global::Core.PersistentCore.Quit(bForceExit: true), Loc.Get("idQuitGame"));
+							global::Core.PersistentCore.Quit(isCriticalError: true);
+						}, Loc.Get("ContactSupportButton"), () => global::Core.PersistentCore.Quit(isCriticalError: true), Loc.Get("idQuitGame"));
 						break;
 					case SaveGame.LoadResult.Skipped:
 						DebugHacks.gamePassedLoading = true;

@@ -12,13 +12,9 @@ using Logic.Shop;
 using Logic.Player;
 using Logic.Facades;
 using Core.Advertisement;
-using Logic.Facades.Map;
 using Logic.Statistics;
 using Data;
 using UnityEngine;
-using Logic.Virus;
-using Logic.Estate.Room;
-using Logic.Estate.Floor;
 
 namespace Logic.Core
 {
@@ -86,7 +82,7 @@ namespace Logic.Core
 
             // All IPersistent components on this GameObject are handed to the save game, so they
             // must be attached before Awake runs.
-            saveGame = new SaveGame(Logic.FileSystem.ResourcePaths.Persistent.saveGameFriendFullPath, persistents, this);
+            saveGame = new SaveGame(FileSystem.ResourcePaths.Persistent.saveGameFriendFullPath, persistents, this);
 
 			playerProfile = GetComponent<IPlayerProfileManager>();
 			personManager = GetComponent<IPersonManager>();

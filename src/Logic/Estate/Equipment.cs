@@ -11,7 +11,6 @@ using Logic.Rooms;
 using Logic.Shop;
 using Logic.Core;
 using Core;
-using Core.Sound;
 using Core.Analytics;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using Bridge;
 using Data;
 using Data.Person;
 using UnityEngine;
-using Logic.Interactable.Service;
 
 namespace Logic.Facades
 {

@@ -102,7 +102,7 @@ namespace Logic.Facades
             else
             {
                 PersistentCore.instance.networkController.DownloadFriendSaveFromServer(friend.profileId, FileSystem.ResourcePaths.Persistent.saveGameFriendFullPath, false, result => {
-                    if (result == DownloadFriendSaveStatus.Success)
+                    if (result == DownloadFriendSaveStatus.OK)
                     {
                         onComplete?.Invoke(true);
                         PersistentCore.instance.splashScreenView.progressText = Loc.Get("SplashScreenMessageSwitchingToFriendSaveGame");
@@ -133,7 +133,7 @@ namespace Logic.Facades
 
         void OnSocialNetworkLoginStateChanged(global::Core.SocialAPI.SocialNetwork network, global::Core.SocialAPI.LoginResult result)
         {
-            if (network == global::Core.SocialAPI.SocialNetwork.Facebook && result == global::Core.SocialAPI.LoginResult.Success)
+            if (network == global::Core.SocialAPI.SocialNetwork.Facebook && result == global::Core.SocialAPI.LoginResult.OK)
             {
                 TryToGiveFacebookConnectBonus();
             }

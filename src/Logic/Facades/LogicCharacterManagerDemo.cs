@@ -1,12 +1,10 @@
 using UnityEngine;
 using System;
 using Data.Person;
-using Logic.Character;
 using Data.Quests;
 using Logic.Quests;
 using Data.Room;
 using Logic.Serialization;
-using Logic.Utils;
 
 
 namespace Logic.Facades

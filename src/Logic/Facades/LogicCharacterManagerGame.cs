@@ -7,14 +7,10 @@ using Data.Room;
 using Data.Estate;
 using Data;
 using Core;
-using Logic.Character;
 using Logic.Serialization;
 using Logic.Estate;
 using Logic.Quests;
-using Utilities;
 using Logic.Rooms;
-using Logic.Utils;
-using Logic.InAppShop.Product;
 
 namespace Logic.Facades
 {

@@ -94,14 +94,14 @@ namespace Logic.Facades
 			statistics.OnStatisticsUpdated_StatsUp += dailyQuests.OnStatisticsUpdated_StatsUp;
 			statistics.OnStatisticsUpdated_QuestCompleted += dailyQuests.OnStatisticsUpdated_QuestCompleted;
 
-			Core.EventSystem.StaticEvent<Characters.CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Event += OnPersonBirthEvent;
-			Core.EventSystem.StaticEvent<Characters.CharacterDeathEvent.Delegate, int>.Event += OnPersonDeathEvent;
-			Core.EventSystem.StaticEvent<Characters.CharacterEnteredRoomEvent.Delegate, Person>.Event += OnCharacterEnteredRoomEvent;
+			global::Core.EventSystem.StaticEvent<Characters.CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Event += OnPersonBirthEvent;
+			global::Core.EventSystem.StaticEvent<Characters.CharacterDeathEvent.Delegate, int>.Event += OnPersonDeathEvent;
+			global::Core.EventSystem.StaticEvent<Characters.CharacterEnteredRoomEvent.Delegate, Person>.Event += OnCharacterEnteredRoomEvent;
 
-			Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event += dailyQuests.DailyBonusClaimed;
+			global::Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event += dailyQuests.DailyBonusClaimed;
 
-			Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += SubsciribeTimeUpdate;
-			Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += UnSubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += SubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += UnSubsciribeTimeUpdate;
 		}
 
 		private List<IBaseQuestLogicTime> questTimers = new List<IBaseQuestLogicTime>();
@@ -133,14 +133,14 @@ namespace Logic.Facades
 			statistics.OnStatisticsUpdated_StatsUp -= dailyQuests.OnStatisticsUpdated_StatsUp;
 			statistics.OnStatisticsUpdated_QuestCompleted -= dailyQuests.OnStatisticsUpdated_QuestCompleted;
 
-			Core.EventSystem.StaticEvent<Characters.CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Event -= OnPersonBirthEvent;
-			Core.EventSystem.StaticEvent<Characters.CharacterDeathEvent.Delegate, int>.Event -= OnPersonDeathEvent;
-			Core.EventSystem.StaticEvent<Characters.CharacterEnteredRoomEvent.Delegate, Person>.Event -= OnCharacterEnteredRoomEvent;
+			global::Core.EventSystem.StaticEvent<Characters.CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Event -= OnPersonBirthEvent;
+			global::Core.EventSystem.StaticEvent<Characters.CharacterDeathEvent.Delegate, int>.Event -= OnPersonDeathEvent;
+			global::Core.EventSystem.StaticEvent<Characters.CharacterEnteredRoomEvent.Delegate, Person>.Event -= OnCharacterEnteredRoomEvent;
 
-			Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event -= dailyQuests.DailyBonusClaimed;
+			global::Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event -= dailyQuests.DailyBonusClaimed;
 
-			Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= SubsciribeTimeUpdate;
-			Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= UnSubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= SubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= UnSubsciribeTimeUpdate;
 
 			gameCore.advertisements.onRewardedVideoWatched -= dailyQuests.VideoAdWatched;
 		}
@@ -225,10 +225,10 @@ namespace Logic.Facades
 
 		public void OnVisitorQuestClaimed(BaseQuestLogic<VisitorQuestData> quest)
 		{
-			// Coins are paid only when the reward type is Coins; a BecameSportsmen reward can
-			// carry a coin value that is not paid out.
+			// Coins are paid unless the reward is BecameSportsmen, whose coin value is not paid
+			// out.
 			if (quest.reward.coins > 0)
-				if (quest.reward.rewardType == QuestRewardType.Coins)
+				if (quest.reward.rewardType != QuestRewardType.BecameSportsmen)
 				{
 					playerProfile.AddCoins(quest.reward.coins, new Analytics.MoneyInfo("ClientQuest", "ClientQuest"), true);
 				}
@@ -250,7 +250,7 @@ namespace Logic.Facades
 
 			// Every visitor claim counts as a trained visitor for rank achievements, whatever the
 			// reward type.
-			Core.EventSystem.StaticEvent<RankAchievementEvents.TrainVisitor.Delegate>.Send();
+			global::Core.EventSystem.StaticEvent<RankAchievementEvents.TrainVisitor.Delegate>.Send();
 		}
 
 		public void OnDailyQuestCompleted(BaseQuestLogic<DailyQuestData> quest)

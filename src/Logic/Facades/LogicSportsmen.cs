@@ -4,11 +4,8 @@ using Data;
 using Data.Person;
 using Data.Room;
 using System.Collections.Generic;
-using Logic.Room;
-using Data.General;
 using Core;
 using Core.Analytics;
-using Core.Analytics.Events;
 using UnityEngine;
 using System;
 using Presentation.Facades;
@@ -186,10 +183,10 @@ namespace Logic.Facades
             // exists. At the top level this indexes past the table and throws.
             var levelData = tableCapacity[level + 1];
             var cost = new Cost {type = Cost.CostType.ResourcesOnly};
-            cost.AddResource(PlayerProfile.ResourceType.Storage_01, levelData.resource_1);
-            cost.AddResource(PlayerProfile.ResourceType.Storage_02, levelData.resource_2);
-            cost.AddResource(PlayerProfile.ResourceType.Storage_03, levelData.resource_3);
-            cost.AddResource(PlayerProfile.ResourceType.Storage_04, levelData.resource_4);
+            cost.AddResource(Data.PlayerProfile.ResourceType.Storage_01, levelData.resource_1);
+            cost.AddResource(Data.PlayerProfile.ResourceType.Storage_02, levelData.resource_2);
+            cost.AddResource(Data.PlayerProfile.ResourceType.Storage_03, levelData.resource_3);
+            cost.AddResource(Data.PlayerProfile.ResourceType.Storage_04, levelData.resource_4);
             return cost;
         }
 

@@ -1,15 +1,13 @@
 namespace Logic.Facades
 {
     using Bridge;
-    using Core;
-    using Core.Advertisement;
-    using Core.Analytics;
-    using Core.Assets;
-    using Core.EventSystem;
-    using Core.Extensions;
-    using Core.IAP;
-    using Core.PlayerPrefsJasonStorage;
-    using Core.Timer;
+    using global::Core;
+    using global::Core.Advertisement;
+    using global::Core.Analytics;
+    using global::Core.Assets;
+    using global::Core.EventSystem;
+    using global::Core.IAP;
+    using global::Core.Timer;
     using Data;
     using Data.Estate;
     using Facades.Interfaces;
@@ -140,7 +138,7 @@ namespace Logic.Facades
             // Lowest level requirement among Decor estate types; non-decor entries count as
             // int.MaxValue, so if no decor exists the value stays int.MaxValue and lockDecor is
             // true at every level.
-            decorStartLevel = Enumerable.Min(DataTables.instance.estateTypes, d => d.Value.itemType != Estate.EstateType.Subtype.Decor
+            decorStartLevel = Enumerable.Min(DataTables.instance.estateTypes, d => d.Value.itemType != Data.Estate.EstateType.Subtype.Decor
                             ? int.MaxValue : d.Value.levelRequirement);
 
             // Level-up and IAP handlers are attached here and detached in OnDestroy; the two sets
@@ -363,7 +361,7 @@ namespace Logic.Facades
         {
             // Sport features unlock once the sport club room has any expand stage; stage 0 or
             // below keeps them locked.
-            return gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(Room.RoomType.SportClub)) <= 0;
+            return gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(Data.Room.RoomType.SportClub)) <= 0;
         }
 
         /// <summary>
@@ -429,7 +427,7 @@ namespace Logic.Facades
         {
             if (item.type == UltimateShopItemType.SportResources)
             {
-                return playerProfile.storage.GetResourcesCount((PlayerProfile.ResourceType)item.id).ToString();
+                return playerProfile.storage.GetResourcesCount((Data.PlayerProfile.ResourceType)item.id).ToString();
             }
             else if (item.type == UltimateShopItemType.SportEquip)
             {
@@ -457,7 +455,7 @@ namespace Logic.Facades
             }
             else if (item.type == UltimateShopItemType.SportEquip)
             {
-                var staticEquipmentId = gameCore.equipmentManager.FindAvailableLockedStaticEquipment(gameCore.roomManager.GetRoomNameOfType(Room.RoomType.SportClub), item.id);
+                var staticEquipmentId = gameCore.equipmentManager.FindAvailableLockedStaticEquipment(gameCore.roomManager.GetRoomNameOfType(Data.Room.RoomType.SportClub), item.id);
                 // Sport equipment is bought by unlocking a free static slot in the sport club;
                 // with no such slot left it is out of stock. No count text is shown for it.
                 outOfStock = staticEquipmentId == null;
@@ -482,7 +480,7 @@ namespace Logic.Facades
             if (gameCore.playerProfile.SpendMoney(item.cost, moneyInfo))
             {
                 // Adds exactly one unit; forceBuySportResource is true during any tutorial.
-                if (gameCore.playerProfile.storage.AddResource((PlayerProfile.ResourceType)item.id, 1, forceBuySportResource, new Analytics.MoneyInfo("Shop", ((PlayerProfile.ResourceType)item.id).ToString())))
+                if (gameCore.playerProfile.storage.AddResource((Data.PlayerProfile.ResourceType)item.id, 1, forceBuySportResource, new Analytics.MoneyInfo("Shop", ((Data.PlayerProfile.ResourceType)item.id).ToString())))
                 {
                     gameCore.ScheduleSave();
                     StaticEvent<RankAchievementEvents.BuySportResource.Delegate>.Send();
@@ -507,7 +505,7 @@ namespace Logic.Facades
             if (item.type == UltimateShopItemType.SportEquip)
             {
                 var equips = DataTables.instance.sportEquipment;
-                if (equips[idx].requiredUpgradeLevel > gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(Room.RoomType.SportClub)))
+                if (equips[idx].requiredUpgradeLevel > gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(Data.Room.RoomType.SportClub)))
                 {
                     // Expand-stage locks are encoded as 4 + required stage, e.g. stage 2 gives
                     // LockType value 6; GetRoomNameForLock reverses this by subtracting 4.
@@ -522,12 +520,12 @@ namespace Logic.Facades
                 // club stage not yet reached.
                 for (int i = 0; i < exers.Length; i++)
                 {
-                    if (exers[i].needResource == (PlayerProfile.ResourceType)item.id)
+                    if (exers[i].needResource == (Data.PlayerProfile.ResourceType)item.id)
                     {
                         var equip = equips.FirstOrDefault(e => e.id == exers[i].equipmentId);
                         if (equip != null)
                         {
-                            if (equip.requiredUpgradeLevel > gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(Room.RoomType.SportClub)))
+                            if (equip.requiredUpgradeLevel > gameCore.roomManager.GetRoomExpandStage(gameCore.roomManager.GetRoomNameOfType(Data.Room.RoomType.SportClub)))
                             {
                                 return (ShopUltimateViewItem.LockType)(4 + equip.requiredUpgradeLevel);
                             }

@@ -6,7 +6,6 @@ using Bridge;
 using Core;
 using Core.Analytics;
 using Core.EventSystem;
-using Core.Quests;
 using Data;
 using Data.Person;
 using Data.PlayerProfile;
@@ -221,6 +220,8 @@ namespace Logic.Facades
 		public void GenerateSequenceReward()
 		{
 			this._sequenceReward = this.GetRandomSequenceReward();
+			if (this._sequenceReward != null)
+				this.playerProfile.AddReward(this._sequenceReward, new Analytics.MoneyInfo("LaneQuest", "SequenceReward"), false);
 		}
 
 		/// <summary>

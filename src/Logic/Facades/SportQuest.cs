@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Core.Analytics;
-using Core.Quests;
 using Core.Timer;
 using Data;
 using Logic.Facades.LaneQuest;

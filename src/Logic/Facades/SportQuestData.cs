@@ -1,5 +1,4 @@
 using Core.Analytics;
-using Core.Quests;
 using Data;
 using Data.Quests;
 using Newtonsoft.Json;

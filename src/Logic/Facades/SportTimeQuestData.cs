@@ -1,5 +1,4 @@
 using Core.Analytics;
-using Core.Quests;
 using Core.Timer;
 using Data;
 using Newtonsoft.Json;

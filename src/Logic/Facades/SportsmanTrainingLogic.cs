@@ -3,7 +3,7 @@ namespace Logic.Facades
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using Core;
+	using global::Core;
 	using UnityEngine;
 	using Bridge;
 	using Presentation.Facades;
@@ -14,7 +14,7 @@ namespace Logic.Facades
 	using Logic.Characters;
 	using Logic.Player;
 	using Logic.Rooms;
-	using Core.EventSystem;
+	using global::Core.EventSystem;
 	using Data.Estate.Static;
 
 	[AddComponentMenu("Kingdom/Logic/Facades/Sportsman Training")]
@@ -88,7 +88,7 @@ namespace Logic.Facades
 				sportsman = sportsmanManager.GetMember(preferedCharacterId.Value);
 				if (sportsman != null)
 				{
-					if(sportsman.idleType != PersonState.Idle || sportsman.sportsmanType != sportExercise.trainFrom)
+					if(sportsman.data.state != PersonState.Idle || sportsman.sportsmanType != sportExercise.trainFrom)
 						sportsman = null;
 				}
 			}
@@ -97,7 +97,7 @@ namespace Logic.Facades
 			{
 				// The fallback also accepts ExerciseComplete sportsmen and is limited to the
 				// active room, unlike the preferred path, which checks neither.
-				sportsman = sportsmanManager.GetSportsman(type: sportExercise.trainFrom,
+				sportsman = sportsmanManager.GetSportsman(sportsmanType: sportExercise.trainFrom,
 					roomName: gameCore.roomManager.activeRoomName,
 					states: new PersonState[] { PersonState.Idle, PersonState.ExerciseComplete }
 					);
@@ -143,7 +143,7 @@ namespace Logic.Facades
 
 					// One unit is spent per training; the analytics event fires only when
 					// SpendResource reports success, though training proceeds either way.
-					if(storage.SpendResource(sportExercise.needResource, new Core.Analytics.Analytics.MoneyInfo(sportsman.data.roomName, "Training"), 1, false, false))
+					if(storage.SpendResource(sportExercise.needResource, new global::Core.Analytics.Analytics.MoneyInfo(sportsman.data.roomName, "Training"), 1, false, false))
 						PersistentCore.instance.analytics.SpendMoneyEvent("SportResource", 1f, sportsman.data.roomName, "Training");
 				}
 

@@ -16,7 +16,7 @@ namespace Logic.Facades
     {
         public string GetClubRoomName()
         {
-            return gameCore.roomManager.GetRoomNameOfType(Room.RoomType.Club);
+            return gameCore.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club);
         }
 
         public RoomCapacity GetRoomCapacity()

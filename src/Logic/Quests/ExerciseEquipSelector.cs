@@ -171,7 +171,7 @@ namespace Logic.Quests
             {
                 if (kvp.Value.levelRequirement <= gameCore.playerProfile.level)
                 {
-                    if (kvp.Value.itemType == EstateType.Subtype.ExerciseEquipment && kvp.Value.exercisesIds.Length > 0)
+                    if (kvp.Value.itemType == EstateType.Subtype.Training && kvp.Value.exercisesIds.Length > 0)
                     {
                         equipmentAvailable.Add(kvp.Value);
                         equipmentRelevancy.Add(new RandomEquipItem(kvp.Value) );

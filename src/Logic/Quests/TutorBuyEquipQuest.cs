@@ -1,9 +1,6 @@
 using Core;
-using Core.ObjectModel;
 using Data;
-using Logic.Analytics;
 using Logic.Core;
-using Logic.Impressions;
 using Logic.Player;
 using Presentation.Facades;
 using Presentation.Providers;
@@ -25,7 +22,7 @@ namespace Logic.Quests
             {
                 // Runs from level 4, and only while the club room is still at its initial size.
                 return gameCore.playerProfile.level >= 4 && presenter.gui.levelUp.isActiveAndEnabled == false && !IsRunning &&
-                      gameCore.roomManager.IsRoomAtInitialSize(gameCore.roomManager.GetRoomNameOfType(Room.RoomType.Club))
+                      gameCore.roomManager.IsRoomAtInitialSize(gameCore.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club))
                       ;
             }
         }

@@ -286,10 +286,11 @@ namespace Presentation.Base
             var myView = GetView();
             if(myView != null)
             {
-                myView.OnHideHandler.RemoveListener(this.GoBackToMyView);
+                gui.shopUltimate.OnHideHandler.RemoveListener(this.GoBackToMyView);
+                gui.sportsmenAgency.OnHideHandler.RemoveListener(this.GoBackToMyView);
                 logicFacade.DelayedInvoke(delegate
                     {
-                        if(gui.windows.GetCurrentType() != eWindowType.MAP)
+                        if(gui.windows.GetCurrentType() != WindowTypes.None)
                             return;
                         myView.Show();
                     });

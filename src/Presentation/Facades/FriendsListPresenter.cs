@@ -1,11 +1,9 @@
 using Bridge;
 using Core;
-using Core.Network.Requests.Data;
 using Core.SocialAPI;
 using Data;
 using Logic.Facades;
 using Presentation.Base;
-using Presentation.Services;
 using UnityEngine;
 using View.UI.Base;
 

@@ -1,16 +1,13 @@
 using System.Collections.Generic;
 using Bridge;
-using Core.Extensions;
 using Data;
 using InspectorHelpers;
 using Logic.Facades;
 using Logic.Player;
 using Presentation.Base;
 using Presentation.Providers;
-using Presentation.Providers.Implementation;
 using UnityEngine;
 using View.UI;
-using View.UI.SportClub;
 
 namespace Presentation.Facades
 {

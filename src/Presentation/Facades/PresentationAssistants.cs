@@ -2,20 +2,14 @@ using System;
 using Bridge;
 using Core;
 using Data;
-using Data.Actor.Info;
 using Data.Person;
 using Data.Person.Info;
-using Data.Rooms;
-using Data.Tutorials;
 using Logic.Characters;
 using Logic.Facades;
 using Logic.Quests;
-using Logic.Tutorials;
 using Presentation.Base;
 using Presentation.Helpers;
 using Presentation.Providers;
-using Presentation.Providers.Implementation;
-using Presentation.Tutorials;
 using UnityEngine;
 using UnityEngine.Events;
 using View.Actors;
@@ -51,7 +45,7 @@ namespace Presentation.Facades
         void Awake()
         {
             characterActorProvider = GetComponent<ICharacterActorSharedDataProvider>();
-            EventSystem.StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event +=
+            global::Core.EventSystem.StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event +=
                 UpdateAssistantOverhead;
 
 
@@ -61,7 +55,7 @@ namespace Presentation.Facades
 
         public void OnDestroy()
         {
-            EventSystem.StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event -=
+            global::Core.EventSystem.StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event -=
                 UpdateAssistantOverhead;
 
             characterInteractionProvider.onCharacterSelected -= OnCharacterSelected;

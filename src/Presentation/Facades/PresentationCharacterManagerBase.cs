@@ -19,6 +19,7 @@ namespace Presentation.Facades
 	using View.Actors.Setup;
 	using View.Actors.Settings;
 	using View.CameraHelpers;
+	using View.NavigationHelpers;
 	using View.Rooms;
 	using View.UI.OverheadUI;
 	using View.UI.OverheadUI.Components;
@@ -76,7 +77,7 @@ namespace Presentation.Facades
 
 		protected Dictionary<int, ICharacterActor> actors = new Dictionary<int, ICharacterActor>();
 
-		protected void Awake()
+		protected virtual void Awake()
 		{
 			// Runs before the first spawn request can use runtimeCharacterSetupData, which
 			// FindRuntimeCharacterSetupData indexes by setup position.
@@ -94,11 +95,11 @@ namespace Presentation.Facades
 			}
 		}
 
-		protected void Start()
+		protected virtual void Start()
 		{
 		}
 
-		protected void OnDestroy()
+		protected virtual void OnDestroy()
 		{
 			if (clubInteractionProvider != null)
 			{

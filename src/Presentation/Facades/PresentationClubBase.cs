@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Bridge;
 using Data.Room;
-using Data.Timer;
 using Logic.Facades.Interfaces.Club;
 using Presentation.Base;
 using Presentation.Facades.Interfaces.Club;
@@ -13,7 +12,6 @@ using View.Rooms;
 using View.UI.HUD;
 using Core.Timer;
 using System.Linq;
-using Data.Profile;
 
 namespace Presentation.Facades
 {

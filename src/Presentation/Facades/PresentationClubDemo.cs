@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Core;
-using Core.Achievement;
 using UnityEngine;
 using View.Rooms;
 using View.UI.HUD;

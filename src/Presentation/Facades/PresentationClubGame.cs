@@ -5,8 +5,6 @@ using Data;
 using Data.Person;
 using Data.Room;
 using Logic;
-using Logic.Work;
-using Presentation.UI.Effects;
 using UnityEngine;
 using View.Rooms;
 using View.UI;
@@ -14,20 +12,12 @@ using View.UI.HUD;
 using View.UI.OverheadUI;
 using Object = UnityEngine.Object;
 using View.UI.Base;
-using View.UI.Rooms;
 using Bridge;
 using Core.EventSystem;
 using Logic.Player;
-using Logic.Work.Training;
-using View.UI._2D.World;
 using Presentation.Helpers;
 using Logic.Facades;
 using Logic.Facades.Interfaces.Club;
-using Logic.Person;
-using Presentation.InputControllers;
-using Data.ResourcesRelated;
-using Presentation.Services;
-using View.UI.PopupWindow.ConfirmationWindow;
 
 namespace Presentation.Facades {
     [AddComponentMenu("Kingdom/Presentation/Facades/Presentation Club Game")]
@@ -68,7 +58,7 @@ namespace Presentation.Facades {
             // Static events outlive this component, so they must be removed in OnDestroy or the
             // handlers would keep firing on a destroyed object.
             StaticEvent<LevelUpEvent.Delegate, int>.Event += OnLevelUp;
-            StaticEvent<QuestsEvents.LaneQuestClaimedEvent.Delegate, LaneQuestLogic, int>.Event += LaneQuestClaimed;
+            StaticEvent<Logic.QuestsEvents.LaneQuestClaimedEvent.Delegate, LaneQuestLogic, int>.Event += LaneQuestClaimed;
         }
 
         protected void OnDestroy () {
@@ -84,7 +74,7 @@ namespace Presentation.Facades {
             }
 
             StaticEvent<LevelUpEvent.Delegate, int>.Event -= OnLevelUp;
-            StaticEvent<QuestsEvents.LaneQuestClaimedEvent.Delegate, LaneQuestLogic, int>.Event -= LaneQuestClaimed;
+            StaticEvent<Logic.QuestsEvents.LaneQuestClaimedEvent.Delegate, LaneQuestLogic, int>.Event -= LaneQuestClaimed;
         }
 
         public override void ShowGymUnlockMessage (string title, string message, string roomname, TimerFloat timer) {

@@ -3,24 +3,12 @@ using Presentation.Facades.Interfaces.PlayerProfile;
 using Presentation.Providers;
 using Bridge;
 using Presentation.Base;
-using Core.Advertising;
-using Data.Advertising;
-using Logic.Advertising.PlayerBonus;
 using Core.EventSystem;
 using Logic.Player;
 using UnityEngine;
 using Data.PlayerProfile;
 using View.Actors;
-using View.Actors.DummyMan;
-using View.Actors.Hitman;
-using View.Actors.Man;
-using View.Actors.Trainers;
-using View.Actors.Visitor;
 using View.Rooms;
-using View.UI.OverheadUI.Components.Timer;
-using View.UI.Shops;
-using View.UI.Windows;
-using Logic.Sfx;
 using Core.Analytics;
 
 namespace Presentation.Facades

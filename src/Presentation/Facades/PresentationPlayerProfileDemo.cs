@@ -8,9 +8,6 @@ using Logic.Player;
 using UnityEngine;
 using UnityEngine.UI;
 using View.UI;
-using View.UI.OverheadUI.Components.Timer;
-using View.UI.Shops;
-using View.UI.Windows;
 
 namespace Presentation.Facades
 {

@@ -2,47 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Presentation.Providers;
-using Logic.Analytics;
 using Bridge;
 using Logic.Facades.Interfaces.PlayerProfile;
 using Logic.Helpers;
 using Logic.Player;
 using Logic.Rooms;
-using Core.Advertising;
-using Data.Advertising;
-using Logic.Advertising.PlayerBonus;
-using Data.EventSystems;
-using Logic.Sfx;
 using Core.EventSystem;
 using Data;
-using Data.Achievements;
-using Data.Breed;
 using Data.Estate;
 using Data.PlayerProfile;
 using Data.Room;
 using Logic.Facades;
 using UnityEngine;
-using View.Cameras;
 using View.CameraHelpers;
-using View.FX.Maps;
-using View.HitArea;
 using View.UI;
-using View.UI.MessageBox;
 using View.UI.OverheadUI.Components.SingleActionIcon;
-using View.UI.OverheadUI.Components.Timer;
-using View.Actors.Hitman;
 using View.Rooms;
 using UnityEngine.UI;
-using Core.EventHandler;
 using Core;
-using View.UI.Windows;
-using View.UI.Shops;
-using Logic.Tutorial;
-using Logic.Players;
-using View.UI.Models.PveMapUi;
-using Logic.Tasks;
-using Core.Engine;
-using Logic.Quests.Storage;
 using Core.Assets;
 
 namespace Presentation.Facades
@@ -323,7 +300,7 @@ namespace Presentation.Facades
                 var item = gui.levelUp.items[i + offsetIdx];
                 TableDataRow shopItem = null;
                 // Subtypes other than Equipment and Decor get no prefab name set.
-                if (type.itemType == Data.Estate.EstateType.Subtype.Equipment)
+                if (type.itemType == Data.Estate.EstateType.Subtype.Training)
                 {
                     //Equipment
                     shopItem = DataTables.instance.equipmentShop.GetRowById(type.id);

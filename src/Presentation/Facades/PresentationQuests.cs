@@ -1,4 +1,3 @@
-using Logic.Analytics;
 using Bridge;
 using Data.Quests;
 using Logic.Facades;
@@ -7,16 +6,10 @@ using Presentation.Providers;
 using View.UI.Quests;
 using UnityEngine;
 using Presentation.Quests;
-using Logic.Quests.Daily.Drones;
-using View.UI.Quests.DailyBonus.DropTasks;
 using View.Actors;
 using View.CameraHelpers;
-using View.HitArea;
 using View.UI;
-using View.UI.MessageBox;
-using View.UI.OverheadUI.Components.Timer;
 using Presentation.Base;
-using Logic.Advertising.PlayerBonus;
 using Data;
 
 namespace Presentation.Facades

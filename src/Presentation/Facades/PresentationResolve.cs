@@ -1,11 +1,8 @@
 using System;
 using Data;
 using Data.Room;
-using Data.Room.Grid;
 using Logic.ResolveEvents;
 using Logic.Rooms;
-using Presentation.Rooms;
-using Data.Tutorials;
 using Logic.Quests;
 using UnityEngine;
 using UnityEngine.Events;
@@ -27,11 +24,11 @@ namespace Presentation.Facades
 
         void Awake () {
             playerProfile = GetComponent<PresentationPlayerProfileBase>();
-            EventSystem.StaticEvent<StorageIsFull.Delegate>.Event += StorageIsFull;
+            global::Core.EventSystem.StaticEvent<StorageIsFull.Delegate>.Event += StorageIsFull;
         }
 
         void OnDestroy() { 
-            EventSystem.StaticEvent<StorageIsFull.Delegate>.Event -= StorageIsFull;
+            global::Core.EventSystem.StaticEvent<StorageIsFull.Delegate>.Event -= StorageIsFull;
         }        
         private void StorageIsFull()
         {

@@ -1,17 +1,12 @@
 using Core.EventSystem;
-using Logic.Quests.Daily.Drones;
 using UnityEngine;
 using UnityEngine.UI;
 using View.UI;
-using View.UI.Window;
 using UnityEngine.Events;
 using View.UI.Base;
 using Core.Analytics;
-using Core.Advertising;
-using Core.Session;
 using Core.Assets;
 using Logic.Player;
-using View.UI.QuestsUI.VisitorQuestsUI.QuestTooltip;
 
 namespace Presentation.Facades
 {

@@ -7,7 +7,6 @@ using View.UI.Base;
 using View.UI;
 using Data.Person;
 using Data.Room;
-using ClubInteraction = Presentation.Providers.ClubInteractionProvider;
 
 
 namespace Presentation.Facades

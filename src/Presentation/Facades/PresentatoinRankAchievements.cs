@@ -6,7 +6,6 @@ using Bridge;
 using Core.EventSystem;
 using Data;
 using Logic.Facades;
-using Params;
 using View.CameraHelpers;
 using View.Rooms.LinearExpandRoom;
 using View.UI;

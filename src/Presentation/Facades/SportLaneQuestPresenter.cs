@@ -7,14 +7,10 @@ using Data.Person;
 using Data.Room;
 using Logic.Characters;
 using Logic.Facades;
-using Logic.Platform;
 using Presentation.Base;
-using Presentation.Components;
-using Presentation.Handlers;
 using UnityEngine;
 using View.Actions;
 using View.CustomComponents;
-using View.Handlers;
 using View.PrefabResources;
 using View.UI;
 using View.UI.Base;
@@ -385,7 +381,7 @@ namespace Presentation.Facades {
                     if( q.claimed ) return LaneQuestNameItem.QuestState.Claimed;
 
                     var neededSportsmensCount = logic.GetNeededSportsmensCount( q );
-                    return neededSportsmensCount > 0 ? LaneQuestNameItem.QuestState.InProgress : LaneQuestNameItem.QuestState.WaitingForClaim;
+                    return neededSportsmensCount > 0 ? LaneQuestNameItem.QuestState.New : LaneQuestNameItem.QuestState.Completed;
                 } )
                 .ToArray();
 

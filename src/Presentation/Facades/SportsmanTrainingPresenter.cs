@@ -4,23 +4,19 @@ using System.Linq;
 using Bridge;
 using Core;
 using Core.Analytics;
-using Core.Extensions;
 using Data;
+using Data.Estate;
 using Data.Estate.Info;
 using Data.Person;
 using Data.Room;
-using Data.Tutorials;
 using InspectorHelpers;
 using Logic.Characters;
 using Logic.Facades;
 using Logic.Player;
 using Logic.Rooms;
-using Logic.Rooms.Events;
 using Presentation.Base;
 using Presentation.Helpers;
 using Presentation.Providers;
-using Presentation.Providers.Implementation;
-using Presentation.Tutorials;
 using UnityEngine;
 using UnityEngine.Events;
 using View.Actors;
@@ -29,8 +25,6 @@ using View.UI.Base;
 using View.UI.OverheadUI;
 using View.UI.OverheadUI.Components;
 using View.UI.OverheadUI.Data;
-using View.UI.SportClub;
-using View.UI.UIAnimations;
 
 namespace Presentation.Facades
 {
@@ -73,14 +67,14 @@ namespace Presentation.Facades
             view.OnHide_Callback += () =>
             {
                 OnViewHided();
-                EventSystem.StaticEvent<SportsmanTypeChangedEvent.Delegate, PersonSportsman, SportsmanType>.Event -= SportsmanTypeChangedEventOnEvent;
-                EventSystem.StaticEvent<CharacterBirthEvent.Delegate, Person, bool, CharacterDestination>.Event -= CharacterBirthEventOnEvent;
+                global::Core.EventSystem.StaticEvent<SportsmanTypeChangedEvent.Delegate, PersonSportsman, SportsmanType>.Event -= SportsmanTypeChangedEventOnEvent;
+                global::Core.EventSystem.StaticEvent<CharacterBirthEvent.Delegate, Person, bool, CharacterDestination>.Event -= CharacterBirthEventOnEvent;
             };
             view.onExerciseSelected += OnExerciseSelected;
             view.OnShow_Callback += () =>
             {
-                EventSystem.StaticEvent<SportsmanTypeChangedEvent.Delegate, PersonSportsman, SportsmanType>.Event += SportsmanTypeChangedEventOnEvent;
-                EventSystem.StaticEvent<CharacterBirthEvent.Delegate, Person, bool, CharacterDestination>.Event += CharacterBirthEventOnEvent;
+                global::Core.EventSystem.StaticEvent<SportsmanTypeChangedEvent.Delegate, PersonSportsman, SportsmanType>.Event += SportsmanTypeChangedEventOnEvent;
+                global::Core.EventSystem.StaticEvent<CharacterBirthEvent.Delegate, Person, bool, CharacterDestination>.Event += CharacterBirthEventOnEvent;
                 
                 UpdateView();
                 skipDeselectOnViewHide = false;
@@ -152,7 +146,7 @@ namespace Presentation.Facades
 
                     // Offers exactly one unit of the missing resource, priced in premium currency
                     // by the storage.
-                    confirmWithBucksView.OnNeedResources2(cost, logic.storage.GetExtraBucksPrice(cost).value);
+                    confirmWithBucksView.OnNeedResources2(cost, logic.storage.GetExtraBucksPrice(cost, null).value);
                     confirmWithBucksView.OnOpenShop = () =>
                     {
                         skipDeselectOnViewHide = true;
@@ -190,7 +184,7 @@ namespace Presentation.Facades
             logic.DelayedInvoke(
                 () =>
                 {
-                    if (gui.windows.GetCurrentType() != WindowType.Window_Game)
+                    if (gui.windows.GetCurrentType() != WindowTypes.None)
                         return;
 
                     logic.SelectEquip(selectedEquipment.id);
@@ -217,7 +211,7 @@ namespace Presentation.Facades
             logic.DelayedInvoke(
                 () =>
                 {
-                    if (gui.windows.GetCurrentType() != WindowType.Window_Game)
+                    if (gui.windows.GetCurrentType() != WindowTypes.None)
                         return;
 
                     logic.SelectEquip(selectedEquipment.id);
@@ -240,7 +234,7 @@ namespace Presentation.Facades
             // Only empty sport equipment opens this view; other selections keep the previous
             // equipment.
             if (equipmentInfo.estateType.itemType != EstateType.Subtype.Sport) return;
-            if (equipmentInfo.state != EquipmentState.Empty) return;
+            if (equipmentInfo.state != EquipmentState.Idle) return;
             
             selectedEquipment = equipmentInfo;
 

@@ -84,7 +84,7 @@ namespace Presentation.Facades
 			this.view.Hide();
 
 			IClubInteractionProvider clubInteractionProvider = GetComponent<IClubInteractionProvider>();
-			clubInteractionProvider.GetRoomOfType(Room.RoomType.Club).StartExpand();
+			clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club).StartExpand();
 		}
 	}
 }

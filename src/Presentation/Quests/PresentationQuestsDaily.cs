@@ -104,7 +104,7 @@ namespace Presentation.Quests {
 			if (this.parent.clubInteractionProvider.activeRoom == null)
 				return false;
 			
-			bool roomIsClub = this.parent.clubInteractionProvider.activeRoom.roomConductor.roomSetupDataInfo.roomType == Room.RoomType.Club;
+			bool roomIsClub = this.parent.clubInteractionProvider.activeRoom.roomConductor.roomSetupDataInfo.roomType == Data.Room.RoomType.Club;
 			bool clubInEditMode = this.parent.clubInteractionProvider.isInEditMode;
 
 			return roomIsClub && !clubInEditMode && logic.IsAvailableByLevel();
@@ -194,7 +194,7 @@ namespace Presentation.Quests {
 			if (quest.completed)
 				return DailyQuestViewItem.DailyQuestViewItemState.Completed;
 
-			return quest.isNew ? DailyQuestViewItem.DailyQuestViewItemState.New : DailyQuestViewItem.DailyQuestViewItemState.Active;
+			return quest.isNew ? DailyQuestViewItem.DailyQuestViewItemState.New : DailyQuestViewItem.DailyQuestViewItemState.Normal;
 		}
 
 		private void UpdateDynamicValues() 

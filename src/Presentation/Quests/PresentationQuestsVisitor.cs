@@ -8,7 +8,6 @@ using View;
 using View.UI;
 using View.UI.Base;
 using UnityEngine;
-using Logic.Misc;
 
 namespace Presentation.Quests {
     /// <summary>
@@ -40,7 +39,7 @@ namespace Presentation.Quests {
 		/// </summary>
 		private void UpdateStyleAndCapacity()
 		{
-			string roomName = logic.roomManager.GetRoomNameOfType(Room.RoomType.Club);
+			string roomName = logic.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club);
 
 			int maxCapacity = logic.roomManager.roomCapacity.GetStyleCapacity(roomName);
 			int actualCapacity = logic.ActualQuestsCount();
@@ -161,7 +160,7 @@ namespace Presentation.Quests {
 		{
 			if (item != null)
 			{
-                string roomName = logic.roomManager.GetRoomNameOfType(Room.RoomType.Club);
+                string roomName = logic.roomManager.GetRoomNameOfType(Data.Room.RoomType.Club);
 
 				// The idx -1 item opens the style window; every other item asks for that visitor
 				// to be selected.

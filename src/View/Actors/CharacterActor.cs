@@ -121,7 +121,7 @@ namespace View.Actors
 			// Only these states start with the NavMeshAgent enabled. A character created
 			// mid-exercise keeps it off, because a NavMeshAgent and a NavMeshObstacle must not be
 			// active together.
-			if (personInfo.state == PersonState.Idle || personInfo.state == PersonState.Default || personInfo.state == PersonState.ExerciseComplete || personInfo.state == PersonState.Leaving)
+			if (personInfo.state == PersonState.Idle || personInfo.state == PersonState.Entering || personInfo.state == PersonState.ExerciseComplete || personInfo.state == PersonState.Leaving)
 			{
 				navMeshAgent.enabled = true;
 			}

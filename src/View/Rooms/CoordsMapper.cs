@@ -3,16 +3,6 @@ using UnityEngine;
 
 using Data;
 using Data.Room;
-using Model;
-using Model.Quests;
-using Model.Quests.Goals;
-using Controller;
-using Controller.Quests;
-using Model.Stats;
-using Model.Stats.Enums;
-using Model.Meta;
-using Model.Stash;
-using Model.Stash.Enums;
 using InspectorHelpers;
 
 namespace View.Rooms

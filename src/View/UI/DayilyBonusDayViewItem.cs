@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Data.TypeSafe;
-using Presentation.Data;
 
 namespace View.UI
 {

@@ -53,7 +53,7 @@ namespace View.UI
             if (spriteExp == null)
                 spriteExp = Cost.GetSpriteExp();
             if (spritePlatinum == null)
-                spritePlatinum = Cost.GetSprite(PlayerProfile.ResourceType.Platinum);
+                spritePlatinum = Cost.GetSprite(Data.PlayerProfile.ResourceType.Platinum);
 
             // AddFx indexes these dictionaries, so it throws KeyNotFoundException if called before
             // Start.

@@ -1,5 +1,4 @@
 using Core.Advertisement;
-using Core.Network.Services;
 
 namespace Core.Network.Core
 {

@@ -28,7 +28,7 @@ namespace Data.Estate.Upgrades
                 Cost cost = new Cost(costType, costAmount);
                 // A resource part is added only for a valid type with a positive amount; zero or
                 // less leaves a plain cost.
-                if (resourceType != PlayerProfile.ResourceType.Invalid && resourceCost > 0)                
+                if (resourceType != PlayerProfile.ResourceType.None && resourceCost > 0)                
                     cost.AddResource(resourceType, resourceCost);
                 return cost;
             }

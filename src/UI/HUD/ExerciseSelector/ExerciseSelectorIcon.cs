@@ -1,27 +1,14 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Data;
-using Data.Stats;
 using Core;
 using Core.Assets;
-using Core.Extensions;
-using Core.Coordinates;
 using Core.EventSystem;
 using Logic;
-using PrefabResources;
 using UnityEngine.Events;
-using View.Animations;
 using View.UI.Base;
-using View.UI.Events.HUD;
-using View.UI.Events.Tooltips;
-using View.Groups;
-using View.UI.HUD.Tooltips;
 using Data.Person;
-using Data.Tasks;
-using View.UI.GUITooltips;
 using Data.Estate;
-using Core.GameTime;
-using View.UI.Events.Station;
 using Data.Estate.Upgrades;
 using View.UI.HUD;
 

@@ -6,20 +6,11 @@ using Data.Person;
 using Core;
 using Core.Assets;
 using Core.EventSystem;
-using Core.Extensions;
 using Logic;
-using Logic.Estates;
 using Logic.Quests;
-using Logic.Rewards;
 using View;
-using View.Animations;
 using View.UI;
 using View.UI.Base;
-using View.UI.Events.Modals;
-using View.UI.Events.HUD;
-using View.UI.Events.Station;
-using View.UI.HUD.Props;
-using Logic.Stats;
 using Data.Estate.Upgrades;
 
 namespace UI.HUD.ExerciseSelector

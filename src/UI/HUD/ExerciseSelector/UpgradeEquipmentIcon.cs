@@ -3,13 +3,8 @@ using Core;
 using Core.Assets;
 using Data;
 using View.UI.Base;
-using View.UI.Events.HUD;
 using View.UI.HUD;
 using Logic;
-using Data.Stats;
-using Data.Tasks;
-using Effects.Props;
-using View.UI.GUITooltips;
 using Data.Estate.Upgrades;
 
 namespace UI.HUD.ExerciseSelector
@@ -36,8 +31,8 @@ namespace UI.HUD.ExerciseSelector
 
 		public void SetStates(UpgradeAvailabilityState state, int currentUpgradeLevel, int nextUpgradeProfileLevel)
 		{
-			// NotAvailable hides the whole icon; the other states show it with one overlay.
-			if(state == UpgradeAvailabilityState.NotAvailable)
+			// FeatureUnavailable hides the whole icon; the other states show it with one overlay.
+			if(state == UpgradeAvailabilityState.FeatureUnavailable)
 			{
 				gameObject.SetActive(false);
 				return;

@@ -4,7 +4,6 @@ using System.Linq;
 using APIExtensions;
 using Data;
 using Data.Room;
-using Extensions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using View.CameraHelpers;
@@ -297,7 +296,7 @@ namespace View.Rooms.BlockGridRoom
 					Data.Room.RoomCoordinates blockCenter = new Data.Room.RoomCoordinates(blocksRuntimeData[blockIndex].blockCoords.x * roomConductor.roomSetupDataInfo.blockSize, blocksRuntimeData[blockIndex].blockCoords.y * roomConductor.roomSetupDataInfo.blockSize) + centralCoords;
 					Vector3 blockCenterWorld = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(blockCenter));
 					Vector3 offset = camController.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointLeft025.anchorMin);
-					camController.AutoMoveTo(blockCenterWorld.x + offset.x, blockCenterWorld.z + offset.y);
+					camController.AutoMoveTo(blockCenterWorld.x + offset.x, blockCenterWorld.z + offset.z);
 				}
 			}
 			// Always accepts the expand start. This method only moves the camera.

@@ -35,6 +35,7 @@ namespace View.Rooms.LinearExpandRoom
 		/// </summary>
 		public CustomAssets.MaterialsReplacementPolicy expandTogglesMaterialsReplacementPolicy;
 		public string expandToggleInactivePolicyName;
+		public Sprite[] expandAvailableIcons = new Sprite[0];
 		#endregion
 		
 		LinearExpandToggle[] linearExpandToggles;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Core.EventSystem;
 using View.UI.Base;
-using View.UI.Events.HUD;
 using Data;
 using Data.Person;
 using Data.Person.Info;
@@ -9,7 +8,6 @@ using Core.Assets;
 using Logic;
 using Logic.Characters;
 using Logic.Quests;
-using Logic.Tasks;
 using Presentation.Providers;
 
 namespace View.UI.HUD.AssistantPanel

@@ -1,10 +1,8 @@
 using Core;
 using Data.Person;
 using Data.Quests;
-using Data.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
-using View.Animations;
 using View.UI.Base;
 
 namespace View.UI.HUD.VisitorPanel

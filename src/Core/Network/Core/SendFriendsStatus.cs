@@ -1,0 +1,24 @@
+namespace Core.Network.Core
+{
+    /// <summary>
+    /// Result of sending a social account and its friends. UpdateOK: the account was newly linked to
+    /// this profile; AccessDenied: it is linked to another profile. The first nine values are the same
+    /// in every network status enum, so a boot failure can be cast from GenericNetworkStatus; the
+    /// values after them keep one number per name across the enums (see GenericNetworkStatus).
+    /// </summary>
+    public enum SendFriendsStatus
+    {
+        OK = 0,
+        ConnectionFailed = 1,
+        NetworkUnavailable = 2,
+        NotInitialized = 3,
+        NoApplication = 4,
+        OutdatedVersion = 5,
+        TooHighVersion = 6,
+        ServerMaintenance = 7,
+        InvalidResponse = 8,
+        UnknownUser = 9,
+        UpdateOK = 14,
+        AccessDenied = 15,
+    }
+}

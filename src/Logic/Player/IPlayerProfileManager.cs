@@ -1,0 +1,36 @@
+using Data;
+using MoneyInfo = Core.Analytics.Analytics.MoneyInfo;
+
+namespace Logic.Player
+{
+    /// <summary>
+    /// The player's wallet, experience and storage as the logic side uses them.
+    /// </summary>
+    public interface IPlayerProfileManager
+    {
+        int level { get; }
+        int coins { get; }
+        int fitBucks { get; }
+        int experience { get; }
+        int fitPoints { get; }
+        Cost levelUpReward { get; }
+        global::Core.Timer.TimerFloat fatigue { get; }
+        bool alreadyRateUs { get; set; }
+        bool wasFBConnected { get; set; }
+        LogicStorage storage { get; }
+        global::Core.Advertisement.AdvertisementsData adverticementsData { get; }
+
+        bool SpendMoney(Cost cost, MoneyInfo info, bool spendBucksIfNecessary = true);
+        bool CanSpend(Cost cost, bool forceFitBucks = false);
+        Cost GetShortageCost(Cost cost);
+
+        void AddCoins(int count, MoneyInfo info, bool useFx = true, bool scheduleSave = true);
+        void AddFitBucks(int count, MoneyInfo info, bool useFx = true, bool scheduleSave = true);
+        void AddExperience(int count, bool useFx = true);
+        void AddFitPoints(int count);
+        bool AddResource(Data.PlayerProfile.ResourceType resource, int count, MoneyInfo info, bool force = false);
+        void AddReward(Cost reward, MoneyInfo info, bool useFx = true, bool scheduleSave = true);
+
+        bool IsAnyTutorial();
+    }
+}

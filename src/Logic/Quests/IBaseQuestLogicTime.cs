@@ -1,0 +1,11 @@
+namespace Logic.Quests
+{
+    /// <summary>
+    /// A quest whose timer is ticked every frame while it is subscribed through
+    /// QuestsEvents.SubsciribeTimeUpdate.
+    /// </summary>
+    public interface IBaseQuestLogicTime
+    {
+        void UpdateTime();
+    }
+}

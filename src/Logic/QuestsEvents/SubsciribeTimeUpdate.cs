@@ -1,0 +1,13 @@
+using Core.EventSystem;
+using Logic.Quests;
+
+namespace Logic.QuestsEvents
+{
+    /// <summary>
+    /// Asks for the quest's UpdateTime to be called every frame from now on.
+    /// </summary>
+    public class SubsciribeTimeUpdate : StaticEvent<SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>
+    {
+        public delegate void Delegate(IBaseQuestLogicTime quest);
+    }
+}

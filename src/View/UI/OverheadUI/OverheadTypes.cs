@@ -1,0 +1,12 @@
+namespace View.UI.OverheadUI
+{
+    /// <summary>
+    /// What an overhead icon belongs to.
+    /// </summary>
+    public enum OverheadTypes
+    {
+        Default,
+        Storage,
+        LaneQuest,
+    }
+}
