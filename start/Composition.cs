@@ -1,13 +1,35 @@
-// The scenes and prefabs of the game, composed in code as the Unity scene files would hold them.
+// The scenes of the game, composed in code as the Unity scene files would hold them: the boot scene with the persistent
+// object and the GUI root loader, the main scene with the camera, the rooms and the GUI root, and an empty aux scene.
 using System.IO;
+using System.Reflection;
+using Core;
+using Core.Advertisement;
+using Core.Loader;
+using Core.Network.Core;
+using Core.Network.Friends;
+using Core.SocialAPI;
+using Core.SocialAPI.Networks;
+using Data.Room;
 using GooglePlayGames;
+using Services;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using View;
+using View.CameraHelpers;
+using View.CustomComponents;
+using View.PrefabResources;
+using View.Rooms;
+using View.UI;
+using View.UI.OverheadUI;
 
 namespace Start
 {
     public static class Composition
     {
         public const string bootScene = "Boot";
+        public const string mainScene = "Main";
+        public const string auxScene = "Aux";
+        public const string supportEmail = "support@fitness-club.example";
 
         public static void Setup(Options options)
         {
@@ -16,6 +38,81 @@ namespace Start
             SignInIdentity.name = options.userName ?? options.userId;
             SignInIdentity.email = options.email;
             SignInIdentity.friends = options.friends;
+            EngineHost.RegisterScene(bootScene, () => BuildBoot(options.serverUrl));
+            EngineHost.RegisterScene(mainScene, BuildMain);
+            EngineHost.RegisterScene(auxScene, () => { });
+            Prefabs.Register();
+        }
+
+        public static T Add<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
+
+        static void BuildBoot(string serverUrl)
+        {
+            new GameObject("EventSystem", typeof(EventSystem));
+
+            var loader = new GameObject("_GUIRootLoader", typeof(Canvas)).transform;
+            Add<SplashScreenView>(loader, "splash");
+            Add<ModalConfirmWindow>(loader, "modalConfirm").gameObject.SetActive(false);
+            Add<SaveConflictView>(loader, "saveConflict").gameObject.SetActive(false);
+
+            var core = new GameObject("_PersistentCore");
+            var network = core.AddComponent<NetworkCore>();
+            if (!string.IsNullOrEmpty(serverUrl))
+            {
+                var settings = ScriptableObject.CreateInstance<NetworkCoreSettings>();
+                settings.bootHost = serverUrl;
+                settings.bootHostURLPath = "/boot";
+                typeof(NetworkCore).GetField("settings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(network, settings);
+            }
+            core.AddComponent<NetworkController>();
+            core.AddComponent<SocialNetworkGooglePlay>();
+            core.AddComponent<SocialNetworkGameCenter>();
+            core.AddComponent<SocialNetworkFacebook>();
+            core.AddComponent<SocialManager>();
+            core.AddComponent<FriendsManager>();
+            core.AddComponent<Advertisements>();
+            var persistent = core.AddComponent<PersistentCore>();
+            persistent.mainSceneName = mainScene;
+            persistent.auxSceneName = auxScene;
+            persistent.gameModesPrefabs = new[] { Prefabs.mainGame, Prefabs.demoLevel };
+            persistent.preloadedResourcesFirstTime = new PreloadItem[0];
+            persistent.preloadedResourcesReload = new PreloadItem[0];
+            persistent.supportEmailAddress = supportEmail;
+        }
+
+        static void BuildMain()
+        {
+            var camera = new GameObject("Main Camera", typeof(Camera), typeof(PhysicsRaycaster), typeof(CameraController));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0.2f, 5f, -4.8f);
+            camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+
+            var rooms = new GameObject("_Rooms").AddComponent<GameObjectsArray>();
+            rooms.array = new[] { Rooms.Club(), Rooms.SportClub() };
+
+            Gui.Build();
+
+            var storage = new GameObject("StorageRoom").AddComponent<StorageRoomView>();
+            storage.tag = "StorageRoom";
+            storage.transform.position = new Vector3(-1f, 0f, 0.5f);
+
+            var board = new GameObject("SportLaneQuestBoard").AddComponent<GameObjectsArray>();
+            board.tag = "SportLaneQuestBoard";
+            board.transform.position = new Vector3(3.5f, 0f, 1.2f);
+            board.array = new GameObject[5];
+            for (int i = 0; i < board.array.Length; i++)
+            {
+                board.array[i] = Add<LeanTweenTransform>(board.transform, "plank" + i).gameObject;
+            }
+
+            var agent = new GameObject("TimeQuestAgent");
+            agent.tag = "TimeQuestAgent";
+            agent.transform.position = new Vector3(3f, 0f, 0.2f);
         }
     }
 }

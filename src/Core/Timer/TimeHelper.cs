@@ -27,6 +27,11 @@ namespace Core.Timer
 		/// </summary>
 		private static Context context = new Context(Time.realtimeSinceStartup, DateTime.UtcNow);
 
+		// Runs the initializer above before the first getter call reads the clock, not after it.
+		static TimeHelper()
+		{
+		}
+
 		public static float realtimeSinceStartup
 		{
 			get

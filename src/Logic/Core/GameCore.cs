@@ -443,6 +443,7 @@ namespace Logic.Core
 			Debug.Log(">>> SaveGame created.");
 
 			PostLoadOrCreateSave();
+			global::Core.PersistentCore.instance.NotifySaveGameCreated();
 
 			// PostLoadOrCreateSave runs before subscribers are told, so they see analytics and ads
 			// already set to the level.

@@ -643,6 +643,9 @@ namespace Logic.Facades
 
         void OnCharacterBirth(Person person, bool restored, CharacterDestination spawnDestination)
         {
+            // A person saved while still walking in never reported a position: it comes back where it spawned.
+            if (spawnDestination.mode == CharacterDestination.Mode.Coordinates && spawnDestination.coordinates == null)
+                spawnDestination = new CharacterDestination(person.spawnRoomZoneName);
             if (IsMine(person) && presentationCharacterManager != null)
                 presentationCharacterManager.CreateCharacterRequest(person.id, person, spawnDestination);
         }

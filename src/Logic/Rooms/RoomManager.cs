@@ -434,7 +434,11 @@ namespace Logic.Rooms
             {
                 if (!persistentData.roomsData.ContainsKey(setup.name))
                 {
-                    persistentData.roomsData.Add(setup.name, new RoomData(setup, 0));
+                    var data = new RoomData(setup, 0);
+                    // A block grid room opens with its first block; each expand opens the next one.
+                    if (data.blocks != null && setup.roomExpandMode == RoomExpandMode.BlockGrid)
+                        data.blocks[0].unlocked = true;
+                    persistentData.roomsData.Add(setup.name, data);
                 }
             }
         }

@@ -93,7 +93,11 @@ namespace View.UI
             // The modal message of the tutorial overlay is the tutorial's window.
             if (tutorialMsg != null)
                 AddWindow(WindowTypes.TutorialMsg, tutorialMsg.modalMsgView);
+        }
 
+        // After every view of the scene woke up, so each has set itself up before it is hidden.
+        void Start()
+        {
             windows.ShowDefault();
         }
 

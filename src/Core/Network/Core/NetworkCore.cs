@@ -289,6 +289,7 @@ namespace Core.Network.Core
 			}
 			else
 			{
+				bootStatus = GenericNetworkStatus.NotInitialized;
 				onComplete(GenericNetworkStatus.NotInitialized);
 			}
 		}
