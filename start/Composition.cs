@@ -17,6 +17,7 @@ using UnityEngine.EventSystems;
 using View;
 using View.CameraHelpers;
 using View.CustomComponents;
+using View.EventHelpers;
 using View.PrefabResources;
 using View.Rooms;
 using View.UI;
@@ -57,7 +58,7 @@ namespace Start
 
             var loader = new GameObject("_GUIRootLoader", typeof(Canvas)).transform;
             Add<SplashScreenView>(loader, "splash");
-            Add<ModalConfirmWindow>(loader, "modalConfirm").gameObject.SetActive(false);
+            Add<ModalConfirmWindow>(loader, "modalConfirm"); // active in the scene: its Awake binds its buttons and hides it
             Add<SaveConflictView>(loader, "saveConflict").gameObject.SetActive(false);
 
             var core = new GameObject("_PersistentCore");
@@ -103,7 +104,8 @@ namespace Start
 
             var board = new GameObject("SportLaneQuestBoard").AddComponent<GameObjectsArray>();
             board.tag = "SportLaneQuestBoard";
-            board.transform.position = new Vector3(3.5f, 0f, 1.2f);
+            board.transform.position = new Vector3(10.5f, 0f, -6.5f);
+            new GameObject("icon_attachment").transform.SetParent(board.transform, false);
             board.array = new GameObject[5];
             for (int i = 0; i < board.array.Length; i++)
             {
@@ -112,7 +114,22 @@ namespace Start
 
             var agent = new GameObject("TimeQuestAgent");
             agent.tag = "TimeQuestAgent";
-            agent.transform.position = new Vector3(3f, 0f, 0.2f);
+            agent.transform.position = new Vector3(10.5f, 0f, -4.5f);
+            new GameObject("icon_attachment").transform.SetParent(agent.transform, false);
+
+            // The headquarters building in the city: a tap on it opens its window; the achievements window takes the camera to it.
+            var hq = new GameObject("HQ", typeof(PointerEventsRouter));
+            hq.transform.position = new Vector3(-3f, 0f, 2f);
+            var gui = GameObject.Find("_GUIRoot").GetComponent<GUIRoot>();
+            gui.rankAchievements.hq = hq;
+            hq.GetComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.hq.onShowByCityClick != null) gui.hq.onShowByCityClick(); };
+
+            // The sport club's buildings: a tap on the lane quest board, the time quest agent or the juice bar opens its window.
+            board.gameObject.AddComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.sportLaneQuest.onShowByCityClick != null) gui.sportLaneQuest.onShowByCityClick(); };
+            agent.AddComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.sportTimeQuest.onShowByCityClick != null) gui.sportTimeQuest.onShowByCityClick(); };
+            var juiceBar = new GameObject("JuiceBar", typeof(PointerEventsRouter));
+            juiceBar.transform.position = new Vector3(11.5f, 0f, -2f);
+            juiceBar.GetComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.juiceBarLockedView.onShowByCityClick != null) gui.juiceBarLockedView.onShowByCityClick(); };
         }
     }
 }

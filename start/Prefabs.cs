@@ -21,6 +21,7 @@ using View.Actors.Setup;
 using View.AnimatorHelpers;
 using View.NavigationHelpers;
 using View.PrefabResources;
+using View.UI;
 using View.UI.OverheadUI;
 using Holder = View.UI.OverheadUI.Components.SingleActionIcon.Holder;
 
@@ -44,7 +45,8 @@ namespace Start
             singleIcon = EngineHost.CreatePrefab("SingleActionIcon", g => g.AddComponent<SingleActionIcon>()).GetComponent<SingleActionIcon>();
             fadingIcon = EngineHost.CreatePrefab("AnimatedActionIcon", g => g.AddComponent<AnimatedActionIcon>()).GetComponent<AnimatedActionIcon>();
             hintIcon = EngineHost.CreatePrefab("HintTextIcon", g => g.AddComponent<HintTextIcon>()).GetComponent<HintTextIcon>();
-            equipment = EngineHost.CreatePrefab("Equipment", g => g.AddComponent<EquipmentActor>());
+            // Characters stand one cell (0.1 m in the rooms' grid) in front of a piece.
+            equipment = EngineHost.CreatePrefab("Equipment", g => g.AddComponent<EquipmentActor>().approachDistance = 0.1f);
             wallFloor = EngineHost.CreatePrefab("WallFloorTextures", g => g.AddComponent<WallFloorTextures>().array =
                 DataTables.instance.wallFloorShopItems.Values.Select(item => item.id % 2 == 0
                     ? new WallFloorTextures.WallFloor { wall = Resources.Load<Sprite>("Interior/" + item.name) }
@@ -52,6 +54,8 @@ namespace Start
             cursors = new[] { "Visitor", "Sportsman", "Assistant" }
                 .Select(type => EngineHost.CreatePrefab("Cursor" + type, g => g.AddComponent<RememberParent>())).ToArray();
             characters = Characters();
+            EngineHost.RegisterPrefab("UI/ListViewItems/DailyQuestItem",
+                EngineHost.CreatePrefab("DailyQuestItem", g => Gui.DailyQuestItem(g.AddComponent<DailyQuestViewItem>().transform)));
 
             EngineHost.RegisterPrefab(mainGame, GameMode("MainGame", MainLogic(), MainPresentation()));
             EngineHost.RegisterPrefab(demoLevel, GameMode("DemoLevel", DemoLogic(), DemoPresentation()));
@@ -107,15 +111,17 @@ namespace Start
                 g.AddComponent<PresentationAssistants>().characterOverheadSingleActionIconPrefab = singleIcon;
                 g.AddComponent<PresentationJuiceBar>();
                 g.AddComponent<PresentatoinRankAchievements>();
-                g.AddComponent<SportTimeQuestPresenter>().overheadIcon = new Holder { prefab = singleIcon };
+                g.AddComponent<SportTimeQuestPresenter>().overheadIcon = new Holder { prefab = Icon("TimeQuestIcon") };
                 g.AddComponent<HireAssistantsPresenter>().assistantSkillTypeIcons = Sprites("UI/Icons/AssistantSkill", typeof(AssistentSkillType));
                 g.AddComponent<AssistantDetailsPresenter>().assistantSkillTypeIcons = Sprites("UI/Icons/AssistantSkill", typeof(AssistentSkillType));
                 var friends = g.AddComponent<FriendsListPresenter>();
-                friends.premadeCharacter = new Friend.Desc { name = "Coach Max", level = 5, gender = Friend.Gender.Male, avatar = Resources.Load<Sprite>("UI/Avatars/CoachMax") };
+                friends.premadeCharacter = new Friend.Desc { name = "Coach Max", level = 1, gender = Friend.Gender.Male, avatar = Resources.Load<Sprite>("UI/Avatars/CoachMax") };
                 friends.defaultAvatars = Sprites("UI/Avatars/Default", typeof(Friend.Gender));
-                g.AddComponent<PresentationQuests>();
+                var quests = g.AddComponent<PresentationQuests>();
+                quests.tutorialArrowPrefab = EngineHost.CreatePrefab("TutorialArrow", a => { });
+                quests.overheadIconArrowPrefab = EngineHost.CreatePrefab("TutorialIconArrow", a => a.AddComponent<RectTransform>());
                 g.AddComponent<PresentationSportsmen>();
-                g.AddComponent<SportLaneQuestPresenter>().overheadIcon = new Holder { prefab = singleIcon };
+                g.AddComponent<SportLaneQuestPresenter>().overheadIcon = new Holder { prefab = Icon("LaneQuestIcon") };
                 g.AddComponent<SportsmanTrainingPresenter>();
                 g.AddComponent<StyleWindowPresenter>();
                 g.AddComponent<PresentationUltimateShop>();
@@ -146,6 +152,12 @@ namespace Start
                 Characters(g.AddComponent<PresentationCharacterManagerGame>());
                 g.AddComponent<PresentationEquipmentManagerDemo>().equipmentActorPrefab = equipment;
             });
+        }
+
+        // A single action icon of its own name, so that its instance can be told apart among the overhead icons.
+        static SingleActionIcon Icon(string name)
+        {
+            return EngineHost.CreatePrefab(name, g => g.AddComponent<SingleActionIcon>()).GetComponent<SingleActionIcon>();
         }
 
         static Sprite[] Sprites(string path, System.Type labels)
@@ -199,7 +211,8 @@ namespace Start
                 router.categoryParameter = setup.animationCategoryParameter;
                 router.selectorParameter = setup.animationSelectorParameter;
                 var actor = (CharacterActor)g.AddComponent(actorType);
-                if (actor is CharacterAssistantActor)
+                // The HUD panels of assistants and their clients show a portrait.
+                if (actor is CharacterAssistantActor || personType == "PersonAssistantClient")
                 {
                     actor.portraitPrefab = EngineHost.CreatePrefab("Portrait", p => p.AddComponent<Animator>());
                 }

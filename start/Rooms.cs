@@ -29,10 +29,18 @@ namespace Start
         public static GameObject SportClub()
         {
             var room = new GameObject("SportClub");
-            room.transform.position = new Vector3(3f, 0f, 0f);
+            // A hall in metre cells beside the club: its length runs to the left of the screen from its entrance (x 11), so
+            // that its bench, where the sportsmen presenter points the camera (4.6, -3.7), lies inside it, and so does the
+            // camera when it shows a sportsman on the right of the screen, beside the sportsmen list.
+            room.transform.position = new Vector3(11f, 0f, -7f);
+            room.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
+            var look = new GameObject("home_look");
+            look.transform.SetParent(room.transform, false);
+            look.transform.localPosition = new Vector3(2f, 0f, 3f);
             var view = room.AddComponent<LinearExpandRoomView>();
             Setup(room, RoomType.SportClub, RoomExpandMode.Linear, new RoomCoordinates(0, 10), 10, new RoomCoordinates(1, 1),
                 Zone("sportsman_spawn", 0, 0), Zone("sportsman_despawn", 0, 0), Zone("sportsman_lobby", 1, 1), Zone("sportsman_idle", 2, 2));
+            room.GetComponent<RoomConductor>().coordsMapper = new CoordsMapper { cellSize = 1f };
             var floor = new GameObject("floor", typeof(RoomFloor));
             floor.tag = RoomView.roomFloorTag;
             floor.transform.SetParent(room.transform, false);

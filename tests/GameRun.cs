@@ -74,6 +74,12 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            // The player closes the open window first: some presenters listen to the game only while theirs is shown.
+            var gui = GameObject.Find("/_GUIRoot");
+            if (gui != null)
+            {
+                gui.GetComponent<View.UI.GUIRoot>().windows.ShowDefault();
+            }
             EngineHost.SendApplicationPause(true);
             EngineHost.SendApplicationQuit();
             foreach (var root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())

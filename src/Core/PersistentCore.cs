@@ -433,10 +433,9 @@ namespace Core
                 friendsManager.StartInGameJobs();
             }
 
-            if (auxSceneLoadRequest != null)
-            {
-                activateAuxScene = true;
-            }
+            // The aux scene job may still be in its delay (the first save can come in the game's
+            // first frame); it reads the flag once its load is queued.
+            activateAuxScene = true;
 
             analytics.GameEvent("Load: New Save Game Created: End", "Time", Time.realtimeSinceStartup);
             UnityEngine.Debug.Log(">>> NotifySaveGameCreated: End.");

@@ -51,6 +51,11 @@ namespace FileSystem
             public const string localizationLanguages = "Localization/localizationLanguages";
         }
 
+        public static class DemoLevels
+        {
+            public const string premadeFriend = "DemoLevels/premadeFriend";
+        }
+
         /// <summary>
         /// Read each time, so a change of the persistent data folder is followed.
         /// </summary>

@@ -7,9 +7,10 @@ using UnityEngine;
 namespace AppodealAds.Unity.Api
 {
     /// <summary>
-    /// An ad network that has a rewarded video ready as soon as it is asked to cache one, and plays
-    /// it in no time: on the frame after show() the listener hears shown, finished (with the reward
-    /// below) and closed.
+    /// An ad network that has a rewarded video ready as soon as it is asked to cache one (or, as the
+    /// SDK's default auto-cache does, once rewarded video is initialized and again after each show),
+    /// and plays it in no time: on the frame after show() the listener hears shown, finished (with
+    /// the reward below) and closed.
     /// </summary>
     public static class Appodeal
     {
@@ -36,6 +37,7 @@ namespace AppodealAds.Unity.Api
         public static void initialize(string appKey, int adTypes)
         {
             initializedTypes |= adTypes;
+            rewardedVideoLoaded |= (adTypes & REWARDED_VIDEO) != 0;
             Debug.Log("Appodeal: initialized (ad types " + adTypes + ")");
         }
 
@@ -103,6 +105,7 @@ namespace AppodealAds.Unity.Api
                 listener.onRewardedVideoShown();
                 listener.onRewardedVideoFinished(amount, currency);
                 listener.onRewardedVideoClosed();
+                cache(REWARDED_VIDEO);
             });
             return true;
         }

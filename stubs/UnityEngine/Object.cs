@@ -35,7 +35,8 @@ namespace UnityEngine
             {
                 return this == o;
             }
-            return false;
+            // A destroyed object still equals itself (Unity compares instance ids), so lists can drop it.
+            return ReferenceEquals(this, o);
         }
 
         public override int GetHashCode()

@@ -15,7 +15,7 @@ namespace Data.PlayerProfile{
         public int fitPoints = 0;
         public int level = 1;
         public int experience = 0;
-        public bool alreadyRateUs = true;
+        public bool alreadyRateUs = false;
         public bool wasConnectToFacebook = false;
 
         public TimerFloat fatigue;
@@ -36,7 +36,7 @@ namespace Data.PlayerProfile{
             fitPoints = 9999;
             level = 1;
             experience = 0;
-            alreadyRateUs = true;
+            alreadyRateUs = false;
             wasConnectToFacebook = false;
             fatigue = new TimerFloat(0);
         }

@@ -263,6 +263,22 @@ namespace Logic.Core
 			global::Core.Settings.TrySave();
 		}
 
+		void OnApplicationPause(bool pause)
+		{
+			// The app may be closed while in the background, so the save is written when it leaves
+			// the foreground, with no wait for a pending SaveSoon.
+			if (pause && saveGame != null)
+			{
+				saveGame.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
+				saveGame.TrySave();
+			}
+		}
+
+		void OnApplicationQuit()
+		{
+			OnApplicationPause(true);
+		}
+
 		/// <summary>
 		/// Статический метод возвращает количество оборудования.
 		/// Если указан тип оборудования (уникальный и обычный) - подсчитывает типизированное оборудование.

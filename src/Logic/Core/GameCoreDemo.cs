@@ -81,8 +81,11 @@ namespace Logic.Core
 			var persistents = GetComponents<IPersistent>();
 
             // All IPersistent components on this GameObject are handed to the save game, so they
-            // must be attached before Awake runs.
-            saveGame = new SaveGame(FileSystem.ResourcePaths.Persistent.saveGameFriendFullPath, persistents, this);
+            // must be attached before Awake runs. The premade friend's club is a save bundled with
+            // the game; a real friend's is the file downloaded from the server.
+            saveGame = PersistentCore.demoLevelSource == DemoLevelSource.FromResource
+                ? new SaveGame(Resources.Load<TextAsset>(FileSystem.ResourcePaths.DemoLevels.premadeFriend), persistents, this)
+                : new SaveGame(FileSystem.ResourcePaths.Persistent.saveGameFriendFullPath, persistents, this);
 
 			playerProfile = GetComponent<IPlayerProfileManager>();
 			personManager = GetComponent<IPersonManager>();
@@ -98,14 +101,10 @@ namespace Logic.Core
 		{
 			UnityEngine.Debug.LogFormat("App persistent data path is: '{0}'", Application.persistentDataPath);
 
-			// Listeners are told here only on Skipped or Failed; on Success the start notification
-			// is expected to come from the load path itself.
-			var result = LoadSaveGame();
-			if (result == SaveGame.LoadResult.Skipped || result == SaveGame.LoadResult.Failed)
-			{
-				PersistentCore.instance.NotifyGameStarted(false);
-				onGameStartedHandlers.SafeInvoke(false);
-			}
+			// Listeners are told whatever the result; a failed load also queues its return message.
+			LoadSaveGame();
+			PersistentCore.instance.NotifyGameStarted(false);
+			onGameStartedHandlers.SafeInvoke(false);
 		}
 
 		private void LateUpdate()
@@ -163,8 +162,7 @@ namespace Logic.Core
 		{
 			if (saveGame != null)
 			{
-                // The first argument picks the bundled resource over the saved file, based on
-                // where the demo level comes from.
+                // New blocks are logged for the bundled level only.
                 var result = saveGame.Load(PersistentCore.demoLevelSource == DemoLevelSource.FromResource, true, null);
 
                 switch (result)

@@ -282,7 +282,13 @@ namespace Logic.Facades
         public VisitorQuestObjectiveData GetVisitorQuestCurrentObjectiveData(int id)
         {
             PersonVisitor visitor = GetPerson(id) as PersonVisitor;
-            if (visitor == null || visitor.visitorQuest == null)
+            if (visitor == null)
+            {
+                // An assistant in training: its level-up quest is kept under its id.
+                Logic.Quests.VisitorQuestLogic quest = GetPerson(id) is PersonAssistant ? gameCore.quests.visitorQuests.GetVisitorQuest(id) : null;
+                return quest != null && quest.currentObjective != null ? quest.currentObjective.GetData() : null;
+            }
+            if (visitor.visitorQuest == null)
                 return null;
             return visitor.GetVisitorQuestCurrentObjectiveData();
         }

@@ -49,6 +49,7 @@ namespace Logic.Facades
 
         public bool IsSportAgencyEnabled { get { return gameCore.sportAgency.canUseMyFeature.canUse; } }
         public CanUseFeatureResult agencyAvailable { get { return gameCore.sportAgency.canUseMyFeature; } }
+        public LogicSportAgency agency { get { return gameCore.sportAgency; } }
 
         [Bridge.BindBridgeSubscribe]
         private void Subscribe(PresentationSportsmen presenter)
@@ -143,7 +144,6 @@ namespace Logic.Facades
             members
                 .Where(m => m.data.state != PersonState.Sentenced && m.data.state != PersonState.Leaving && (!m.isTraining || includeTraining))
                 .Select(m => new {m.isTraining, sportsman = m}).Select(data => new {data.isTraining, type = data.isTraining ? DataTables.instance.sportExercises.First(e => e.id == data.sportsman.currentSportExerciseId).trainTo : data.sportsman.sportsmanType})
-                .Where(m => m.isTraining)
                     .GroupBy(m => m.isTraining).SelectMany(selecting => selecting.GroupBy(m => m.type).Select(p => new SportsmenSelection { isTraining = selecting.Key, sportsmanType = p.Key, count = p.Count() }))
                 .ToList();
         }

@@ -39,6 +39,7 @@ namespace Logic.Quests
         static List<RandomEquipItem> equipmentRelevancy = new List<RandomEquipItem>();
         static List<Data.Estate.EstateType> equipmentAvailable = new List<EstateType>();
         static List<Data.ExersiseType> availableExerciseTypes = new List<ExersiseType>();
+        static int equipmentAvailableLevel;
 
         public delegate Boolean Relevancy(Data.Estate.EstateType equip);
 
@@ -158,15 +159,16 @@ namespace Logic.Quests
         {
             if (equipmentAvailable.Count > 0)
             {
-                // The cache is reused while the first entry's level requirement equals the
-                // player's level; otherwise it is rebuilt from the data table.
-                if (equipmentAvailable[0].levelRequirement == gameCore.playerProfile.level)
+                // The cache is reused while it was built for the player's level (a game loaded
+                // later may have a lower one); otherwise it is rebuilt from the data table.
+                if (equipmentAvailableLevel == gameCore.playerProfile.level)
                     return;
 
                 equipmentAvailable.Clear();
                 equipmentRelevancy.Clear();
             }
 
+            equipmentAvailableLevel = gameCore.playerProfile.level;
             foreach (var kvp in Data.DataTables.instance.estateTypes)
             {
                 if (kvp.Value.levelRequirement <= gameCore.playerProfile.level)

@@ -1,6 +1,8 @@
 using Data;
+using Data.Room;
 using Logic.Core;
 using Presentation.Facades;
+using Presentation.Providers;
 using UnityEngine;
 
 namespace Logic.Quests
@@ -16,16 +18,22 @@ namespace Logic.Quests
         public TutorSequenceLaneQuests(IGameCore gameCore, PresentationTutorial presenter) : base(gameCore, presenter) { }
 
         /// <summary>
-        /// While the lane still holds its tutorial quest and the sport club is open, with no
-        /// level-up window in the way.
+        /// While the lane still holds its tutorial quest and the sport club is open and visited (the
+        /// active room), with no level-up window in the way.
         /// </summary>
         public override bool IsNeeded
         {
             get
             {
                 return !IsRunning && gameCore.sportLaneQuest != null && gameCore.sportLaneQuest.canUseMyFeature &&
-                    gameCore.sportLaneQuest.isTutorialQuest && presenter.gui.levelUp.isActiveAndEnabled == false;
+                    gameCore.sportLaneQuest.isTutorialQuest && presenter.gui.levelUp.isActiveAndEnabled == false && IsInSportClub();
             }
+        }
+
+        bool IsInSportClub()
+        {
+            var room = presenter.gameObject.GetComponent<IClubInteractionProvider>().activeRoom;
+            return room != null && room.roomConductor.roomSetupDataInfo.roomType == RoomType.SportClub;
         }
 
         public override bool NeedBlockGameSave { get { return false; } }

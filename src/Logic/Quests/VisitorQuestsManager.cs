@@ -47,12 +47,13 @@ namespace Logic.Quests
 
         public VisitorQuestsManager(IGameCore gameCore) : base(gameCore)
         {
-            CharacterEndedExerciseEvent.Event += OnCharacterEndedExercise;
+            // Before the end reaches the presenters, so they see the quest advanced.
+            CharacterFinishingExerciseEvent.Event += OnCharacterEndedExercise;
         }
 
         public void OnDestroy()
         {
-            CharacterEndedExerciseEvent.Event -= OnCharacterEndedExercise;
+            CharacterFinishingExerciseEvent.Event -= OnCharacterEndedExercise;
             foreach (VisitorQuestLogic quest in _quests)
                 quest.UnSubscribeTimeUpdate();
         }

@@ -348,6 +348,10 @@ namespace Logic.Rooms
                     if (locked != null)
                         locked.unlocked = true;
                 }
+
+                IRoomSetupDataInfo setup;
+                if (roomSetups.TryGetValue(roomName, out setup) && setup.roomExpandMode == RoomExpandMode.BlockGrid)
+                    data.currentSize = GetOpenBlocksSize(data.blocks, setup.blockSize);
             }
 
             global::Core.PersistentCore.instance.analytics.GameEvent("RoomExpand", "Stage", data.expandLevel);
@@ -407,6 +411,25 @@ namespace Logic.Rooms
         #endregion
 
         #region Helpers
+
+        /// <summary>
+        /// A block grid room spans its open blocks. Blocks are numbered in square shells from
+        /// (0,0), as the room view lays them out: (0,0)=0, (1,0)=1, (1,1)=2, (0,1)=3, (2,0)=4 ...
+        /// </summary>
+        static RoomCoordinates GetOpenBlocksSize(RoomData.RoomBlock[] blocks, int blockSize)
+        {
+            int width = 0, height = 0;
+            for (int i = 0; i < blocks.Length; i++)
+            {
+                if (!blocks[i].unlocked)
+                    continue;
+                int shell = (int)Math.Sqrt(i);
+                int step = i - shell * shell;
+                width = Math.Max(width, (step <= shell ? shell : 2 * shell - step) + 1);
+                height = Math.Max(height, Math.Min(step, shell) + 1);
+            }
+            return new RoomCoordinates(width * blockSize, height * blockSize);
+        }
 
         internal RoomExpandInfo GetExpandInfo(string roomName, int expandStage)
         {

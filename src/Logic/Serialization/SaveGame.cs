@@ -58,6 +58,16 @@ namespace Logic.Serialization
             this.persistents = persistents ?? new IPersistent[0];
         }
 
+        /// <summary>
+        /// A save bundled with the game (a demo level), read from its text asset; a missing asset
+        /// loads as Skipped. It has no file, so it must not be written.
+        /// </summary>
+        public SaveGame(TextAsset bundledSave, IPersistent[] persistents, IGameCore gameCore)
+            : this((string)null, persistents, gameCore)
+        {
+            this.bundledSave = bundledSave;
+        }
+
         public static bool Exists(string fullPath)
         {
             return File.Exists(fullPath);
@@ -67,7 +77,7 @@ namespace Logic.Serialization
         {
             pending = Pending.None;
 
-            if (!File.Exists(fullPath))
+            if (bundledSave == null && !File.Exists(fullPath))
             {
                 if (logWhenSourseIsNotFound)
                 {
@@ -236,6 +246,7 @@ namespace Logic.Serialization
 
         readonly string fullPath;
         readonly IPersistent[] persistents;
+        readonly TextAsset bundledSave;
 
         State state = State.NotLoaded;
         SaveGameBehaviour behaviour = SaveGameBehaviour.Enabled;
@@ -264,7 +275,8 @@ namespace Logic.Serialization
 
             try
             {
-                using (var reader = new JsonTextReader(new StreamReader(fullPath, Encoding.UTF8)))
+                var stream = bundledSave != null ? (Stream)new MemoryStream(bundledSave.bytes) : File.OpenRead(fullPath);
+                using (var reader = new JsonTextReader(new StreamReader(stream, Encoding.UTF8)))
                 {
                     // Strings stay strings here; each block's own types decide what is a date.
                     reader.DateParseHandling = DateParseHandling.None;

@@ -131,7 +131,10 @@ namespace Presentation.Facades
             base.Start();
 
             gui.windows.OnWindowOpened_Callback += OnWindowOpened;
-            gui.dbgView.btnAddSportsman.onClick.AddListener(logic.sportsmen.Debug_CreateSportsman);
+            if (logic.sportsmen != null)    // A friend's club (demo mode) has no sportsmen.
+            {
+                gui.dbgView.btnAddSportsman.onClick.AddListener(logic.sportsmen.Debug_CreateSportsman);
+            }
         }
 
         protected override void OnDestroy()

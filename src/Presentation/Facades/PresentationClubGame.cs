@@ -165,6 +165,7 @@ namespace Presentation.Facades {
         /// </summary>
         void EndExpandPrepareState () {
             gui.hud.ShowAll (true);
+            gui.hud.HideBackButton ();
             gui.windows.states.inEditMode = false;
             OverheadUIManager.instance.SetDefaultDisplayMode (true);
             if (originalRaycasterMask != null) {
@@ -184,7 +185,7 @@ namespace Presentation.Facades {
         void ShowExpandConfirm (string roomName, Cost cost, int blockIndex) {
             if (rooms.TryGetValue (roomName, out var roomView))
                 if (roomView.roomConductor.roomSetupDataInfo.roomExpandMode == RoomExpandMode.BlockGrid || roomView.roomConductor.roomSetupDataInfo.roomExpandMode == RoomExpandMode.SideBySide) {
-                    var sizeNum = logic.GetRoomSizeInCells (roomName, logic.GetRoomExpandStage (roomName));
+                    var sizeNum = logic.GetRoomSizeInCells (roomName, logic.GetRoomExpandStage (roomName) + 1);
                     var styleNum = logic.roomCapacity.GetStylePointsNextExpandLevel (roomName);
 
                     var confirmationWindow = PresentationBuyHelper.BuyWithResources (gui, playerProfileInteractionProvider, cost, () =>

@@ -70,6 +70,7 @@ namespace Presentation.Facades
             StaticEvent<BindStaticEquipmentEvent.Delegate, StaticEquipmentID, Equipment>.Event += OnBindStaticEquipment;
             StaticEvent<EquipmentSelectionEvent.Delegate, Equipment, bool>.Event += OnEquipmentSelection;
             StaticEvent<EquipmentUpgradedEvent.Delegate, Equipment, int>.Event += OnEquipmentUpgraded;
+            StaticEvent<EquipmentAssemblyCompleteConfirmedEvent.Delegate, Equipment>.Event += OnEquipmentAssemblyConfirmed;
         }
 
         protected virtual void Start()
@@ -95,6 +96,7 @@ namespace Presentation.Facades
             StaticEvent<BindStaticEquipmentEvent.Delegate, StaticEquipmentID, Equipment>.Event -= OnBindStaticEquipment;
             StaticEvent<EquipmentSelectionEvent.Delegate, Equipment, bool>.Event -= OnEquipmentSelection;
             StaticEvent<EquipmentUpgradedEvent.Delegate, Equipment, int>.Event -= OnEquipmentUpgraded;
+            StaticEvent<EquipmentAssemblyCompleteConfirmedEvent.Delegate, Equipment>.Event -= OnEquipmentAssemblyConfirmed;
 
             if (clubInteractionProvider != null)
             {
@@ -207,6 +209,16 @@ namespace Presentation.Facades
             }
         }
 
+        /// <summary>
+        /// A piece put up counts for its room's style from now on.
+        /// </summary>
+        void OnEquipmentAssemblyConfirmed(Equipment equipment)
+        {
+            var club = GetComponent<PresentationClubBase>();
+            if (club != null)
+                club.OnEquipmentChanged();
+        }
+
         void OnRoomDisplayChanged(string roomName)
         {
             IRoomView room = clubInteractionProvider.GetRoom(roomName);
@@ -242,7 +254,8 @@ namespace Presentation.Facades
             if (logic == null || gui.windows.GetCurrentType() == View.UI.WindowTypes.PopUp)
                 return;
 
-            // A second tap on a selected piece that can be moved picks it up for editing.
+            // A second tap on a selected piece that can be moved picks it up for editing; on one
+            // that cannot (broken, or selected with its user) it offers its action again.
             if (logic.selectedEquipmentId == id && !logic.isInEditMode)
             {
                 Equipment equipment = logic.GetEquipment(id);
@@ -250,6 +263,10 @@ namespace Presentation.Facades
                 {
                     SetEditMode(true);
                     logic.SelectEquipmentRequest(id);
+                }
+                else if (equipment != null)
+                {
+                    OfferAction(equipment);
                 }
                 return;
             }

@@ -7,6 +7,7 @@ using View.UI.Base;
 using View.UI;
 using Data.Person;
 using Data.Room;
+using System.Linq;
 
 
 namespace Presentation.Facades
@@ -28,6 +29,10 @@ namespace Presentation.Facades
 		/// row cycle through athletes of that type.
 		/// </summary>
 		int selectionCounter = 0;
+		/// <summary>
+		/// The sportsman type of each agency row as last shown.
+		/// </summary>
+		System.Collections.Generic.List<Data.Person.SportsmanType> agencyTypes;
 
 		[Bridge.BindBridgeSubscribe]
 		void Subscribe (Logic.Facades.LogicSportsmen logic)
@@ -53,6 +58,10 @@ namespace Presentation.Facades
 			gui.sportsmen.OnUpdateContentOnShow_Callback = UpdateView;
 			gui.sportsmen.OnHide_Callback = OnHide;
 			gui.sportsmen.OnItemSelected_Callback = OnItemSelected;
+
+			gui.sportsmenAgency.OnUpdateContentOnShow_Callback = UpdateAgencyView;
+			gui.sportsmenAgency.onTabSelected = UpdateAgencyView;
+			gui.sportsmenAgency.OnItemSelected_Callback = OnAgencyItemSelected;
 
 			clubInteractionProvider.onRoomDeactivatedEvent += OnRoomDeactivated;
 			clubInteractionProvider.onRoomActivatedEvent += OnRoomActivated;
@@ -147,6 +156,62 @@ namespace Presentation.Facades
 					lastSelectedType = type;
 				}
 			}
+		}
+
+		// agency
+
+		/// <summary>
+		/// The buy tab lists every sportsman type at its bucks price, the sell tab the free
+		/// sportsmen of the club by type, with their count and the coins paid for one.
+		/// </summary>
+		void UpdateAgencyView ()
+		{
+			var view = gui.sportsmenAgency;
+			var agency = logic.agency;
+			agencyTypes = view.isBuyTab
+				? Data.DataTables.instance.sportsmen.Keys.ToList()
+				: logic.GetSportsmenTypes(false).Select(s => s.sportsmanType).ToList();
+			var counts = logic.GetSportsmenTypes(false);
+			view.UpdateItemsCount(agencyTypes.Count);
+
+			for (int i = 0; i < agencyTypes.Count; i++)
+			{
+				var type = agencyTypes[i];
+				var viewItem = view.items[i];
+				viewItem.idx = i;
+				viewItem.sportType = type;
+				viewItem.isTraining = false;
+				viewItem.text = string.Format ("x{0}", counts.Where(c => c.sportsmanType == type).Sum(c => c.count));
+				viewItem.price = view.isBuyTab ? agency.GetBuyCost(type).value.ToString() : agency.GetSellPrice(type).ToString();
+			}
+			view.sportsmenCount = logic.countRatio;
+		}
+
+		/// <summary>
+		/// Buys or sells one sportsman of the row's type; a full bench offers its expansion
+		/// instead of buying.
+		/// </summary>
+		void OnAgencyItemSelected (SportsmenViewItem item)
+		{
+			if (item == null || agencyTypes == null || item.idx < 0 || item.idx >= agencyTypes.Count)
+				return;
+
+			var type = agencyTypes[item.idx];
+			if (!gui.sportsmenAgency.isBuyTab)
+			{
+				logic.agency.Sell(type, 1);
+			}
+			else if (!logic.CanAdd())
+			{
+				gui.confirmWnd.OnCantAddSportsmen();
+				gui.confirmWnd.OnConfirm = ExpandMembersLimit;
+				return;
+			}
+			else
+			{
+				logic.agency.Buy(type);
+			}
+			UpdateAgencyView();
 		}
 
 		public void UpdateHUD()

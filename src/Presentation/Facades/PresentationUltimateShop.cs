@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Bridge;
+using Core.IAP;
 using Core.Timer;
 using Data;
 using Data.PlayerProfile;
@@ -19,9 +20,10 @@ namespace Presentation.Facades
     /// <summary>
     /// Presenter of the shop window: the items tab shows one category of the catalogues
     /// (equipment, decor, paints, sport equipment, sport resources) with prices, locks, stock and
-    /// new-item badges; the bank tabs show the coin and buck packs with their store prices and a
-    /// rewarded video. A tap buys through the purchase protocols (in-app purchases for the bank).
-    /// It is also the shop provider the daily quests use for rewarded video.
+    /// new-item badges; the bank tabs show the coin and buck packs with their store prices, a
+    /// rewarded video and the promo offer of the level reached, with its time left. A tap buys
+    /// through the purchase protocols (in-app purchases for the bank). It is also the shop
+    /// provider the daily quests use for rewarded video.
     /// </summary>
     [BindBridgeInterface(typeof(LogicUltimateShop))]
     [AddComponentMenu("Kingdom/Presentation/Facades/Presentation Ultimate Shop")]
@@ -72,6 +74,7 @@ namespace Presentation.Facades
                 view.genericView.SetButtonCallback(CategoryButtonName(category), () => ShowCategory(shownCategory));
             }
             view.genericView.SetButtonCallback("btnRewardedVideo", OnRewardedVideoClick);
+            view.genericView.SetButtonCallback("promo", OnPromoClick);
 
             gui.hud.btnShop.onClick.AddListener(view.Show);
 
@@ -90,18 +93,27 @@ namespace Presentation.Facades
         }
 
         /// <summary>
-        /// Restock timers count down on screen while sport resources show.
+        /// Restock timers count down on screen while sport resources show, the promo's time while
+        /// a bank tab shows it.
         /// </summary>
         void Update()
         {
-            if (logic == null || !view.isVisible || view.currentTab != ShopUltimateView.Tab.Items || currentCategory != UltimateShopItemType.SportResources)
+            if (logic == null || !view.isVisible)
+                return;
+
+            bool sportResources = view.currentTab == ShopUltimateView.Tab.Items && currentCategory == UltimateShopItemType.SportResources;
+            bool promo = view.currentTab != ShopUltimateView.Tab.Items && logic.isPromoPurchaseEnable;
+            if (!sportResources && !promo)
                 return;
 
             timeToTimersRefresh -= Time.deltaTime;
             if (timeToTimersRefresh <= 0f)
             {
                 timeToTimersRefresh = timersRefreshPeriod;
-                FillItems();
+                if (sportResources)
+                    FillItems();
+                else
+                    UpdatePromo();
             }
         }
 
@@ -206,6 +218,16 @@ namespace Presentation.Facades
             if (logic == null)
                 return;
 
+            // The categories belong to the items tab: those the player may open show their
+            // buttons there, decor from its first level, the sport ones once the sport club is open.
+            bool itemsTab = tab == ShopUltimateView.Tab.Items;
+            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.Equip), itemsTab);
+            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.Decor), itemsTab && !logic.lockDecor);
+            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.Interior), itemsTab);
+            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.SportEquip), itemsTab && !logic.lockSportFeatures);
+            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.SportResources), itemsTab && !logic.lockSportFeatures);
+            view.genericView.SetActive("categoryTitle", itemsTab);
+
             switch (tab)
             {
                 case ShopUltimateView.Tab.Items:
@@ -220,6 +242,39 @@ namespace Presentation.Facades
             }
 
             view.genericView.SetActive("btnRewardedVideo", tab != ShopUltimateView.Tab.Items && IsRewardedVideoAvailable());
+            UpdatePromo();
+        }
+
+        /// <summary>
+        /// The promo offer shows on the bank tabs, its time running from when it is first seen:
+        /// header, text, discount, its store price against the pack's usual one, and the time
+        /// left. It is gone once the time is up or it is bought.
+        /// </summary>
+        void UpdatePromo()
+        {
+            TimerFloat timer = null;
+            if (view.currentTab != ShopUltimateView.Tab.Items && logic.isPromoPurchaseEnable)
+            {
+                logic.InitPromoPurchase();
+                timer = logic.GetTimeForPromoPurchase();
+            }
+
+            // Reading a finished timer also ends the offer.
+            bool show = timer != null && logic.isPromoPurchaseEnable;
+            view.genericView.SetActive("promo", show);
+            if (!show)
+                return;
+
+            PromoPurchases promo = DataTables.instance.promoPurchases[logic.currentPromoId];
+            ShopItemData item = logic.FindShopItemByIAPProductId(promo.newPriceId);
+            ProductInfo product = item.bankItemData.Value.productInfo;
+            var promoView = view.genericView.GetComponent<UIGenericView>("promo");
+            promoView.SetText("header", Loc.Get(promo.header));
+            promoView.SetText("description", Loc.Get(promo.description));
+            promoView.SetText("discount", "-" + promo.discount + "%");
+            promoView.SetText("price", product.availableToPurchase ? product.metaData.localizedPriceString : "not available");
+            promoView.SetText("oldPrice", logic.GetIapStringPrice(item.id));
+            promoView.SetText("timeLeft", PrintHelper.GetTimeString(TimeSpan.FromSeconds(timer.secondsToFinish)));
         }
 
         void UpdateCurrencies()
@@ -247,14 +302,10 @@ namespace Presentation.Facades
         }
 
         /// <summary>
-        /// The categories the player may open show their buttons: decor from its first level,
-        /// the sport ones once the sport club is open. Seeing a category's new items clears them.
+        /// Seeing a category's new items clears them.
         /// </summary>
         void FillItems()
         {
-            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.Decor), !logic.lockDecor);
-            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.SportEquip), !logic.lockSportFeatures);
-            view.genericView.SetActive(CategoryButtonName(UltimateShopItemType.SportResources), !logic.lockSportFeatures);
             view.genericView.SetText("categoryTitle", Loc.Get("shopCategory" + currentCategory));
 
             var newIds = new HashSet<int>(logic.GetNew().Where(n => n.type == currentCategory).Select(n => n.id));
@@ -435,6 +486,12 @@ namespace Presentation.Facades
                     }
                     break;
             }
+        }
+
+        void OnPromoClick()
+        {
+            if (logic != null && logic.isPromoPurchaseEnable)
+                logic.buyIAP.Purchase(logic.FindShopItemByIAPProductId(DataTables.instance.promoPurchases[logic.currentPromoId].newPriceId));
         }
 
         void OnRewardedVideoClick()

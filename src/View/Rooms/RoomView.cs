@@ -178,6 +178,11 @@ namespace View.Rooms
         {
             if (transitionToRoomCheckRequest != null && !transitionToRoomCheckRequest(roomName))
             {
+                // A room not unlocked yet asks for its unlock instead.
+                if (expandLevel == 0)
+                {
+                    RequestUnlock();
+                }
                 return;
             }
             if (!isActivated && (cameraController == null || IsCameraLookingInside()) && activateRoomRequest != null)
@@ -486,7 +491,10 @@ namespace View.Rooms
             }
             Vector3 localLookAt = roomObject.transform.InverseTransformPoint(controller.GetLookAtPoint());
             RoomCoordinates cell = roomConductor.coordsMapper.ConvertPositionToRoomCoordinates(localLookAt);
-            RoomCoordinates size = roomConductor.roomSize;
+            // A block grid room spans all its blocks, locked ones too: the expand takes the camera to them.
+            IRoomSetupDataInfo setup = roomConductor.roomSetupDataInfo;
+            RoomCoordinates size = setup.roomExpandMode == RoomExpandMode.BlockGrid
+                ? new RoomCoordinates(setup.maxSizeInBlocks.x * setup.blockSize, setup.maxSizeInBlocks.y * setup.blockSize) : roomConductor.roomSize;
             return cell.x >= 0 && cell.y >= 0 && cell.x < size.x && cell.y < size.y;
         }
 

@@ -1,18 +1,30 @@
+using System;
 using View.UI.Base;
 
 namespace View.UI
 {
     /// <summary>
     /// The sport agency window, where sportsmen are bought and sold, with a buy tab and a sell
-    /// tab.
+    /// tab: a row per sportsman type with its price (and on the sell tab how many the club has);
+    /// choosing a row buys or sells one.
     /// </summary>
-    public class SportsmenAgencyView : UIBaseView
+    public class SportsmenAgencyView : UIBaseViewList<SportsmenViewItem>
     {
+        public Action onTabSelected;
+
+        public bool isBuyTab { get; private set; }
+
+        public string sportsmenCount
+        {
+            set { genericView.SetText("sportsmenCount", value); }
+        }
+
         private void Awake()
         {
             BindCloseButton();
             genericView.SetButtonCallback("tabBuy", ShowBuyTab);
             genericView.SetButtonCallback("tabSell", ShowSellTab);
+            SelectTab(true);
         }
 
         /// <summary>
@@ -20,20 +32,23 @@ namespace View.UI
         /// </summary>
         public void ShowBuyTab()
         {
-            Show();
             SelectTab(true);
+            Show();
         }
 
         public void ShowSellTab()
         {
-            Show();
             SelectTab(false);
+            Show();
         }
 
         private void SelectTab(bool buy)
         {
+            isBuyTab = buy;
             genericView.SetActive("buyPanel", buy);
             genericView.SetActive("sellPanel", !buy);
+            if (onTabSelected != null)
+                onTabSelected();
         }
     }
 }

@@ -16,6 +16,11 @@ namespace View.UI
             set { genericView.SetText("count", value); }
         }
 
+        public string price
+        {
+            set { genericView.SetText("price", value); }
+        }
+
         public SportsmanType sportType
         {
             set

@@ -661,6 +661,8 @@ namespace Core.Network.Core
 					var requestData = new ProfileApiPostRequestData(metaLevel, metaExperience);
 					try
 					{
+						// The save may have been replaced since the caller made fileInfo.
+						fileInfo.Refresh();
 						using (var fileStream = fileInfo.OpenRead())
 						{
 							var buffer = new byte[fileInfo.Length];

@@ -55,7 +55,9 @@ namespace Core.Network.Friends
 
         public void CancelAllInGameOperations()
         {
-            StopInGameJob();
+            // The friends list jobs stop too: their answers would reach presenters of the unloaded scene.
+            StopAllCoroutines();
+            inGameJob = null;
             networkCore.CancelAllRequests();
         }
 

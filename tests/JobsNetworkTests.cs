@@ -1,0 +1,275 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using Core;
+using Core.Network;
+using Core.Network.Core;
+using Core.SocialAPI;
+using GameServer;
+using GooglePlayGames;
+using Newtonsoft.Json.Linq;
+using Services;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs of the server, the friends and the sign-in, played through the start's composition against the server
+    /// stand-in on a free loopback port.
+    /// </summary>
+    [Collection("Engine")]
+    public class JobsNetworkTests : IDisposable
+    {
+        readonly string folder;
+        readonly Server server;
+
+        public JobsNetworkTests()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "JobsNetworkTests-" + Guid.NewGuid().ToString("N"));
+            server = new Server(FreePort(), Path.Combine(folder, "server"));
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            server.Dispose();
+            PlayGamesPlatform.Instance.SignOut();
+            SignInIdentity.id = null;
+            SignInIdentity.name = null;
+            SignInIdentity.friends = new List<KeyValuePair<string, string>>();
+        }
+
+        /// <summary>The game on a device whose Google Play (and Facebook) account is userId, listing friendId.</summary>
+        GameRun Play(string device, string userId, string friendId, string serverUrl = null)
+        {
+            PlayGamesPlatform.Instance.SignOut();
+            var run = new GameRun(Path.Combine(folder, device), serverUrl ?? server.baseUrl);
+            SignInIdentity.id = userId;
+            SignInIdentity.name = userId;
+            SignInIdentity.friends = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>(friendId, friendId) };
+            return run;
+        }
+
+        /// <summary>What the server keeps (written whole after every change), once it has kept something.</summary>
+        JToken ServerState(string path)
+        {
+            var file = Path.Combine(server.dataFolder, "server.json");
+            return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)).SelectToken(path) : null;
+        }
+
+        bool ServerHasSave(string profileId)
+        {
+            return profileId != string.Empty && File.Exists(Path.Combine(server.dataFolder, "saves", profileId + ".sav"));
+        }
+
+        /// <summary>A player's account known to the server: linked to a profile that has a save.</summary>
+        bool ServerKnowsPlayer(string userId)
+        {
+            var account = ServerState("accounts['googleplay:" + userId + "']");
+            return account != null && ServerHasSave((string)account["profileId"]);
+        }
+
+        static string ProfileId()
+        {
+            return PersistentCore.instance.networkController.profileId;
+        }
+
+        static string FitBucks()
+        {
+            return GameRun.Text("/_GUIRoot/hud/fitBucks");
+        }
+
+        [Fact]
+        public void ReturningPlayerChoosesTheServersNewerSaveAndKeepsTheProfile()
+        {
+            string profileId;
+            using (var run = Play("device", "alice", "bob"))
+            {
+                // During play the save and the scores go up.
+                Assert.True(run.RunUntil(() => run.Started && ServerHasSave(ProfileId()) && ServerState("profiles['" + ProfileId() + "'].score.profileLevel") != null));
+                profileId = ProfileId();
+                Assert.True(run.RunUntil(() => ServerKnowsPlayer("alice")));
+                Assert.Equal(1, (int)ServerState("profiles['" + profileId + "'].score.profileLevel"));
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
+
+            // Another device restores the profile through the same account and uploads its club (the bundled one).
+            var other = new GameObject("other device").AddComponent<NetworkCore>();
+            typeof(NetworkCore).GetField("settings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(other, Settings(server.baseUrl));
+            object answer = null;
+            other.Login("other-client", false, (status, data, isNew) => answer = status);
+            Step(() => answer != null);
+            Assert.Equal(LoginStatus.OK, answer);
+            answer = null;
+            other.SendFriends("googleplay", "alice", "alice", null, new string[0], status => answer = status);
+            Step(() => answer != null);
+            Assert.Equal(SendFriendsStatus.AccessDenied, answer);
+            answer = null;
+            other.LinkSocialNetwork("googleplay", LinkSocialNetworkAction.Restore, status => answer = status);
+            Step(() => answer != null);
+            Assert.Equal(LinkSocialNetworkStatus.OK, answer);
+            answer = null;
+            other.Login("other-client", true, (status, data, isNew) => answer = data.profileId);
+            Step(() => answer != null);
+            Assert.Equal(profileId, answer);
+            answer = null;
+            var otherSave = Path.Combine(AppContext.BaseDirectory, "Resources", "DemoLevels", "premadeFriend.json");
+            other.SendProfileData(profileId, new FileInfo(otherSave), 1, 0, (status, stamps) => answer = status);
+            Step(() => answer != null);
+            Assert.Equal(SendProfileDataStatus.OK, answer);
+            UnityEngine.Object.DestroyImmediate(other.gameObject);
+
+            // The server is not running: the game goes on offline with the club of this device.
+            using (var run = Play("device", "alice", "bob", "http://127.0.0.1:" + FreePort()))
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                Assert.Null(GameObject.Find("/Club/E:4 equipTreadmill"));
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
+
+            // Back online: the player is asked which save to play and takes the server's.
+            using (var run = Play("device", "alice", "bob"))
+            {
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRootLoader/modalConfirm/header") == "Choose your game"));
+                Assert.True(GameRun.Click("/_GUIRootLoader/modalConfirm/btnOk"));
+                Assert.True(run.RunUntil(() => run.Started));
+                Assert.NotNull(GameObject.Find("/Club/E:4 equipTreadmill"));
+                Assert.NotNull(GameObject.Find("/Club/E:5 equipBenchPress"));
+                Assert.Equal(profileId, ProfileId());
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
+        }
+
+        [Fact]
+        public void FriendsListShowsThePremadeAndTheServersFriendsAndFacebookPaysOnce()
+        {
+            using (var run = Play("bob", "bob", "alice"))
+            {
+                Assert.True(run.RunUntil(() => run.Started && ServerKnowsPlayer("bob")));
+            }
+            using (var run = Play("alice", "alice", "bob"))
+            {
+                Assert.True(run.RunUntil(() => run.Started && ProfileId() != string.Empty));
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnFriends"));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/friendsList/items/item1/name") == "bob"));
+                Assert.Equal("Coach Max", GameRun.Text("/_GUIRoot/friendsList/items/item0/name"));
+                Assert.Equal("1", GameRun.Text("/_GUIRoot/friendsList/items/item1/level"));
+                Assert.Equal("Add friend", GameRun.Text("/_GUIRoot/friendsList/items/item2/addFriend"));
+
+                var fitBucks = int.Parse(FitBucks());
+                Assert.True(GameRun.Click("/_GUIRoot/friendsList/btnConnect"));
+                Assert.True(run.RunUntil(() => FitBucks() == (fitBucks + 10).ToString()));
+                Assert.True(run.RunUntil(() => GameObject.Find("/_GUIRoot/friendsList/btnInvite") != null));
+                Assert.True(GameRun.Click("/_GUIRoot/friendsList/btnInvite"));
+                Assert.Single(PersistentCore.instance.GetComponent<SocialNetworkFacebook>().invites);
+
+                // Shown again, the list pays no second bonus.
+                Assert.True(GameRun.Click("/_GUIRoot/friendsList/btnClose"));
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnFriends"));
+                run.Wait(0.5f);
+                Assert.Equal((fitBucks + 10).ToString(), FitBucks());
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
+        }
+
+        [Fact]
+        public void PickingAFriendShowsTheirGymAndBackReturnsToTheOwnClub()
+        {
+            using (var run = Play("bob", "bob", "alice"))
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnShop"));
+                Assert.True(GameRun.Click("/_GUIRoot/shopUltimate/items/item0"));
+                Assert.True(run.RunUntil(() => ServerKnowsPlayer("bob")));
+            }
+            using (var run = Play("alice", "alice", "bob"))
+            {
+                Assert.True(run.RunUntil(() => run.Started && ProfileId() != string.Empty));
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnFriends"));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/friendsList/items/item1/name") == "bob"));
+                Assert.True(GameRun.Click("/_GUIRoot/friendsList/items/item1"));
+                Assert.True(run.RunUntil(() => GameObject.Find("/_DemoLevel") != null && PersistentCore.globalState == GlobalState.Game));
+                Assert.NotNull(GameObject.Find("/Club/E:4 equipTreadmill"));
+
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnBack"));
+                Assert.True(run.RunUntil(() => run.Started));
+                Assert.Null(GameObject.Find("/Club/E:4 equipTreadmill"));
+
+                // The premade friend's gym is the save bundled with the game.
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnFriends"));
+                Assert.True(GameRun.Click("/_GUIRoot/friendsList/items/item0"));
+                Assert.True(run.RunUntil(() => GameObject.Find("/_DemoLevel") != null && PersistentCore.globalState == GlobalState.Game));
+                Assert.NotNull(GameObject.Find("/Club/E:5 equipBenchPress"));
+                Assert.True(GameRun.Click("/_GUIRoot/hud/btnBack"));
+                Assert.True(run.RunUntil(() => run.Started));
+                Assert.Null(GameObject.Find("/Club/E:5 equipBenchPress"));
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
+        }
+
+        [Fact]
+        public void GooglePlaySignsInAtStartAndReportsScoresAndAchievements()
+        {
+            var shown = new List<string>();
+            Application.LogCallback onLog = (text, stack, type) => shown.Add(text);
+            using (var run = Play("alice", "alice", "bob"))
+            {
+                var social = PersistentCore.instance.socialManager;
+                Assert.True(run.RunUntil(() => run.Started && social.GetNetworkState(SocialNetwork.GooglePlay) == SocialNetworkState.LoggedIn));
+                Assert.Equal("alice", social.GetSelfUserData(SocialNetwork.GooglePlay, true).name);
+                // The account and its friends reach the server, linked to the player's profile.
+                Assert.True(run.RunUntil(() => ServerKnowsPlayer("alice")));
+                Assert.Equal(ProfileId(), (string)ServerState("accounts['googleplay:alice'].profileId"));
+
+                social.ReportScore(SocialNetwork.GooglePlay, 120, "level");
+                social.ReportAchievement(SocialNetwork.GooglePlay, "first_club", 100f);
+                Assert.Equal(120, PlayGamesPlatform.Instance.reportedScores["level"]);
+                Assert.Equal(100, PlayGamesPlatform.Instance.reportedProgress["first_club"]);
+                Application.logMessageReceived += onLog;
+                social.ShowAchievementsWindow(SocialNetwork.GooglePlay);
+                social.ShowLeaderboardWindow(SocialNetwork.GooglePlay, LeaderboardTimeRange.AllTime);
+                Application.logMessageReceived -= onLog;
+                Assert.Contains("Google Play: achievements screen shown: first_club 100%", shown);
+                Assert.Contains("Google Play: leaderboards screen shown: level 120", shown);
+
+                // Game Center stays unavailable.
+                Assert.Equal(SocialNetworkState.Unavailable, social.GetNetworkState(SocialNetwork.GameCenter));
+                var gameCenter = LoginResult.OK;
+                social.TryLogin(SocialNetwork.GameCenter, result => gameCenter = result);
+                Assert.Equal(LoginResult.Failed, gameCenter);
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
+        }
+
+        static NetworkCoreSettings Settings(string serverUrl)
+        {
+            var settings = ScriptableObject.CreateInstance<NetworkCoreSettings>();
+            settings.bootHost = serverUrl;
+            settings.bootHostURLPath = "/boot";
+            return settings;
+        }
+
+        static void Step(Func<bool> condition)
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (!condition())
+            {
+                Assert.True(DateTime.UtcNow < until, "timed out waiting for the server");
+                EngineHost.RunFrame(0.02f);
+            }
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}

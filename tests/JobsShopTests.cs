@@ -1,0 +1,250 @@
+using System.Linq;
+using Data.PlayerProfile;
+using Logic.Core;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using View.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs of the profile, the storage, the shop, the bank, rewarded video and tooltips, played
+    /// through the start's composition.
+    /// </summary>
+    [Collection("Engine")]
+    public class JobsShopTests
+    {
+        static GameCore Core()
+        {
+            return GameObject.Find("/_MainGame").GetComponentInChildren<GameCore>();
+        }
+
+        static bool Shown(string path)
+        {
+            return GameObject.Find(path) != null;
+        }
+
+        /// <summary>
+        /// Experience as a claimed quest pays it, to the level it reaches.
+        /// </summary>
+        static void ReachLevel(GameRun run, int level)
+        {
+            var profile = Core().playerProfile;
+            var exp = Data.DataTables.instance.playerLevels.rows[level - 1].GetInt("exp", 0);
+            profile.AddExperience(exp - profile.experience);
+            Assert.Equal(level, profile.level);
+        }
+
+        static void Press(string path)
+        {
+            foreach (var handler in GameObject.Find(path).GetComponents<IPointerDownHandler>())
+            {
+                handler.OnPointerDown(new PointerEventData(EventSystem.current));
+            }
+        }
+
+        [Fact]
+        public void LevelUpListsRewardsAndUnlocksPaysAndMarksShopItemsNewThenRateUs()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                ReachLevel(run, 2);
+                Assert.Equal("2", GameRun.Text("/_GUIRoot/levelUp/level"));
+                var rows = GameObject.Find("/_GUIRoot/levelUp/items").GetComponentsInChildren<LevelUpViewItem>().Select(i => i.genericView.GetComponent<Text>("text").text).ToList();
+                Assert.Equal("100", rows[0]);
+                Assert.Contains("Equipment/Dumbbells", rows);
+                Assert.Contains("Club expansion", rows);
+                Assert.Equal("100000099", GameRun.Text("/_GUIRoot/hud/coins"));
+                Assert.Equal(1, Core().playerProfile.storage.GetResourcesCount(ResourceType.Expand_01));
+
+                // Below the rate-us level closing the window shows nothing more.
+                GameRun.Click("/_GUIRoot/levelUp/btnClose");
+                Assert.False(Shown("/_GUIRoot/levelUp"));
+                Assert.False(Shown("/_GUIRoot/rateUs"));
+                Assert.Equal("5", GameRun.Text("/_GUIRoot/hud/btnShop/counter"));
+                GameRun.Click("/_GUIRoot/hud/btnShop");
+                Assert.Equal("Dumbbell rack", GameRun.Text("/_GUIRoot/shopUltimate/items/item2/title"));
+                Assert.True(Shown("/_GUIRoot/shopUltimate/items/item2/newIcon"));
+                Assert.False(Shown("/_GUIRoot/shopUltimate/items/item0/newIcon"));
+                GameRun.Click("/_GUIRoot/shopUltimate/btnClose");
+
+                ReachLevel(run, 3);
+                GameRun.Click("/_GUIRoot/levelUp/btnClose");
+                Assert.True(Shown("/_GUIRoot/rateUs"));
+                Assert.Empty(run.errors);
+            }
+        }
+
+        [Fact]
+        public void StorageFillsToCapacityListsWithHintsDeletesWarnsWhenFullAndUpgradesWithResources()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                var profile = Core().playerProfile;
+                Assert.True(profile.AddResource(ResourceType.Storage_01, 2, null));
+                Assert.True(profile.AddResource(ResourceType.Storage_02, 1, null));
+                Assert.True(profile.AddResource(ResourceType.Expand_01, 17, null));
+                Assert.False(profile.AddResource(ResourceType.Expand_02, 1, null));
+
+                GameRun.Click("/_GUIRoot/hud/btnStorage");
+                Assert.Equal("20/20", GameRun.Text("/_GUIRoot/storage/capacity"));
+                Assert.Equal("x17", GameRun.Text("/_GUIRoot/storage/items/item0/count"));
+                Press("/_GUIRoot/storage/items/item0");
+                Assert.Equal("Bricks", GameRun.Text("/_GUIRoot/tooltip/titleText"));
+                GameRun.Click("/_GUIRoot/storage/items/item0");
+                Assert.False(Shown("/_GUIRoot/tooltip"));
+
+                GameRun.Click("/_GUIRoot/storage/delete");
+                GameRun.Click("/_GUIRoot/storage/items/item0/delete");
+                Assert.Equal("x16", GameRun.Text("/_GUIRoot/storage/items/item0/count"));
+                Assert.Equal("19/20", GameRun.Text("/_GUIRoot/storage/capacity"));
+                GameRun.Click("/_GUIRoot/storage/btnClose");
+
+                // The daily bonus brings a resource too many: the storage warns and offers its upgrade.
+                profile.AddResource(ResourceType.Expand_01, 1, null);
+                GameRun.Click("/_GUIRoot/hud/btnDailyBonus");
+                GameRun.Click("/_GUIRoot/dailyBonus/items/item0");
+                Assert.Equal("Storage is full", GameRun.Text("/_GUIRoot/confirmWnd/header"));
+                GameRun.Click("/_GUIRoot/confirmWnd/btnConfirm");
+                Assert.Equal("2/2", GameRun.Text("/_GUIRoot/buyWithResources/costView/item0/count"));
+                GameRun.Click("/_GUIRoot/buyWithResources/btnBuy");
+                Assert.Equal("The storage now holds 40 instead of 20.", GameRun.Text("/_GUIRoot/confirmWnd/message"));
+                Assert.Equal(40, profile.storage.capacity);
+                Assert.Equal(0, profile.storage.GetResourcesCount(ResourceType.Storage_01));
+                Assert.Equal("99999999", GameRun.Text("/_GUIRoot/hud/fitBucks"));
+                Assert.Empty(run.errors);
+            }
+        }
+
+        [Fact]
+        public void UltimateShopTabsLocksSportResourcesRestockPromoAndBankButtons()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                ReachLevel(run, 3);
+                GameRun.Click("/_GUIRoot/levelUp/btnClose");
+                GameRun.Click("/_GUIRoot/rateUs/btnClose");
+
+                // The sport club is unlocked as the player does it: tap it, pay, let the time run out, tap it.
+                GameRun.Click("/SportClub");
+                GameRun.Click("/_GUIRoot/gymUnlock/unlockButton");
+                run.Wait(10.5f);
+                GameRun.Click("/SportClub");
+                Assert.True(run.RunUntil(() => Core().roomManager.GetRoomExpandStage("SportClub") == 1, 3));
+                run.Wait(1f);
+
+                GameRun.Click("/_GUIRoot/hud/btnShop");
+                GameRun.Click("/_GUIRoot/shopUltimate/categoryEquip");
+                Assert.False(Shown("/_GUIRoot/shopUltimate/items/item3/locked"));
+                GameRun.Click("/_GUIRoot/shopUltimate/items/item2");
+                run.Wait(1f);
+                GameRun.Click("/_GUIRoot/hud/btnShop");
+                GameRun.Click("/_GUIRoot/shopUltimate/categoryEquip");
+                Assert.Equal("Needs a club of 32 cells", GameRun.Text("/_GUIRoot/shopUltimate/items/item2/locked/lockText"));
+
+                GameRun.Click("/_GUIRoot/shopUltimate/categorySportEquip");
+                Assert.Equal("Sport equipment", GameRun.Text("/_GUIRoot/shopUltimate/categoryTitle"));
+                Assert.StartsWith("Needs: ", GameRun.Text("/_GUIRoot/shopUltimate/items/item1/locked/lockText"));
+                GameRun.Click("/_GUIRoot/shopUltimate/categorySportResources");
+                Assert.StartsWith("Needs: ", GameRun.Text("/_GUIRoot/shopUltimate/items/item2/locked/lockText"));
+                var coins = Core().playerProfile.coins;
+                GameRun.Click("/_GUIRoot/shopUltimate/items/item0");
+                Assert.Equal("1", GameRun.Text("/_GUIRoot/shopUltimate/items/item0/info"));
+                Assert.Equal(coins - 50, Core().playerProfile.coins);
+                Assert.Equal("20s", GameRun.Text("/_GUIRoot/shopUltimate/items/item0/locked/lockText"));
+                GameRun.Click("/_GUIRoot/shopUltimate/items/item0");
+                Assert.Equal(1, Core().playerProfile.storage.GetResourcesCount(ResourceType.Sport_01));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/shopUltimate/items/item0/locked/lockText") == "18s", 4));
+
+                // The promo of level 2 waits in the bank; its time runs from when it is seen.
+                GameRun.Click("/_GUIRoot/shopUltimate/btnAddFitBucks");
+                Assert.Equal("Fitbucks", GameRun.Text("/_GUIRoot/shopUltimate/tabTitle"));
+                Assert.False(Shown("/_GUIRoot/shopUltimate/categoryTitle"));
+                Assert.Equal("Special offer!", GameRun.Text("/_GUIRoot/shopUltimate/promo/header"));
+                Assert.Equal("$0.99", GameRun.Text("/_GUIRoot/shopUltimate/promo/price"));
+                Assert.Equal("$1.99", GameRun.Text("/_GUIRoot/shopUltimate/promo/oldPrice"));
+                Assert.Equal("1m 00s", GameRun.Text("/_GUIRoot/shopUltimate/promo/timeLeft"));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/shopUltimate/promo/timeLeft") == "58s", 4));
+                GameRun.Click("/_GUIRoot/shopUltimate/btnAddCoins");
+                Assert.Equal("Coins", GameRun.Text("/_GUIRoot/shopUltimate/tabTitle"));
+                Assert.Equal("1000 coins", GameRun.Text("/_GUIRoot/shopUltimate/items/item0/title"));
+                Assert.Empty(run.errors);
+            }
+        }
+
+        [Fact]
+        public void BankPricesFromTheCatalogueUnpaidGivesNothingPaidGivesCoinsAndIsKept()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                GameRun.Click("/_GUIRoot/hud/btnAddCoins");
+                Assert.Equal("Coins", GameRun.Text("/_GUIRoot/shopUltimate/tabTitle"));
+                Assert.Equal("$0.99", GameRun.Text("/_GUIRoot/shopUltimate/items/item0/priceText"));
+                Assert.Equal("$49.99", GameRun.Text("/_GUIRoot/shopUltimate/items/item5/priceText"));
+
+                GameRun.Click("/_GUIRoot/shopUltimate/items/item0");
+                run.Wait(0.3f);
+                Assert.Equal("99999999", GameRun.Text("/_GUIRoot/shopUltimate/coins"));
+                Assert.Empty(Core().shop.persistentData.purchaseHistory);
+
+                StandardPurchasingModule.payNextPurchase = true;
+                GameRun.Click("/_GUIRoot/shopUltimate/items/item0");
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/shopUltimate/coins") == "100000999", 3));
+                Assert.Equal(new[] { "coins_pack_1" }, Core().shop.persistentData.purchaseHistory);
+                Assert.Equal("100000999", GameRun.Text("/_GUIRoot/hud/coins"));
+                Assert.Empty(run.errors);
+            }
+        }
+
+        [Fact]
+        public void RewardedVideoFromLevelTwoPaysBucksUpToItsLimitPerPeriod()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
+                Assert.False(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
+                GameRun.Click("/_GUIRoot/shopUltimate/btnClose");
+
+                ReachLevel(run, 2);
+                GameRun.Click("/_GUIRoot/levelUp/btnClose");
+                GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
+                var bucks = Core().playerProfile.fitBucks;
+                for (var view = 1; view <= 5; view++)
+                {
+                    Assert.True(GameRun.Click("/_GUIRoot/shopUltimate/btnRewardedVideo"));
+                    Assert.True(run.RunUntil(() => Core().playerProfile.fitBucks == bucks + view, 2));
+                }
+                Assert.Equal((bucks + 5).ToString(), GameRun.Text("/_GUIRoot/shopUltimate/bucks"));
+                Assert.False(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
+                Assert.Empty(run.errors);
+            }
+        }
+
+        [Fact]
+        public void TooltipGivesTheResourceNameAndDescriptionNearTheCostList()
+        {
+            using (var run = new GameRun())
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                Assert.False(Shown("/_GUIRoot/tooltip"));
+                GameRun.Click("/_GUIRoot/hud/btnStorage");
+                GameRun.Click("/_GUIRoot/storage/upgrade");
+                Press("/_GUIRoot/buyWithResources/costView/item0");
+                Assert.Equal("Shelves", GameRun.Text("/_GUIRoot/tooltip/titleText"));
+                Assert.Equal("Needed to enlarge the storage.", GameRun.Text("/_GUIRoot/tooltip/descriptionText"));
+                Assert.True(run.RunUntil(() => GameObject.Find("/_GUIRoot/tooltip").GetComponent<CanvasGroup>().alpha == 1, 2));
+                GameRun.Click("/_GUIRoot/buyWithResources/costView/item0");
+                Assert.False(Shown("/_GUIRoot/tooltip"));
+                Assert.Empty(run.errors);
+            }
+        }
+    }
+}
