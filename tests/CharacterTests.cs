@@ -31,80 +31,23 @@ namespace Game.Tests
     [Collection("Engine")]
     public class CharacterTests : IDisposable
     {
-        class RoomSetup : IRoomSetupDataInfo
-        {
-            public string name { get; set; }
-            public RoomType roomType { get; set; }
-            public RoomExpandMode roomExpandMode { get { return RoomExpandMode.Linear; } }
-            public RoomCoordinates initialSizeInCells { get { return new RoomCoordinates(4, 4); } }
-            public int blockSize { get { return 0; } }
-            public RoomCoordinates maxSizeInBlocks { get { return RoomCoordinates.one; } }
-        }
-
-        readonly string folder;
-        readonly PersistentCore previousCore;
-        readonly GameObject persistentObject;
-        readonly GameObject prefab;
+        readonly LogicObject fixture;
         readonly GameObject logic;
         readonly PlayerProfileManager profile;
         readonly LogicCharacterManagerGame characters;
-        readonly SaveGame saveGame;
-        readonly List<GameObject> loaded = new List<GameObject>();
 
         public CharacterTests()
         {
-            folder = Path.Combine(Path.GetTempPath(), "character-tests-" + Guid.NewGuid().ToString("N"));
-            EngineHost.SetPersistentDataPath(folder);
-
-            // The persistent object's own start is not part of these rules: its core only brings
-            // the analytics the logic reports to.
-            previousCore = PersistentCore.instance;
-            persistentObject = new GameObject("PersistentCore");
-            persistentObject.SetActive(false);
-            var core = persistentObject.AddComponent<PersistentCore>();
-            typeof(PersistentCore).GetProperty("analytics").GetSetMethod(true).Invoke(core, new object[] { new Core.Analytics.Analytics() });
-            typeof(PersistentCore).GetProperty("instance").GetSetMethod(true).Invoke(null, new object[] { core });
-
-            prefab = EngineHost.CreatePrefab("CharacterTests", go =>
-            {
-                go.AddComponent<GameCore>();
-                go.AddComponent<PlayerProfileManager>();
-                go.AddComponent<RoomManager>();
-                go.AddComponent<EquipmentManager>();
-                go.AddComponent<LogicShop>();
-                go.AddComponent<LogicCharacterManagerGame>();
-                go.AddComponent<LogicAssistants>();
-                go.AddComponent<LogicRankAchievements>();
-            });
-            logic = Object.Instantiate(prefab);
+            fixture = new LogicObject("CharacterTests", typeof(GameCore), typeof(PlayerProfileManager), typeof(RoomManager), typeof(EquipmentManager),
+                typeof(LogicShop), typeof(LogicCharacterManagerGame), typeof(LogicAssistants), typeof(LogicRankAchievements));
+            logic = fixture.logic;
             profile = logic.GetComponent<PlayerProfileManager>();
             characters = logic.GetComponent<LogicCharacterManagerGame>();
-
-            logic.GetComponent<RoomManager>().RegisterRooms(new List<IRoomSetupDataInfo>
-            {
-                new RoomSetup { name = "Club", roomType = RoomType.Club },
-                new RoomSetup { name = "SportClub", roomType = RoomType.SportClub },
-            });
-
-            saveGame = new SaveGame(Path.Combine(folder, "save.json"), logic.GetComponents<IPersistent>(), logic.GetComponent<IGameCore>());
-            Assert.Equal(SaveGame.LoadResult.Skipped, saveGame.Load(false, false, null));
         }
 
         public void Dispose()
         {
-            foreach (var other in loaded)
-                Object.DestroyImmediate(other);
-            Object.DestroyImmediate(logic);
-            Object.DestroyImmediate(prefab);
-            Object.DestroyImmediate(persistentObject);
-            typeof(PersistentCore).GetProperty("instance").GetSetMethod(true).Invoke(null, new object[] { previousCore });
-            try
-            {
-                Directory.Delete(folder, true);
-            }
-            catch (IOException)
-            {
-            }
+            fixture.Dispose();
         }
 
         [Fact]
@@ -178,18 +121,7 @@ namespace Game.Tests
             int preview = characters.CreateTmpAssistant(new PersonAppearance());
             characters.sportsmenCapacityLevel = 1;
 
-            saveGame.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
-            saveGame.TrySave();
-
-            var other = Object.Instantiate(prefab);
-            loaded.Add(other);
-            other.GetComponent<RoomManager>().RegisterRooms(new List<IRoomSetupDataInfo>
-            {
-                new RoomSetup { name = "Club", roomType = RoomType.Club },
-                new RoomSetup { name = "SportClub", roomType = RoomType.SportClub },
-            });
-            var otherSave = new SaveGame(Path.Combine(folder, "save.json"), other.GetComponents<IPersistent>(), other.GetComponent<IGameCore>());
-            Assert.Equal(SaveGame.LoadResult.Success, otherSave.Load(false, false, null));
+            var other = fixture.SaveAndLoadAgain();
 
             var restored = other.GetComponent<LogicCharacterManagerGame>();
             var restoredSportsman = (PersonSportsman)restored.GetPerson(sportsman);

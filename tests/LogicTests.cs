@@ -31,77 +31,22 @@ namespace Game.Tests
     [Collection("Engine")]
     public class LogicTests : IDisposable
     {
-        class RoomSetup : IRoomSetupDataInfo
-        {
-            public string name { get; set; }
-            public RoomType roomType { get; set; }
-            public RoomExpandMode roomExpandMode { get { return RoomExpandMode.Linear; } }
-            public RoomCoordinates initialSizeInCells { get { return new RoomCoordinates(4, 4); } }
-            public int blockSize { get { return 0; } }
-            public RoomCoordinates maxSizeInBlocks { get { return RoomCoordinates.one; } }
-        }
-
-        readonly string folder;
-        readonly PersistentCore previousCore;
-        readonly GameObject persistentObject;
-        readonly GameObject prefab;
-        readonly GameObject logic;
+        readonly LogicObject fixture;
         readonly PlayerProfileManager profile;
         readonly RoomManager rooms;
         readonly EquipmentManager equipment;
 
         public LogicTests()
         {
-            folder = Path.Combine(Path.GetTempPath(), "logic-tests-" + Guid.NewGuid().ToString("N"));
-            EngineHost.SetPersistentDataPath(folder);
-
-            // The logic reports to the persistent object's analytics. The persistent object's own
-            // start (splash, network, scenes) is not part of these rules, so its core is attached
-            // to an inactive object and given the analytics its Awake would create.
-            previousCore = PersistentCore.instance;
-            persistentObject = new GameObject("PersistentCore");
-            persistentObject.SetActive(false);
-            var core = persistentObject.AddComponent<PersistentCore>();
-            typeof(PersistentCore).GetProperty("analytics").GetSetMethod(true).Invoke(core, new object[] { new Core.Analytics.Analytics() });
-            typeof(PersistentCore).GetProperty("instance").GetSetMethod(true).Invoke(null, new object[] { core });
-
-            prefab = EngineHost.CreatePrefab("LogicTests", go =>
-            {
-                go.AddComponent<PlayerProfileManager>();
-                go.AddComponent<RoomManager>();
-                go.AddComponent<EquipmentManager>();
-                go.AddComponent<LogicShop>();
-                go.AddComponent<GameCore>();
-            });
-            logic = Object.Instantiate(prefab);
-            profile = logic.GetComponent<PlayerProfileManager>();
-            rooms = logic.GetComponent<RoomManager>();
-            equipment = logic.GetComponent<EquipmentManager>();
-
-            // The club presenter registers the scene's rooms when it binds, before the load.
-            rooms.RegisterRooms(new List<IRoomSetupDataInfo>
-            {
-                new RoomSetup { name = "Club", roomType = RoomType.Club },
-                new RoomSetup { name = "SportClub", roomType = RoomType.SportClub },
-            });
-
-            var saveGame = new SaveGame(Path.Combine(folder, "save.json"), logic.GetComponents<IPersistent>(), logic.GetComponent<IGameCore>());
-            Assert.Equal(SaveGame.LoadResult.Skipped, saveGame.Load(false, false, null));
+            fixture = new LogicObject("LogicTests", typeof(PlayerProfileManager), typeof(RoomManager), typeof(EquipmentManager), typeof(LogicShop), typeof(GameCore));
+            profile = fixture.logic.GetComponent<PlayerProfileManager>();
+            rooms = fixture.logic.GetComponent<RoomManager>();
+            equipment = fixture.logic.GetComponent<EquipmentManager>();
         }
 
         public void Dispose()
         {
-            Object.DestroyImmediate(logic);
-            Object.DestroyImmediate(prefab);
-            Object.DestroyImmediate(persistentObject);
-            typeof(PersistentCore).GetProperty("instance").GetSetMethod(true).Invoke(null, new object[] { previousCore });
-            try
-            {
-                Directory.Delete(folder, true);
-            }
-            catch (IOException)
-            {
-            }
+            fixture.Dispose();
         }
 
         void ReachLevel(int level)

@@ -31,38 +31,15 @@ namespace Game.Tests
     [Collection("Engine")]
     public class QuestTests : IDisposable
     {
-        readonly string folder;
-        readonly PersistentCore previousCore;
-        readonly GameObject persistentObject;
-        readonly GameObject prefab;
-        readonly GameObject logic;
+        readonly LogicObject fixture;
         readonly PlayerProfileManager profile;
         readonly SportLaneQuestLogic lane;
 
         public QuestTests()
         {
-            folder = Path.Combine(Path.GetTempPath(), "quest-tests-" + Guid.NewGuid().ToString("N"));
-            EngineHost.SetPersistentDataPath(folder);
-
-            previousCore = PersistentCore.instance;
-            persistentObject = new GameObject("PersistentCore");
-            persistentObject.SetActive(false);
-            var core = persistentObject.AddComponent<PersistentCore>();
-            typeof(PersistentCore).GetProperty("analytics").GetSetMethod(true).Invoke(core, new object[] { new Core.Analytics.Analytics() });
-            typeof(PersistentCore).GetProperty("instance").GetSetMethod(true).Invoke(null, new object[] { core });
-
-            prefab = EngineHost.CreatePrefab("QuestTests", go =>
-            {
-                go.AddComponent<PlayerProfileManager>();
-                go.AddComponent<SportLaneQuestLogic>();
-                go.AddComponent<GameCore>();
-            });
-            logic = Object.Instantiate(prefab);
-            profile = logic.GetComponent<PlayerProfileManager>();
-            lane = logic.GetComponent<SportLaneQuestLogic>();
-
-            var saveGame = new SaveGame(Path.Combine(folder, "save.json"), logic.GetComponents<IPersistent>(), logic.GetComponent<IGameCore>());
-            Assert.Equal(SaveGame.LoadResult.Skipped, saveGame.Load(false, false, null));
+            fixture = new LogicObject("QuestTests", typeof(PlayerProfileManager), typeof(SportLaneQuestLogic), typeof(GameCore));
+            profile = fixture.logic.GetComponent<PlayerProfileManager>();
+            lane = fixture.logic.GetComponent<SportLaneQuestLogic>();
         }
 
         public void Dispose()
@@ -71,17 +48,7 @@ namespace Game.Tests
             GameObject coroutiner;
             while ((coroutiner = GameObject.Find("~LaneQuestsCoroutiner")) != null)
                 Object.DestroyImmediate(coroutiner);
-            Object.DestroyImmediate(logic);
-            Object.DestroyImmediate(prefab);
-            Object.DestroyImmediate(persistentObject);
-            typeof(PersistentCore).GetProperty("instance").GetSetMethod(true).Invoke(null, new object[] { previousCore });
-            try
-            {
-                Directory.Delete(folder, true);
-            }
-            catch (IOException)
-            {
-            }
+            fixture.Dispose();
         }
 
         static Exercise[] TwoExercisesOfDifferentMachines()
