@@ -143,10 +143,17 @@ namespace Game.Tests
                 GameRun.Click("/_GUIRoot/shopUltimate/categoryEquip");
                 Assert.False(Shown("/_GUIRoot/shopUltimate/items/item3/locked"));
                 GameRun.Click("/_GUIRoot/shopUltimate/items/item2");
-                run.Wait(1f);
-                GameRun.Click("/_GUIRoot/hud/btnShop");
-                GameRun.Click("/_GUIRoot/shopUltimate/categoryEquip");
-                Assert.Equal("Needs a club of 32 cells", GameRun.Text("/_GUIRoot/shopUltimate/items/item2/locked/lockText"));
+                // The camera shows the new piece and may pass between rooms, which closes the shop: open it again.
+                run.Wait(2f);
+                Assert.True(run.RunUntil(() =>
+                {
+                    if (!Shown("/_GUIRoot/shopUltimate"))
+                    {
+                        GameRun.Click("/_GUIRoot/hud/btnShop");
+                        GameRun.Click("/_GUIRoot/shopUltimate/categoryEquip");
+                    }
+                    return GameRun.Text("/_GUIRoot/shopUltimate/items/item2/locked/lockText") == "Needs a club of 32 cells";
+                }, 5));
 
                 GameRun.Click("/_GUIRoot/shopUltimate/categorySportEquip");
                 Assert.Equal("Sport equipment", GameRun.Text("/_GUIRoot/shopUltimate/categoryTitle"));
