@@ -101,6 +101,7 @@ namespace Start
             var storage = new GameObject("StorageRoom").AddComponent<StorageRoomView>();
             storage.tag = "StorageRoom";
             storage.transform.position = new Vector3(-1f, 0f, 0.5f);
+            new GameObject("icon_attachment").transform.SetParent(storage.transform, false);
 
             var board = new GameObject("SportLaneQuestBoard").AddComponent<GameObjectsArray>();
             board.tag = "SportLaneQuestBoard";
@@ -124,7 +125,8 @@ namespace Start
             gui.rankAchievements.hq = hq;
             hq.GetComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.hq.onShowByCityClick != null) gui.hq.onShowByCityClick(); };
 
-            // The sport club's buildings: a tap on the lane quest board, the time quest agent or the juice bar opens its window.
+            // The storage building and the sport club's buildings: a tap on the storage, the lane quest board, the time quest agent or the juice bar opens its window.
+            storage.gameObject.AddComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.storage.onShowByCityClick != null) gui.storage.onShowByCityClick(); };
             board.gameObject.AddComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.sportLaneQuest.onShowByCityClick != null) gui.sportLaneQuest.onShowByCityClick(); };
             agent.AddComponent<PointerEventsRouter>().onPointerClick += e => { if (gui.sportTimeQuest.onShowByCityClick != null) gui.sportTimeQuest.onShowByCityClick(); };
             var juiceBar = new GameObject("JuiceBar", typeof(PointerEventsRouter));

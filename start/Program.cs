@@ -1,6 +1,8 @@
 // The start: plays the Unity engine's part for the game (the host). It registers the scenes and prefabs composed in code,
 // loads the boot scene, steps frames in real time and reads typed commands from standard input, one a line:
 //   click PATH     a tap on that object (its Button's onClick, else its pointer handlers)
+//   press PATH     a finger put down on that object and held (its pointer-down handlers)
+//   release PATH   the finger lifted from that object (its pointer-up handlers)
 //   wait SECONDS   let the game run
 //   show [PATH]    print the active objects under PATH (all scenes when omitted) with their texts
 //   quit           pause and quit messages, then exit (also at the end of input)
@@ -86,9 +88,13 @@ namespace Start
                     }
                     break;
                 case "click":
+                case "press":
+                case "release":
                     var target = argument == null ? null : GameObject.Find(argument);
-                    Console.WriteLine(target == null ? "> click: no active object " + argument
-                        : EngineHost.Click(target) ? "> clicked " + argument : "> click: nothing handles a tap on " + argument);
+                    var verb = parts[0];
+                    var handled = target != null && (verb == "click" ? EngineHost.Click(target) : verb == "press" ? EngineHost.Press(target) : EngineHost.Release(target));
+                    Console.WriteLine(target == null ? "> " + verb + ": no active object " + argument
+                        : handled ? "> " + verb.TrimEnd('e') + "ed " + argument : "> " + verb + ": nothing handles a tap on " + argument);
                     break;
                 case "show":
                     Show(argument);

@@ -2,7 +2,6 @@ using System.Linq;
 using Data.PlayerProfile;
 using Logic.Core;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using View.UI;
@@ -40,10 +39,7 @@ namespace Game.Tests
 
         static void Press(string path)
         {
-            foreach (var handler in GameObject.Find(path).GetComponents<IPointerDownHandler>())
-            {
-                handler.OnPointerDown(new PointerEventData(EventSystem.current));
-            }
+            EngineHost.Press(GameObject.Find(path));
         }
 
         [Fact]
@@ -91,12 +87,14 @@ namespace Game.Tests
                 Assert.True(profile.AddResource(ResourceType.Expand_01, 17, null));
                 Assert.False(profile.AddResource(ResourceType.Expand_02, 1, null));
 
-                GameRun.Click("/_GUIRoot/hud/btnStorage");
+                // A tap on the storage building opens it; its overhead icon waits for level 5.
+                Assert.False(Shown("/_GUIRoot/overheadUI/SingleActionIcon"));
+                GameRun.Click("/StorageRoom");
                 Assert.Equal("20/20", GameRun.Text("/_GUIRoot/storage/capacity"));
                 Assert.Equal("x17", GameRun.Text("/_GUIRoot/storage/items/item0/count"));
                 Press("/_GUIRoot/storage/items/item0");
                 Assert.Equal("Bricks", GameRun.Text("/_GUIRoot/tooltip/titleText"));
-                GameRun.Click("/_GUIRoot/storage/items/item0");
+                EngineHost.Release(GameObject.Find("/_GUIRoot/storage/items/item0"));
                 Assert.False(Shown("/_GUIRoot/tooltip"));
 
                 GameRun.Click("/_GUIRoot/storage/delete");
@@ -117,6 +115,13 @@ namespace Game.Tests
                 Assert.Equal(40, profile.storage.capacity);
                 Assert.Equal(0, profile.storage.GetResourcesCount(ResourceType.Storage_01));
                 Assert.Equal("99999999", GameRun.Text("/_GUIRoot/hud/fitBucks"));
+
+                GameRun.Click("/_GUIRoot/confirmWnd/btnClose");
+                ReachLevel(run, 5);
+                GameRun.Click("/_GUIRoot/levelUp/btnClose");
+                GameRun.Click("/_GUIRoot/rateUs/btnClose");
+                Assert.True(run.RunUntil(() => GameRun.Click("/_GUIRoot/overheadUI/SingleActionIcon"), 2));
+                Assert.True(Shown("/_GUIRoot/storage"));
                 Assert.Empty(run.errors);
             }
         }
@@ -144,9 +149,11 @@ namespace Game.Tests
                 Assert.False(Shown("/_GUIRoot/shopUltimate/items/item3/locked"));
                 GameRun.Click("/_GUIRoot/shopUltimate/items/item2");
                 // The camera shows the new piece and may pass between rooms, which closes the shop: open it again.
+                // Passing the sport club starts its sport events tutorial: close its message.
                 run.Wait(2f);
                 Assert.True(run.RunUntil(() =>
                 {
+                    GameRun.Click("/_GUIRoot/tutorialMsg/modalMsgView/btnClose");
                     if (!Shown("/_GUIRoot/shopUltimate"))
                     {
                         GameRun.Click("/_GUIRoot/hud/btnShop");

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop (Unity engine): object lifetime, messages by name, coroutines, scenes,
 // Instantiate. The start calls the few public members here (run a frame, register scenes and prefabs, set the data
-// folder, deliver a click, pause and quit); everything else is reached through the Unity API.
+// folder, deliver a click, a press or a release, pause and quit); everything else is reached through the Unity API.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -112,6 +112,23 @@ namespace UnityEngine
         // A tap on the object: pointer down, up and click, each to the nearest handler in the object or its parents.
         public static bool Click(GameObject target)
         {
+            return Pointer(target, true, true);
+        }
+
+        // A finger put down on the object and held: its pointer-down handlers only.
+        public static bool Press(GameObject target)
+        {
+            return Pointer(target, true, false);
+        }
+
+        // The finger lifted from the object: its pointer-up handlers only.
+        public static bool Release(GameObject target)
+        {
+            return Pointer(target, false, true);
+        }
+
+        static bool Pointer(GameObject target, bool down, bool up)
+        {
             if (target == null || !target.activeInHierarchy)
             {
                 return false;
@@ -122,9 +139,9 @@ namespace UnityEngine
             data.pointerCurrentRaycast = data.pointerPressRaycast;
             data.pointerPress = target;
             bool handled = false;
-            handled |= Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            handled |= Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            handled |= Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            handled |= down && Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            handled |= up && Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            handled |= down && up && Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
             return handled;
         }
 
