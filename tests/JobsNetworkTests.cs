@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Core;
-using Core.Network;
-using Core.Network.Core;
 using Core.SocialAPI;
 using GameServer;
 using GooglePlayGames;
@@ -97,31 +94,21 @@ namespace Game.Tests
                 Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
             }
 
-            // Another device restores the profile through the same account and uploads its club (the bundled one).
-            var other = new GameObject("other device").AddComponent<NetworkCore>();
-            typeof(NetworkCore).GetField("settings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(other, Settings(server.baseUrl));
-            object answer = null;
-            other.Login("other-client", false, (status, data, isNew) => answer = status);
-            Step(() => answer != null);
-            Assert.Equal(LoginStatus.OK, answer);
-            answer = null;
-            other.SendFriends("googleplay", "alice", "alice", null, new string[0], status => answer = status);
-            Step(() => answer != null);
-            Assert.Equal(SendFriendsStatus.AccessDenied, answer);
-            answer = null;
-            other.LinkSocialNetwork("googleplay", LinkSocialNetworkAction.Restore, status => answer = status);
-            Step(() => answer != null);
-            Assert.Equal(LinkSocialNetworkStatus.OK, answer);
-            answer = null;
-            other.Login("other-client", true, (status, data, isNew) => answer = data.profileId);
-            Step(() => answer != null);
-            Assert.Equal(profileId, answer);
-            answer = null;
-            var otherSave = Path.Combine(AppContext.BaseDirectory, "Resources", "DemoLevels", "premadeFriend.json");
-            other.SendProfileData(profileId, new FileInfo(otherSave), 1, 0, (status, stamps) => answer = status);
-            Step(() => answer != null);
-            Assert.Equal(SendProfileDataStatus.OK, answer);
-            UnityEngine.Object.DestroyImmediate(other.gameObject);
+            // Another device with its own club (the bundled one) signs in with the same account: asked, it takes the
+            // account's game, keeps its own club and uploads it to that profile.
+            Directory.CreateDirectory(Path.Combine(folder, "other"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "DemoLevels", "premadeFriend.json"), Path.Combine(folder, "other", "savegame.json"));
+            using (var run = Play("other", "alice", "bob"))
+            {
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRootLoader/modalConfirm/header") == "Account linked to another game"));
+                Assert.True(GameRun.Click("/_GUIRootLoader/modalConfirm/btnOk"));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRootLoader/modalConfirm/header") == "Choose your game"));
+                Assert.True(GameRun.Click("/_GUIRootLoader/modalConfirm/btnCancel"));
+                var profile = "profiles['" + profileId + "'].";
+                Assert.True(run.RunUntil(() => run.Started && (string)ServerState(profile + "lastClientId") == (string)ServerState(profile + "activeClientId")));
+                Assert.Equal(profileId, ProfileId());
+                Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
+            }
 
             // The server is not running: the game goes on offline with the club of this device.
             using (var run = Play("device", "alice", "bob", "http://127.0.0.1:" + FreePort()))
@@ -242,24 +229,6 @@ namespace Game.Tests
                 social.TryLogin(SocialNetwork.GameCenter, result => gameCenter = result);
                 Assert.Equal(LoginResult.Failed, gameCenter);
                 Assert.True(run.errors.Count == 0, string.Join("\n", run.errors));
-            }
-        }
-
-        static NetworkCoreSettings Settings(string serverUrl)
-        {
-            var settings = ScriptableObject.CreateInstance<NetworkCoreSettings>();
-            settings.bootHost = serverUrl;
-            settings.bootHostURLPath = "/boot";
-            return settings;
-        }
-
-        static void Step(Func<bool> condition)
-        {
-            var until = DateTime.UtcNow.AddSeconds(20);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < until, "timed out waiting for the server");
-                EngineHost.RunFrame(0.02f);
             }
         }
 

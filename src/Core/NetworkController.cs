@@ -46,10 +46,14 @@ namespace Core
         /// </summary>
         public NetworkFileTimeStamps downloadedFileTimeStamps { get; private set; }
 
+        /// <summary>
+        /// True once a login has answered OK: the server knows this device's client ID.
+        /// </summary>
+        public bool loggedIn { get; private set; }
+
         NetworkCore networkCore_;
         string clientId;
         string storedProfileId;
-        bool loggedIn;
         bool uploadsRefused;
         DateTime lastUploadedFileTime = DateTime.MinValue;
         IEnumerator inGameJob;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Network.Core;
 using Core.SocialAPI;
+using Data;
 using UnityEngine;
 
 namespace Core.Network.Friends
@@ -11,8 +12,9 @@ namespace Core.Network.Friends
     /// <summary>
     /// Keeps the server's friend links current and builds the friends list. For each social
     /// network the player is signed in to, the account and its friends are sent to the server
-    /// (on sign-in, before each list request, and periodically while the game runs); the server
-    /// answers with the friends who play, and their avatars are fetched from the social network.
+    /// (on sign-in, before each list request, and periodically while the game runs, once the
+    /// login has registered this device); the server answers with the friends who play, and their
+    /// avatars are fetched from the social network.
     /// </summary>
     [RequireComponent(typeof(NetworkCore))]
     [AddComponentMenu("Kingdom/Core/Network/Friends Manager")]
@@ -23,12 +25,15 @@ namespace Core.Network.Friends
         public float friendsSyncPeriod = 300;
 
         NetworkCore networkCore;
+        NetworkController networkController;
         ISocialManager socialManager;
         IEnumerator inGameJob;
+        bool linkQuestionShown;
 
         void Awake()
         {
             networkCore = GetComponent<NetworkCore>();
+            networkController = GetComponent<NetworkController>();
             socialManager = GetComponent<ISocialManager>();
         }
 
@@ -82,12 +87,15 @@ namespace Core.Network.Friends
 
         void OnSocialLoginStateChanged(SocialNetwork network, LoginResult result)
         {
-            if (result == LoginResult.OK)
-                StartCoroutine(SendNetworkFriendsJob(network));
+            // Before the game runs or before the login has registered this device, the in-game job
+            // sends the account instead: it starts with the game and waits for that login.
+            if (result == LoginResult.OK && inGameJob != null && networkController.loggedIn)
+                StartCoroutine(SendNetworkFriendsJob(network, OnFriendsSent));
         }
 
         IEnumerator InGameJob()
         {
+            yield return new WaitUntil(() => networkController.loggedIn);
             while (true)
             {
                 yield return StartCoroutine(SendAllNetworksFriendsJob());
@@ -146,14 +154,17 @@ namespace Core.Network.Friends
                 yield break;
 
             foreach (var network in socialManager.allSupportedNetworks)
-                yield return StartCoroutine(SendNetworkFriendsJob(network));
+                yield return StartCoroutine(SendNetworkFriendsJob(network, OnFriendsSent));
         }
 
         /// <summary>
         /// Sends the signed-in account of one network and its friends' user IDs to the server.
-        /// Does nothing when the player is not signed in there.
+        /// Does nothing when the player is not signed in there. When the account is linked to another
+        /// profile, the player chooses whether this device takes that profile's game (Restore) or
+        /// the account is linked to this device's game (SaveCurrent); once linked, the friends are
+        /// sent again.
         /// </summary>
-        IEnumerator SendNetworkFriendsJob(SocialNetwork network)
+        IEnumerator SendNetworkFriendsJob(SocialNetwork network, OnSendFriendsComplete onComplete)
         {
             if (!IsLoggedIn(network))
                 yield break;
@@ -183,10 +194,54 @@ namespace Core.Network.Friends
             });
             yield return new WaitWhile(() => pending);
 
+            var linkStatus = LinkSocialNetworkStatus.NotInitialized;
+            var action = LinkSocialNetworkAction.SaveCurrent;
+            // One question at a time: a send answered meanwhile keeps its AccessDenied.
+            if (status == SendFriendsStatus.AccessDenied && !linkQuestionShown)
+            {
+                linkQuestionShown = true;
+                pending = true;
+                PersistentCore.instance.QueueModalConfirmMessage(
+                    Loc.Get("LinkAccountHeader"),
+                    Loc.Get("LinkAccountMessage", self.name),
+                    () =>
+                    {
+                        action = LinkSocialNetworkAction.Restore;
+                        pending = false;
+                    },
+                    Loc.Get("LinkAccountRestoreButton"),
+                    () => pending = false,
+                    Loc.Get("LinkAccountSaveCurrentButton"));
+                yield return new WaitWhile(() => pending);
+
+                pending = true;
+                networkCore.LinkSocialNetwork(NetworkName(network), action, s =>
+                {
+                    linkStatus = s;
+                    pending = false;
+                });
+                yield return new WaitWhile(() => pending);
+
+                if (linkStatus == LinkSocialNetworkStatus.OK)
+                    yield return StartCoroutine(SendNetworkFriendsJob(network, (s, l, a) => status = s));
+                linkQuestionShown = false;
+            }
+
             if (status == SendFriendsStatus.AccessDenied)
                 Debug.LogWarningFormat("The {0} account '{1}' is linked to another profile; its friends were not sent.", network, self.name);
             else if (status != SendFriendsStatus.OK && status != SendFriendsStatus.UpdateOK)
                 Debug.LogFormat("{0} friends not sent: {1}", network, status);
+            onComplete(status, linkStatus, action);
+        }
+
+        /// <summary>
+        /// After Restore this device plays the account's profile: the reload's startup sync brings
+        /// that profile's game.
+        /// </summary>
+        void OnFriendsSent(SendFriendsStatus status, LinkSocialNetworkStatus linkStatus, LinkSocialNetworkAction action)
+        {
+            if (linkStatus == LinkSocialNetworkStatus.OK && action == LinkSocialNetworkAction.Restore)
+                PersistentCore.ScheduleFullReload();
         }
 
         bool IsLoggedIn(SocialNetwork network)
