@@ -249,6 +249,7 @@ namespace Game.Tests
                 Assert.True(Core.playerProfile.fitBucks < bucks);
                 Assert.Equal("City championship", GameRun.Text("/_GUIRoot/sportLaneQuest/questNames/item1/questName"));
                 Assert.Equal("The events are running. Send your sportsmen!", GameRun.Text("/_GUIRoot/sportLaneQuest/bubbleText"));
+                Assert.Null(GameObject.Find("/_GUIRoot/sportLaneQuest/btnSkipCooldown"));
                 var lane = Core.sportLaneQuest;
                 for (int i = 0; i < 3 && lane.GetNeededSportsmensCount(lane.currentLaneQuest.GetQuest(0)) > 0; i++)
                 {
@@ -286,6 +287,8 @@ namespace Game.Tests
             {
                 Click("/SportLaneQuestBoard");
                 Assert.Equal("You have failed\nto apply in time", GameRun.Text("/_GUIRoot/sportLaneQuest/bubbleText"));
+                Assert.Null(GameObject.Find("/_GUIRoot/sportLaneQuest/btnClaim"));
+                Assert.Null(GameObject.Find("/_GUIRoot/sportLaneQuest/btnBuyComplete"));
             }, dataPath);
         }
 

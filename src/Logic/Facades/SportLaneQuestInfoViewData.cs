@@ -12,6 +12,7 @@ namespace Logic.Facades
     public class SportLaneQuestInfoViewData : BaseSportQuestInfoViewData<SportLaneQuestData, SportObjectiveLogic<SportObjectiveData>, SportObjectiveData>
     {
         public bool isBuyButtonInteractable = true;
+        public bool isCooldown;
         public string bubbleText = string.Empty;
 
         /// <summary>
@@ -22,10 +23,11 @@ namespace Logic.Facades
         public SportLaneQuestInfoViewData(SingleSportLaneQuest quest, LogicSportsmen sportsmanManager, LaneQuestLogic laneQuest)
             : base(quest, sportsmanManager)
         {
+            isCooldown = laneQuest != null && laneQuest.state == LaneQuestState.WaitForNewQuests;
             if (quest == null)
                 return;
 
-            isObjectivesCountShowing = !isQuestClaimed && (laneQuest == null || laneQuest.state != LaneQuestState.WaitForNewQuests);
+            isObjectivesCountShowing = !isQuestClaimed && !isCooldown;
 
             for (int i = 0; i < objectives.Length; i++)
             {

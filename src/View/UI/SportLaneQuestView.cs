@@ -158,8 +158,9 @@ namespace View.UI
                 rewards[i].SetReward(info, i);
 
             genericView.SetText("bubbleText", info.bubbleText);
-            genericView.SetActive("btnClaim", !info.isQuestClaimed);
-            genericView.SetActive("btnBuyComplete", !info.isQuestClaimed);
+            genericView.SetActive("btnClaim", !info.isQuestClaimed && !info.isCooldown);
+            genericView.SetActive("btnBuyComplete", !info.isQuestClaimed && !info.isCooldown);
+            genericView.SetActive("btnSkipCooldown", info.isCooldown);
             genericView.GetComponent<Button>("btnBuyComplete").interactable = info.isBuyButtonInteractable;
             genericView.SetActive("claimedIcon", info.isQuestClaimed);
         }
