@@ -322,6 +322,7 @@ namespace Game.Tests
                 int coins = Core.playerProfile.coins;
                 Click("/_GUIRoot/sportTimeQuest/quest/btnClaim");
                 Assert.True(Core.playerProfile.coins >= coins + quest.rewards[0].count);
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/hud/fitPoints/fitPointsCount") == Core.playerProfile.fitPoints.ToString(), 3));
                 Assert.Equal(0, Core.sportsmen.GetSportsmanCount(null, null, PersonState.Idle, PersonState.Entering));
 
                 // The next quest comes after a wait, skipped for bucks.

@@ -154,6 +154,7 @@ namespace Logic.Facades
             }
 
             current.Claim();
+            presenter.GetComponent<PresentationClubBase>().UpdateFitPoints();
             gameCore.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
             if (onQuestClaimed != null)
                 onQuestClaimed();
