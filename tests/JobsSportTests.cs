@@ -142,6 +142,7 @@ namespace Game.Tests
                 Click("/_GUIRoot/sportsmenAgency/items/item1");
                 Assert.Equal(coins + 80, Core.playerProfile.coins);
                 Assert.Null(GameRun.Text("/_GUIRoot/sportsmenAgency/items/item1/name"));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/sportsmenAgency/sportsmenCount") == "3/6"));
                 Click("/_GUIRoot/sportsmenAgency/btnClose");
 
                 // The list groups the sportsmen by type; its row takes the camera to each of its type in turn.

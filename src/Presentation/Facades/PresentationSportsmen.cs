@@ -88,6 +88,8 @@ namespace Presentation.Facades
 			// only the HUD needs refreshing here.
 			if (gui.sportsmen.isVisible)
 				UpdateView ();
+			if (gui.sportsmenAgency.isVisible)
+				UpdateAgencyView ();
 
 			UpdateHUD();
 		}
