@@ -128,7 +128,7 @@ namespace View.UI.HUD.AssistantPanel
 			genericView.SetActive ("assignBtn", assistantInfo.assistantState == AssistantState.Idle);
 
 			// In WorkMax the details button becomes a collect button.
-			genericView.SetText ("detailBtnText", assistantInfo.assistantState!=AssistantState.WorkMax? "assistantPanelDetailsButton":"idCollect");
+			genericView.SetText ("detailBtnText", Loc.Get(assistantInfo.assistantState!=AssistantState.WorkMax? "assistantPanelDetailsButton":"idCollect"));
 
 			if (portraitHolder != null)
 			{
