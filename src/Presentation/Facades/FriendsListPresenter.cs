@@ -141,8 +141,8 @@ namespace Presentation.Facades
             else
             {
                 var fbLoggedIn = logic.IsSocialNetworkLoggedIn(SocialNetwork.Facebook);
-                view.SetInviteButtonActive(!fbLoggedIn);
-                view.SetConnectButtonActive(fbLoggedIn);
+                view.SetInviteButtonActive(fbLoggedIn);
+                view.SetConnectButtonActive(!fbLoggedIn);
             }
         }
 
