@@ -142,6 +142,7 @@ namespace Game.Tests
                 Click("/_GUIRoot/sportsmenAgency/items/item1");
                 Assert.Equal(coins + 80, Core.playerProfile.coins);
                 Assert.Null(GameRun.Text("/_GUIRoot/sportsmenAgency/items/item1/name"));
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/sportsmenAgency/sportsmenCount") == "3/6"));
                 Click("/_GUIRoot/sportsmenAgency/btnClose");
 
                 // The list groups the sportsmen by type; its row takes the camera to each of its type in turn.
@@ -249,6 +250,7 @@ namespace Game.Tests
                 Assert.True(Core.playerProfile.fitBucks < bucks);
                 Assert.Equal("City championship", GameRun.Text("/_GUIRoot/sportLaneQuest/questNames/item1/questName"));
                 Assert.Equal("The events are running. Send your sportsmen!", GameRun.Text("/_GUIRoot/sportLaneQuest/bubbleText"));
+                Assert.Null(GameObject.Find("/_GUIRoot/sportLaneQuest/btnSkipCooldown"));
                 var lane = Core.sportLaneQuest;
                 for (int i = 0; i < 3 && lane.GetNeededSportsmensCount(lane.currentLaneQuest.GetQuest(0)) > 0; i++)
                 {
@@ -286,6 +288,8 @@ namespace Game.Tests
             {
                 Click("/SportLaneQuestBoard");
                 Assert.Equal("You have failed\nto apply in time", GameRun.Text("/_GUIRoot/sportLaneQuest/bubbleText"));
+                Assert.Null(GameObject.Find("/_GUIRoot/sportLaneQuest/btnClaim"));
+                Assert.Null(GameObject.Find("/_GUIRoot/sportLaneQuest/btnBuyComplete"));
             }, dataPath);
         }
 
@@ -319,6 +323,7 @@ namespace Game.Tests
                 int coins = Core.playerProfile.coins;
                 Click("/_GUIRoot/sportTimeQuest/quest/btnClaim");
                 Assert.True(Core.playerProfile.coins >= coins + quest.rewards[0].count);
+                Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/hud/fitPoints/fitPointsCount") == Core.playerProfile.fitPoints.ToString(), 3));
                 Assert.Equal(0, Core.sportsmen.GetSportsmanCount(null, null, PersonState.Idle, PersonState.Entering));
 
                 // The next quest comes after a wait, skipped for bucks.
