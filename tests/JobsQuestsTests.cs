@@ -311,8 +311,15 @@ namespace Game.Tests
                 // Every task of the rank claimed: the rank level-up window, and its reward.
                 Assert.Equal("2", GameRun.Text("/_GUIRoot/rankLvlUp/rank"));
                 Assert.Equal("20", GameRun.Text("/_GUIRoot/rankLvlUp/reward"));
+                Assert.Empty(run.errors);
+            }
+            // Quit with the level-up window open: the next start offers it again.
+            using (var run = new GameRun(dataPath))
+            {
+                Assert.True(run.RunUntil(() => run.Started && Shown("/_GUIRoot/rankLvlUp")));
+                var bucks = int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks"));
                 GameRun.Click("/_GUIRoot/rankLvlUp/btnClaim");
-                Assert.Equal(bucks + 30, int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks")));
+                Assert.Equal(bucks + 20, int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks")));
 
                 // The next rank's tasks, and one of them done by buying a machine.
                 GameRun.Click("/_GUIRoot/hud/btnShop");

@@ -331,6 +331,10 @@ namespace Logic.Facades
                 BuildTasksOfCurrentRank();
             else
                 WrapTasks();
+
+            // A rank whose tasks were all claimed before the level-up was taken offers it again.
+            if (allClaimed && presenter != null)
+                presenter.RankLevelUp(GetRankReward(currentRank), currentRank + 1);
         }
 
         public void OnPostLoad(TimeSpan timePassedSinceSave)
