@@ -79,6 +79,19 @@ namespace Game.Tests
             return row == null ? null : "/_GUIRoot/visitorQuests/items/" + row.name;
         }
 
+        static void DeleteFromFullestRow(int count)
+        {
+            GameRun.Click("/_GUIRoot/hud/btnStorage");
+            GameRun.Click("/_GUIRoot/storage/delete");
+            var rows = GameObject.Find("/_GUIRoot/storage/items").transform.Cast<Transform>().ToList();
+            var fullest = rows.OrderByDescending(r => int.Parse(GameRun.Text("/_GUIRoot/storage/items/" + r.name + "/count").Substring(1))).First().name;
+            for (int i = 0; i < count; i++)
+            {
+                GameRun.Click("/_GUIRoot/storage/items/" + fullest + "/delete");
+            }
+            GameRun.Click("/_GUIRoot/storage/btnClose");
+        }
+
         static void TakeDailyBonus()
         {
             GameRun.Click("/_GUIRoot/hud/btnDailyBonus");
@@ -91,7 +104,7 @@ namespace Game.Tests
         {
             var dataPath = NewSave(save =>
             {
-                Level(save, 2, 20);
+                Level(save, 2, 57);
                 save["Tutorials"]["completed"] = new JArray("TutorBuyDecorQuest");
                 save["PlayerProfilePersistentData"]["storageData"]["resources"] = new JObject { ["Equip_01"] = 15 };
                 save["DailyQuests"]["quests"] = new JArray(
@@ -121,29 +134,23 @@ namespace Game.Tests
                 GameRun.Click("/_GUIRoot/dailyQuests/objectivesGrid/ad");
                 Assert.True(run.RunUntil(() => GameRun.Text("/_GUIRoot/dailyQuests/mainQuestItem/progressText") == "100%", 2));
 
-                // The main quest's 2 + 3 resources do not fit: refused with the warning.
-                int stored = storage.countTotal;
-                Assert.True(stored > 15);
+                // The main quest's 2 + 3 resources would fit in 14 of 20, but its 3 experience first reach level 3,
+                // whose reward (2 resources) goes into the storage: refused with the warning.
+                Assert.True(storage.countTotal > 15);
+                DeleteFromFullestRow(storage.countTotal - 14);
+                GameRun.Click("/_GUIRoot/hud/btnDailyQuests");
                 GameRun.Click("/_GUIRoot/dailyQuests/presentView/present");
                 Assert.Equal("Storage is full", GameRun.Text("/_GUIRoot/confirmWnd/header"));
-                Assert.Equal(stored, storage.countTotal);
+                Assert.Equal(14, storage.countTotal);
                 GameRun.Click("/_GUIRoot/confirmWnd/btnClose");
 
-                // Three deleted from the fullest row make room; now the present gives its resources.
-                GameRun.Click("/_GUIRoot/hud/btnStorage");
-                GameRun.Click("/_GUIRoot/storage/delete");
-                var rows = GameObject.Find("/_GUIRoot/storage/items").transform.Cast<Transform>().ToList();
-                var fullest = rows.OrderByDescending(r => int.Parse(GameRun.Text("/_GUIRoot/storage/items/" + r.name + "/count").Substring(1))).First().name;
-                for (int i = 0; i < 3; i++)
-                {
-                    GameRun.Click("/_GUIRoot/storage/items/" + fullest + "/delete");
-                }
-                GameRun.Click("/_GUIRoot/storage/btnClose");
+                // One more deleted makes room; now the present gives all its resources and the level its own.
+                DeleteFromFullestRow(1);
                 int storage01 = storage.GetResourcesCount(ResourceType.Storage_01);
                 int equip01 = storage.GetResourcesCount(ResourceType.Equip_01);
                 GameRun.Click("/_GUIRoot/hud/btnDailyQuests");
                 GameRun.Click("/_GUIRoot/dailyQuests/presentView/present");
-                Assert.Equal(storage01 + 2, storage.GetResourcesCount(ResourceType.Storage_01));
+                Assert.Equal(storage01 + 2 + 1, storage.GetResourcesCount(ResourceType.Storage_01));
                 Assert.Equal(equip01 + 3, storage.GetResourcesCount(ResourceType.Equip_01));
                 Assert.True(run.RunUntil(() => !Shown("/_GUIRoot/hud/btnStorageFake"), 3));
 
@@ -152,6 +159,9 @@ namespace Game.Tests
                 var coins = int.Parse(GameRun.Text("/_GUIRoot/hud/coins"));
                 GameRun.Click("/_GUIRoot/hud/btnDailyQuests");
                 Assert.True(Shown("/_GUIRoot/dailyQuests/mainQuestItem/questStatusesRoot/waitingQuestStateIcon"));
+                // Cooling down, the present has nothing to give and warns of nothing.
+                GameRun.Click("/_GUIRoot/dailyQuests/presentView/present");
+                Assert.False(Shown("/_GUIRoot/confirmWnd"));
                 GameRun.Click("/_GUIRoot/dailyQuests/questNamesRoot/item1");
                 GameRun.Click("/_GUIRoot/dailyQuests/BtnClaim");
                 Assert.Equal(coins + 60, int.Parse(GameRun.Text("/_GUIRoot/hud/coins")));

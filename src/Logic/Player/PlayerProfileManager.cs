@@ -338,11 +338,25 @@ namespace Logic.Player
             NotifyProfileUpdated();
         }
 
+        void LevelUp(int newLevel)
+        {
+            var reward = GetLevelUpReward(newLevel);
+            levelUpReward_ = reward;
+            AddReward(reward, new MoneyInfo("LevelUp", newLevel.ToString()), false, false);
+
+            global::Core.PersistentCore.instance.analytics.GameEvent("LevelUp", "Level", newLevel);
+            global::Core.PersistentCore.instance.analytics.SetCustomDimension(0, global::Core.Analytics.Analytics.CustomDimension.Level, newLevel);
+
+            StaticEvent<LevelUpEvent.Delegate, int>.Send(newLevel);
+            if (onLevelUpEvent != null)
+                onLevelUpEvent();
+        }
+
         /// <summary>
         /// The reward of a level is read from its playerLevels row: coins from the "coins" column
         /// and resources from columns named after a ResourceType (e.g. "Expand_01").
         /// </summary>
-        void LevelUp(int newLevel)
+        public static Cost GetLevelUpReward(int newLevel)
         {
             var reward = new Cost(Cost.CostType.CoinsOnly, 0, newLevel);
             var rows = DataTables.instance.playerLevels.rows;
@@ -359,16 +373,7 @@ namespace Logic.Player
                 if (reward.resources.Count > 0)
                     reward.type = Cost.CostType.ResourcesAndCoins;
             }
-
-            levelUpReward_ = reward;
-            AddReward(reward, new MoneyInfo("LevelUp", newLevel.ToString()), false, false);
-
-            global::Core.PersistentCore.instance.analytics.GameEvent("LevelUp", "Level", newLevel);
-            global::Core.PersistentCore.instance.analytics.SetCustomDimension(0, global::Core.Analytics.Analytics.CustomDimension.Level, newLevel);
-
-            StaticEvent<LevelUpEvent.Delegate, int>.Send(newLevel);
-            if (onLevelUpEvent != null)
-                onLevelUpEvent();
+            return reward;
         }
 
         #endregion

@@ -8,6 +8,7 @@ using Data.PlayerProfile;
 using Data.Quests;
 using Logic.Characters;
 using Logic.Core;
+using Logic.Helpers;
 using Logic.Serialization;
 using Presentation.Quests;
 using UnityEngine;
@@ -104,7 +105,8 @@ namespace Logic.Quests
 
         /// <summary>
         /// A completed, unclaimed quest can be claimed when the storage takes the main quest's
-        /// resources (the other quests pay no resources).
+        /// resources (the other quests pay no resources), after the reward of every level its
+        /// experience reaches, which is paid first.
         /// </summary>
         public bool CanCliamQuest(DailyQuestLogic quest)
         {
@@ -117,6 +119,12 @@ namespace Logic.Quests
             var resources = new Dictionary<ResourceType, int>();
             AddCount(resources, quest.rewardResource, quest.reward.coins);
             AddCount(resources, quest.GetRepairResource(), quest.reward.experience);
+            var levels = ExpirienceLevels.levelUpsData;
+            for (int level = playerProfile.level + 1; level <= levels.Length && levels[level - 1] <= playerProfile.experience + quest.reward.experience; level++)
+            {
+                foreach (var resource in Player.PlayerProfileManager.GetLevelUpReward(level).resources)
+                    AddCount(resources, resource.Key, resource.Value);
+            }
             return resources.Count == 0 || playerProfile.storage.CanAcceptResourcesCompletely(resources);
         }
 

@@ -454,7 +454,7 @@ namespace Presentation.Quests {
 
 			bool questClaimed = false;
 
-			if (quest.completed) 
+			if (quest.completed && !quest.claimed) 
 			{
 				if (this.logic.CanCliamQuest(quest))
 				{
