@@ -268,13 +268,13 @@ namespace Presentation.Quests {
 					{
 						rewards.Add(new SportQuestRewardViewData ()
 						{
-							icon = Cost.GetSprite(quest.GetRepairResource()),
+							icon = Cost.GetSprite(quest.rewardResource),
 							countTxt = quest.reward.coins.ToString()
 						});
 
 						rewards.Add(new SportQuestRewardViewData ()
 						{
-							icon = Cost.GetSprite(quest.rewardResource),
+							icon = Cost.GetSprite(quest.GetRepairResource()),
 							countTxt = quest.reward.experience.ToString()
 						});
 					}
