@@ -38,6 +38,11 @@ namespace Game.Tests
             Assert.Equal(level, profile.level);
         }
 
+        static System.Collections.Generic.List<string> LevelUpRows()
+        {
+            return GameObject.Find("/_GUIRoot/levelUp/items").GetComponentsInChildren<LevelUpViewItem>().Select(i => i.genericView.GetComponent<Text>("text").text).ToList();
+        }
+
         static void Press(string path)
         {
             foreach (var handler in GameObject.Find(path).GetComponents<IPointerDownHandler>())
@@ -54,7 +59,7 @@ namespace Game.Tests
                 Assert.True(run.RunUntil(() => run.Started));
                 ReachLevel(run, 2);
                 Assert.Equal("2", GameRun.Text("/_GUIRoot/levelUp/level"));
-                var rows = GameObject.Find("/_GUIRoot/levelUp/items").GetComponentsInChildren<LevelUpViewItem>().Select(i => i.genericView.GetComponent<Text>("text").text).ToList();
+                var rows = LevelUpRows();
                 Assert.Equal("100", rows[0]);
                 Assert.Contains("Equipment/Dumbbells", rows);
                 Assert.Contains("Club expansion", rows);
@@ -72,7 +77,9 @@ namespace Game.Tests
                 Assert.False(Shown("/_GUIRoot/shopUltimate/items/item0/newIcon"));
                 GameRun.Click("/_GUIRoot/shopUltimate/btnClose");
 
+                // Each row shows its own unlock, none an earlier level's: the water cooler is decor.
                 ReachLevel(run, 3);
+                Assert.Contains("Decor/Cooler", LevelUpRows());
                 GameRun.Click("/_GUIRoot/levelUp/btnClose");
                 Assert.True(Shown("/_GUIRoot/rateUs"));
                 Assert.Empty(run.errors);
