@@ -183,6 +183,8 @@ namespace Game.Tests
                 SendTo(quest, Machine(exercise.equipment.id), exercise);
                 Assert.True(run.RunUntil(() => Core.personManager.GetPerson(quest.visitorId).data.state == PersonState.Workout));
 
+                // As for a longer exercise with 10.7 s left, which the charge rounds to 11.
+                Core.personManager.GetPerson(quest.visitorId).data.exerciseEndTime = DateTime.UtcNow.AddSeconds(10.7);
                 Assert.True(Tap("C:" + quest.visitorId));
                 int price = int.Parse(GameRun.Text("/_GUIRoot/hud/skipPanel/price"));
                 Assert.True(price > 0);

@@ -56,7 +56,7 @@ namespace View.UI.HUD.Skip
             }
 
             genericView.SetText("timeLeft", PrintHelper.GetTimeString(left));
-            int price = priceForSeconds != null ? priceForSeconds((int)left.TotalSeconds) : 0;
+            int price = priceForSeconds != null ? priceForSeconds(Mathf.RoundToInt((float)left.TotalSeconds)) : 0;
             genericView.SetText("price", price.ToString());
         }
     }
