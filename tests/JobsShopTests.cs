@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using Data.PlayerProfile;
 using Logic.Core;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
@@ -220,8 +223,10 @@ namespace Game.Tests
         [Fact]
         public void RewardedVideoFromLevelTwoPaysBucksUpToItsLimitPerPeriod()
         {
+            string dataPath;
             using (var run = new GameRun())
             {
+                dataPath = run.dataPath;
                 Assert.True(run.RunUntil(() => run.Started));
                 GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
                 Assert.False(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
@@ -238,6 +243,21 @@ namespace Game.Tests
                 }
                 Assert.Equal((bucks + 5).ToString(), GameRun.Text("/_GUIRoot/shopUltimate/bucks"));
                 Assert.False(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
+                Assert.Empty(run.errors);
+            }
+
+            // The period's views used, then two hours away: the hour's period has ended and videos may be
+            // watched again at once.
+            var file = Path.Combine(dataPath, "savegame.json");
+            var save = JObject.Parse(File.ReadAllText(file));
+            save["PlayerProfilePersistentData"]["adverticementsData"]["videoWatchedCount"] = 5;
+            save["saveTime"] = DateTime.UtcNow.AddHours(-2).ToString("o");
+            File.WriteAllText(file, save.ToString());
+            using (var run = new GameRun(dataPath))
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
+                Assert.True(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
                 Assert.Empty(run.errors);
             }
         }

@@ -456,6 +456,8 @@ namespace Logic.Player
 
         void IPersistent.OnPostLoad(TimeSpan timePassedSinceSave)
         {
+            // The rewarded-video period runs on while the game is away.
+            adverticementsData.SpendTime((float)timePassedSinceSave.TotalSeconds);
             NotifyLoaded();
         }
 
