@@ -42,7 +42,8 @@ namespace View.UI
 
         public void OnCantExpandConfirm(int level)
         {
-            Open(Loc.Get("cantExpandHeader"), Loc.Get("cantExpandMessage", level), false, null);
+            // No next expansion (level -1): the club is fully expanded.
+            Open(Loc.Get("cantExpandHeader"), level < 0 ? Loc.Get("cantExpandFullMessage") : Loc.Get("cantExpandMessage", level), false, null);
         }
 
         public void OnStorageNotEnough()
