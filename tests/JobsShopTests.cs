@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using Data.PlayerProfile;
 using Logic.Core;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -37,6 +40,11 @@ namespace Game.Tests
             Assert.Equal(level, profile.level);
         }
 
+        static System.Collections.Generic.List<string> LevelUpRows()
+        {
+            return GameObject.Find("/_GUIRoot/levelUp/items").GetComponentsInChildren<LevelUpViewItem>().Select(i => i.genericView.GetComponent<Text>("text").text).ToList();
+        }
+
         static void Press(string path)
         {
             EngineHost.Press(GameObject.Find(path));
@@ -50,7 +58,7 @@ namespace Game.Tests
                 Assert.True(run.RunUntil(() => run.Started));
                 ReachLevel(run, 2);
                 Assert.Equal("2", GameRun.Text("/_GUIRoot/levelUp/level"));
-                var rows = GameObject.Find("/_GUIRoot/levelUp/items").GetComponentsInChildren<LevelUpViewItem>().Select(i => i.genericView.GetComponent<Text>("text").text).ToList();
+                var rows = LevelUpRows();
                 Assert.Equal("100", rows[0]);
                 Assert.Contains("Equipment/Dumbbells", rows);
                 Assert.Contains("Club expansion", rows);
@@ -68,7 +76,9 @@ namespace Game.Tests
                 Assert.False(Shown("/_GUIRoot/shopUltimate/items/item0/newIcon"));
                 GameRun.Click("/_GUIRoot/shopUltimate/btnClose");
 
+                // Each row shows its own unlock, none an earlier level's: the water cooler is decor.
                 ReachLevel(run, 3);
+                Assert.Contains("Decor/Cooler", LevelUpRows());
                 GameRun.Click("/_GUIRoot/levelUp/btnClose");
                 Assert.True(Shown("/_GUIRoot/rateUs"));
                 Assert.Empty(run.errors);
@@ -220,8 +230,10 @@ namespace Game.Tests
         [Fact]
         public void RewardedVideoFromLevelTwoPaysBucksUpToItsLimitPerPeriod()
         {
+            string dataPath;
             using (var run = new GameRun())
             {
+                dataPath = run.dataPath;
                 Assert.True(run.RunUntil(() => run.Started));
                 GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
                 Assert.False(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
@@ -238,6 +250,21 @@ namespace Game.Tests
                 }
                 Assert.Equal((bucks + 5).ToString(), GameRun.Text("/_GUIRoot/shopUltimate/bucks"));
                 Assert.False(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
+                Assert.Empty(run.errors);
+            }
+
+            // The period's views used, then two hours away: the hour's period has ended and videos may be
+            // watched again at once.
+            var file = Path.Combine(dataPath, "savegame.json");
+            var save = JObject.Parse(File.ReadAllText(file));
+            save["PlayerProfilePersistentData"]["adverticementsData"]["videoWatchedCount"] = 5;
+            save["saveTime"] = DateTime.UtcNow.AddHours(-2).ToString("o");
+            File.WriteAllText(file, save.ToString());
+            using (var run = new GameRun(dataPath))
+            {
+                Assert.True(run.RunUntil(() => run.Started));
+                GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
+                Assert.True(Shown("/_GUIRoot/shopUltimate/btnRewardedVideo"));
                 Assert.Empty(run.errors);
             }
         }
