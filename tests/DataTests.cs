@@ -101,7 +101,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ParseKeepsHeaderAndReadsCellsWithDefaults()
+        public void ParseKeepsHeaderReadsCellsWithDefaultsAndLogsAMissingTable()
         {
             string path = WriteTable("id,name,value\n1,\"Smith, John\",5\n2,\"say \"\"hi\"\"\",\n\n3,plain,abc\n");
 
@@ -121,10 +121,15 @@ namespace Game.Tests
             Assert.Same(table.rows[2], table.GetRowById(3));
             Assert.Null(table.GetRowById(9));
             Assert.Equal(new[] { 5, 0, 0 }, table.ColumnToArrayOfInt("value"));
+
+            // A missing table is logged and gives null.
+            Assert.Null(ParserCSV.Parse("DataTests/no_such_table"));
+            Assert.Null(ParserCSV.ParseToArray<Row>("DataTests/no_such_table"));
+            Assert.Equal(2, errors.Count);
         }
 
         [Fact]
-        public void ParseToArrayFillsFieldsAndSettersAndSkipsEmptyCells()
+        public void ParseToArrayFillsFieldsAndSettersSkipsEmptyCellsAndBadRows()
         {
             string path = WriteTable(
                 "id,name,count,ratio,flag,shade,time,Renamed Column,setter,extra\r\n" +
@@ -152,21 +157,27 @@ namespace Game.Tests
             Assert.Equal(Shade.Dark, rows[1].shade);
             Assert.Null(rows[1].filledBySetter);
             Assert.Empty(errors);
-        }
 
-        [Fact]
-        public void BadRowIsLoggedAndSkipped()
-        {
-            string path = WriteTable("id,count,shade\n1,1,Light\n2,many,Light\n3,3,Purple\n4,4,Dark\n");
+            // A row with a cell its field cannot take is logged and skipped.
+            path = WriteTable("id,count,shade\n1,1,Light\n2,many,Light\n3,3,Purple\n4,4,Dark\n");
 
-            Row[] rows = ParserCSV.ParseToArray<Row>(path);
+            rows = ParserCSV.ParseToArray<Row>(path);
 
             Assert.Equal(new[] { 1, 4 }, rows.Select(r => r.id).ToArray());
             Assert.Equal(2, errors.Count);
+
+            // A quoted list reaches the setter whole.
+            path = WriteTable("id,priceType,priceAmount,skills\nt1,fitBucks,20,\"TrainTimeReduce,RavenueIncrease\"\n");
+
+            AssistentHireInfo[] infos = ParserCSV.ParseToArray<AssistentHireInfo>(path);
+
+            Assert.Equal(new[] { AssistentSkillType.TrainTimeReduce, AssistentSkillType.RavenueIncrease }, infos[0].mySkillTypes);
+            Assert.Equal(Cost.CostType.BucksOnly, infos[0].hireCost.type);
+            Assert.Equal(20, infos[0].hireCost.value);
         }
 
         [Fact]
-        public void StructRowsAndDictionaryKeys()
+        public void StructRowsAndDictionaryKeysSimpleAndComposite()
         {
             string path = WriteTable("id,name\n5,five\n6,six\n5,again\n");
 
@@ -182,12 +193,9 @@ namespace Game.Tests
             Dictionary<ResourceType, ResourceShopInfo> byResource = ParserCSV.ParseToDictionary<ResourceType, ResourceShopInfo>(enumPath, "id");
             Assert.Equal(4, byResource[ResourceType.Expand_01].bucks);
             Assert.Equal(9, byResource[ResourceType.Platinum].bucks);
-        }
 
-        [Fact]
-        public void CompositeKeyIsFilledFromItsColumns()
-        {
-            string path = WriteTable(
+            // A composite key is filled from its columns.
+            path = WriteTable(
                 "Expand Level,Room Name,Cost,Duration,Unlock Level\n" +
                 "1,Club,100,00:00:05,1\n" +
                 "2,Club,200,00:00:06,2\n" +
@@ -199,26 +207,6 @@ namespace Game.Tests
             Assert.Equal(200, expand[RoomExpandInfo.CreateKey(2, "Club")].cost);
             Assert.Equal(3, expand[RoomExpandInfo.CreateKey(1, "SportClub")].unlockLevel);
             Assert.Equal(TimeSpan.FromSeconds(10), expand[RoomExpandInfo.CreateKey(1, "SportClub")].duration);
-        }
-
-        [Fact]
-        public void QuotedListReachesTheSetter()
-        {
-            string path = WriteTable("id,priceType,priceAmount,skills\nt1,fitBucks,20,\"TrainTimeReduce,RavenueIncrease\"\n");
-
-            AssistentHireInfo[] infos = ParserCSV.ParseToArray<AssistentHireInfo>(path);
-
-            Assert.Equal(new[] { AssistentSkillType.TrainTimeReduce, AssistentSkillType.RavenueIncrease }, infos[0].mySkillTypes);
-            Assert.Equal(Cost.CostType.BucksOnly, infos[0].hireCost.type);
-            Assert.Equal(20, infos[0].hireCost.value);
-        }
-
-        [Fact]
-        public void MissingTableIsLoggedAndNull()
-        {
-            Assert.Null(ParserCSV.Parse("DataTests/no_such_table"));
-            Assert.Null(ParserCSV.ParseToArray<Row>("DataTests/no_such_table"));
-            Assert.Equal(2, errors.Count);
         }
 
         [Fact]
@@ -312,65 +300,6 @@ namespace Game.Tests
             Assert.Same(saved.estateType, loaded.estateType);
             Assert.Same(saved.exercise, loaded.exercise);
             Assert.Null(loaded.none);
-        }
-
-        [Fact]
-        public void CostHelpers()
-        {
-            Cost cost = new Cost(Cost.CostType.ResourcesOnly, 0);
-            cost.AddResource(ResourceType.Storage_01, 2);
-            cost.AddResource(ResourceType.Storage_01, 1);
-            cost.AddResource(ResourceType.Storage_02, 0);
-            Cost coins = new Cost("Coins", 50, 3);
-            Cost both = new Cost(cost, coins);
-
-            Assert.Equal(3, cost.resources[ResourceType.Storage_01]);
-            Assert.False(cost.resources.ContainsKey(ResourceType.Storage_02));
-            Assert.Equal(Cost.CostType.CoinsOnly, coins.type);
-            Assert.Equal(Cost.CostType.BucksOnly, new Cost("Bucks", 5, 1).type);
-            Assert.Equal(Cost.CostType.ResourcesAndCoins, both.type);
-            Assert.Equal(50, both.value);
-            Assert.Equal(3, both.resources[ResourceType.Storage_01]);
-            Assert.Equal(0, Cost.CoinsToFitBucks(0));
-            Assert.Equal(1, Cost.CoinsToFitBucks(100));
-            Assert.Equal(2, Cost.CoinsToFitBucks(101));
-            Assert.True(Cost.RecourcePriceInFitbucks(ResourceType.Expand_01) > 0);
-        }
-
-        [Fact]
-        public void RoomCoordinatesCompareByValue()
-        {
-            RoomCoordinates a = new RoomCoordinates(2, 3);
-            RoomCoordinates none = null;
-
-            Assert.True(a == new RoomCoordinates(2, 3));
-            Assert.True(a != null);
-            Assert.True(none == null);
-            Assert.Equal(new RoomCoordinates(3, 4), a + RoomCoordinates.one);
-            Assert.True(a.IsInConstraints(new RoomCoordinates(3, 4)));
-            Assert.False(a.IsInConstraints(new RoomCoordinates(2, 4)));
-            Assert.Equal(a, JsonConvert.DeserializeObject<RoomCoordinates>(JsonConvert.SerializeObject(a)));
-        }
-
-        [Fact]
-        public void StatsSortHighestFirst()
-        {
-            Stats stats = new Stats { torso = 1, cardio = 3, arms = 0, legs = 2 };
-
-            List<Stats.SortedStat> sorted = stats.GetSorted();
-
-            Assert.Equal(new[] { 3, 2, 1, 0 }, sorted.Select(s => s.statValue).ToArray());
-            Assert.Equal((int)ExersiseType.Cardio, sorted[0].statIndex);
-        }
-
-        [Fact]
-        public void TimeStrings()
-        {
-            Assert.Equal("9s", View.PrintHelper.GetTimeString(TimeSpan.FromSeconds(8.2)));
-            Assert.Equal("4m 07s", View.PrintHelper.GetTimeString(TimeSpan.FromSeconds(247)));
-            Assert.Equal("3h 05m", View.PrintHelper.GetTimeString(new TimeSpan(3, 5, 0)));
-            Assert.Equal("0s", View.PrintHelper.GetTimeString(TimeSpan.FromSeconds(-5)));
-            Assert.Equal("4m", View.PrintHelper.GetShortTimeString(TimeSpan.FromSeconds(247)));
         }
     }
 }

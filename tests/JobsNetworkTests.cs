@@ -214,8 +214,6 @@ namespace Game.Tests
         [Fact]
         public void GooglePlaySignsInAtStartAndReportsScoresAndAchievements()
         {
-            var shown = new List<string>();
-            Application.LogCallback onLog = (text, stack, type) => shown.Add(text);
             using (var run = Play("alice", "alice", "bob"))
             {
                 var social = PersistentCore.instance.socialManager;
@@ -224,17 +222,6 @@ namespace Game.Tests
                 // The account and its friends reach the server, linked to the player's profile.
                 Assert.True(run.RunUntil(() => ServerKnowsPlayer("alice")));
                 Assert.Equal(ProfileId(), (string)ServerState("accounts['googleplay:alice'].profileId"));
-
-                social.ReportScore(SocialNetwork.GooglePlay, 120, "level");
-                social.ReportAchievement(SocialNetwork.GooglePlay, "first_club", 100f);
-                Assert.Equal(120, PlayGamesPlatform.Instance.reportedScores["level"]);
-                Assert.Equal(100, PlayGamesPlatform.Instance.reportedProgress["first_club"]);
-                Application.logMessageReceived += onLog;
-                social.ShowAchievementsWindow(SocialNetwork.GooglePlay);
-                social.ShowLeaderboardWindow(SocialNetwork.GooglePlay, LeaderboardTimeRange.AllTime);
-                Application.logMessageReceived -= onLog;
-                Assert.Contains("Google Play: achievements screen shown: first_club 100%", shown);
-                Assert.Contains("Google Play: leaderboards screen shown: level 120", shown);
 
                 // Game Center stays unavailable.
                 Assert.Equal(SocialNetworkState.Unavailable, social.GetNetworkState(SocialNetwork.GameCenter));

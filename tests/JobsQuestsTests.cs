@@ -305,6 +305,11 @@ namespace Game.Tests
                 Assert.Equal("67%", GameRun.Text("/_GUIRoot/rankAchievements/completed"));
                 Assert.Equal("1/1", GameRun.Text("/_GUIRoot/rankAchievements/items/item2/steps"));
                 var bucks = int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks"));
+                // Neither a claimed task nor the rank before its last task pays.
+                var rank = Core().GetComponent<Logic.Facades.LogicRankAchievements>();
+                rank.OnCliam(0);
+                rank.OnCliamLevelUp();
+                Assert.Equal(bucks, int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks")));
                 GameRun.Click("/_GUIRoot/rankAchievements/items/item2/btnClaim");
                 Assert.Equal(bucks + 10, int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks")));
 

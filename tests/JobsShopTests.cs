@@ -117,6 +117,8 @@ namespace Game.Tests
                 Assert.Equal(40, profile.storage.capacity);
                 Assert.Equal(0, profile.storage.GetResourcesCount(ResourceType.Storage_01));
                 Assert.Equal("99999999", GameRun.Text("/_GUIRoot/hud/fitBucks"));
+                // A reward goes in past the capacity.
+                Assert.True(profile.AddResource(ResourceType.Expand_02, 40, null, true));
                 Assert.Empty(run.errors);
             }
         }

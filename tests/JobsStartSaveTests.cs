@@ -8,13 +8,14 @@ using Logic.Core;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using View.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs of the start, the save and the settings, played through the start's composition (the new and returning
-    /// start themselves are in StartTests).
+    /// Jobs of the start, the save and the settings, played through the start's composition.
     /// </summary>
     [Collection("Engine")]
     public class JobsStartSaveTests
@@ -59,6 +60,8 @@ namespace Game.Tests
             using (var run = new GameRun())
             {
                 Assert.True(run.RunUntil(() => run.Started && File.Exists(Path.Combine(run.dataPath, "savegame.json"))));
+                var tip = GameObject.Find("/_GUIRootLoader").GetComponentInChildren<SplashScreenView>(true).genericView.GetComponent<Text>("tip");
+                Assert.True(run.RunUntil(() => (tip.text ?? "").StartsWith("Tip: ")));
                 Assert.Equal(99999999, (int)Save(run.dataPath)["PlayerProfilePersistentData"]["data"]["coins"]);
                 // The save-created path lets the aux scene in once its delays are over.
                 Assert.True(run.RunUntil(() => SceneManager.GetSceneByName(Start.Composition.auxScene).isLoaded, 5f));
@@ -148,6 +151,14 @@ namespace Game.Tests
                 Assert.True(EngineHost.quitRequested);
             }
             Assert.Equal(tooNew, File.ReadAllText(savePath));
+
+            // A cut-off save fails in the reading, before its version is looked at.
+            File.WriteAllText(savePath, "{\"version\":");
+            using (var run = new GameRun(dataPath))
+            {
+                Assert.True(run.RunUntil(() => GameObject.Find("/_GUIRootLoader/modalConfirm") != null));
+            }
+            Assert.Equal("{\"version\":", File.ReadAllText(savePath));
         }
 
         [Fact]
