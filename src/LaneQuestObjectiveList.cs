@@ -30,7 +30,7 @@ public class LaneQuestObjectiveItem : UIBaseViewListItem
 	}
 }
 
-public class LaneQuestObjectivesList : UIViewSubList<LaneQuestObjectiveItem>
+class LaneQuestObjectivesList : UIViewSubList<LaneQuestObjectiveItem>
 {
 	public void SetObjectives(BaseSportQuestInfoViewData<SportTimeQuestData, Logic.Facades.SportObjectiveLogic<SportObjectiveData>, SportObjectiveData> viewData)
 	{

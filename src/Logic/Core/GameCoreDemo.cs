@@ -101,10 +101,14 @@ namespace Logic.Core
 		{
 			UnityEngine.Debug.LogFormat("App persistent data path is: '{0}'", Application.persistentDataPath);
 
-			// Listeners are told whatever the result; a failed load also queues its return message.
-			LoadSaveGame();
-			PersistentCore.instance.NotifyGameStarted(false);
-			onGameStartedHandlers.SafeInvoke(false);
+			// Listeners are told here only on Skipped or Failed; on Success the start notification
+			// is expected to come from the load path itself.
+			var result = LoadSaveGame();
+			if (result == SaveGame.LoadResult.Skipped || result == SaveGame.LoadResult.Failed)
+			{
+				PersistentCore.instance.NotifyGameStarted(false);
+				onGameStartedHandlers.SafeInvoke(false);
+			}
 		}
 
 		private void LateUpdate()
@@ -170,6 +174,8 @@ namespace Logic.Core
 					case SaveGame.LoadResult.Success:
 						{
 							UnityEngine.Debug.Log("Demo mode Savegame loading OK.");
+							PersistentCore.instance.NotifyGameStarted(false);
+							onGameStartedHandlers.SafeInvoke(false);
 						}
 						break;
 

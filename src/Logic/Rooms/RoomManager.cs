@@ -172,8 +172,8 @@ namespace Logic.Rooms
         }
 
         /// <summary>
-        /// Size in cells the room has at that expand stage: its initial size grown by every
-        /// stage's width and height up to it.
+        /// Size in cells the room has after the expand that follows that stage: its initial size
+        /// grown by every stage's width and height up to the next one.
         /// </summary>
         public int GetRoomSizeInCells(string roomName, int expandStage)
         {
@@ -183,7 +183,7 @@ namespace Logic.Rooms
 
             var x = setup.initialSizeInCells.x;
             var y = setup.initialSizeInCells.y;
-            for (var s = 1; s <= expandStage; s++)
+            for (var s = 1; s <= expandStage + 1; s++)
             {
                 var info = GetExpandInfo(roomName, s);
                 if (info != null)

@@ -185,7 +185,7 @@ namespace Presentation.Facades {
         void ShowExpandConfirm (string roomName, Cost cost, int blockIndex) {
             if (rooms.TryGetValue (roomName, out var roomView))
                 if (roomView.roomConductor.roomSetupDataInfo.roomExpandMode == RoomExpandMode.BlockGrid || roomView.roomConductor.roomSetupDataInfo.roomExpandMode == RoomExpandMode.SideBySide) {
-                    var sizeNum = logic.GetRoomSizeInCells (roomName, logic.GetRoomExpandStage (roomName) + 1);
+                    var sizeNum = logic.GetRoomSizeInCells (roomName, logic.GetRoomExpandStage (roomName));
                     var styleNum = logic.roomCapacity.GetStylePointsNextExpandLevel (roomName);
 
                     var confirmationWindow = PresentationBuyHelper.BuyWithResources (gui, playerProfileInteractionProvider, cost, () =>
