@@ -30,29 +30,14 @@ namespace GameAnalyticsSDK
             Record("design " + eventName + " = " + eventValue);
         }
 
-        public static void NewBusinessEvent(string currency, int amount, string itemType, string itemId, string cartType)
-        {
-            Record("business " + amount + " " + currency + " for " + itemType + "/" + itemId + " (cart " + cartType + ")");
-        }
-
         public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId)
         {
             Record("resource " + flowType + " " + amount + " " + currency + " for " + itemType + "/" + itemId);
         }
 
-        public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01)
-        {
-            Record("progression " + progressionStatus + " " + progression01);
-        }
-
         public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01, string progression02)
         {
             Record("progression " + progressionStatus + " " + progression01 + ":" + progression02);
-        }
-
-        public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01, string progression02, string progression03)
-        {
-            Record("progression " + progressionStatus + " " + progression01 + ":" + progression02 + ":" + progression03);
         }
 
         public static void SetCustomDimension01(string customDimension)

@@ -21,11 +21,6 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, 0m);
-        }
-
         public ConfigurationBuilder AddProduct(string id, ProductType type, decimal price)
         {
             string priceString = "$" + price.ToString("0.00", CultureInfo.InvariantCulture);

@@ -7,8 +7,6 @@ namespace UnityEngine.Purchasing
     /// </summary>
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine.Purchasing
     {
         ProductUnavailable,
         ExistingPurchasePending,
-        UserCancelled,
         PaymentDeclined
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine.Purchasing
     /// </summary>
     public enum PurchaseProcessingResult
     {
-        Complete,
         Pending
     }
 }

@@ -26,18 +26,6 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get; private set; }
 
-        public void InitiatePurchase(string productId)
-        {
-            Product product = products.WithID(productId);
-            if (product == null)
-            {
-                Debug.Log("Unity IAP: purchase of unknown product '" + productId + "' requested.");
-                UnityPurchasing.Later(() => listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable));
-                return;
-            }
-            InitiatePurchase(product);
-        }
-
         public void InitiatePurchase(Product product)
         {
             string id = product.definition.id;

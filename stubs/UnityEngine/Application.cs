@@ -2,7 +2,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
@@ -31,30 +30,8 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public static RuntimePlatform platform
-        {
-            get
-            {
-                if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
-                {
-                    return RuntimePlatform.WindowsPlayer;
-                }
-                if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
-                {
-                    return RuntimePlatform.OSXPlayer;
-                }
-                return RuntimePlatform.LinuxPlayer;
-            }
-        }
-
         // Where the game keeps files between runs; the host sets it from its command line.
         public static string persistentDataPath { get; internal set; }
-
-        // The folder the program runs from (its Resources/ folder sits there).
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory; }
-        }
 
         public static SystemLanguage systemLanguage
         {

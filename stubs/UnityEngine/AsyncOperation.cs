@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public bool allowSceneActivation { get; set; }
 
-        public int priority { get; set; }
-
         internal void SetProgress(float value)
         {
             progressValue = value;

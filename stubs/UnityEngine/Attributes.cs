@@ -54,8 +54,6 @@ namespace UnityEngine
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string menuName { get; set; }
-        public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -84,11 +82,6 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent)
         {
             required = new[] { requiredComponent };
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            required = new[] { requiredComponent, requiredComponent2 };
         }
     }
 }

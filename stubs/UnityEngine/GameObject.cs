@@ -38,11 +38,6 @@ namespace UnityEngine
             get { return (Transform)components[0]; }
         }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         public string tag
         {
             get { return tagValue; }
@@ -50,11 +45,6 @@ namespace UnityEngine
         }
 
         public int layer { get; set; }
-
-        public SceneManagement.Scene scene
-        {
-            get { return new SceneManagement.Scene(sceneHandle); }
-        }
 
         public bool activeSelf
         {
@@ -198,11 +188,6 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             return EngineHost.Find(name);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)

@@ -18,17 +18,6 @@ namespace UnityEngine
 
         private int m_Mask;
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.m_Mask;
-        }
-
         public static implicit operator LayerMask(int intVal)
         {
             LayerMask mask;
@@ -47,13 +36,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        // "" for a layer without a name.
-        public static string LayerToName(int layer)
-        {
-            string name;
-            return layerNames.TryGetValue(layer, out name) ? name : "";
         }
     }
 }

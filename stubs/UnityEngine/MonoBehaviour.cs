@@ -20,19 +20,9 @@ namespace UnityEngine
             EngineHost.StopCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            EngineHost.StopCoroutine(routine);
-        }
-
         public void StopAllCoroutines()
         {
             EngineHost.StopAllCoroutines(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -18,11 +18,6 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return instanceId;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().Name + ")";
@@ -87,11 +82,6 @@ namespace UnityEngine
             return EngineHost.Instantiate(original, null, false, position, rotation);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return EngineHost.Instantiate(original, parent, false, null, null);
-        }
-
         public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
         {
             return EngineHost.Instantiate(original, parent, instantiateInWorldSpace, null, null);
@@ -108,11 +98,6 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object obj)
-        {
-            EngineHost.Destroy(obj, false);
-        }
-
-        public static void Destroy(Object obj, float delay)
         {
             EngineHost.Destroy(obj, false);
         }

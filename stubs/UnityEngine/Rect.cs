@@ -28,18 +28,6 @@ namespace UnityEngine
             m_height = size.y;
         }
 
-        public float x
-        {
-            get { return m_x; }
-            set { m_x = value; }
-        }
-
-        public float y
-        {
-            get { return m_y; }
-            set { m_y = value; }
-        }
-
         public float width
         {
             get { return m_width; }
@@ -50,16 +38,6 @@ namespace UnityEngine
         {
             get { return m_height; }
             set { m_height = value; }
-        }
-
-        public Vector2 position
-        {
-            get { return new Vector2(m_x, m_y); }
-            set
-            {
-                m_x = value.x;
-                m_y = value.y;
-            }
         }
 
         public Vector2 size
@@ -85,11 +63,6 @@ namespace UnityEngine
         public Vector2 min
         {
             get { return new Vector2(xMin, yMin); }
-        }
-
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
         }
 
         // Setting one edge moves only that edge; the opposite edge stays where it was.

@@ -5,29 +5,7 @@ namespace UnityEngine
     // localisation languages table.
     public enum SystemLanguage
     {
-        Arabic,
-        Chinese,
-        Czech,
-        Danish,
-        Dutch,
         English,
-        Finnish,
-        French,
-        German,
-        Greek,
-        Italian,
-        Japanese,
-        Korean,
-        Norwegian,
-        Polish,
-        Portuguese,
         Russian,
-        Spanish,
-        Swedish,
-        Turkish,
-        Ukrainian,
-        ChineseSimplified,
-        ChineseTraditional,
-        Unknown,
     }
 }

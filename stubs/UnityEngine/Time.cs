@@ -8,9 +8,7 @@ namespace UnityEngine
         static readonly Stopwatch clock = Stopwatch.StartNew();
 
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; private set; }
-        public static float unscaledTime { get { return time; } }
         public static int frameCount { get; private set; }
         public static float timeScale = 1f;
 

@@ -17,8 +17,8 @@ namespace Logic.Core
     public delegate void OnGameStarted(bool isNewPlayer);
 
     /// <summary>
-    /// The game core as the managers and facades reach it: every manager and facade of the
-    /// game-mode object, the table lookups, the purchase protocols, and the save.
+    /// The game core as the managers and facades reach it: the managers and facades of the
+    /// game-mode object they use, the purchase protocols, and the save.
     /// </summary>
     public interface IGameCore
     {
@@ -26,9 +26,7 @@ namespace Logic.Core
         IPersonManager personManager { get; }
         IEquipmentManager equipmentManager { get; }
         IRoomManager roomManager { get; }
-        IShopManager shopManager { get; }
 
-        LogicSportShop sportShop { get; }
         LogicSportAgency sportAgency { get; }
         LogicSportsmen sportsmen { get; }
         LogicAssistants assistants { get; }
@@ -39,9 +37,6 @@ namespace Logic.Core
         LogicShop shop { get; }
         LogicUltimateShop shopUltimate { get; }
 
-        IEstateTypeProvider estateTypeProvider { get; }
-        IExerciseProvider exerciseProvider { get; }
-
         IShopPurchaseProtocol wallFloorShopPurchaseProtocol { get; }
         IShopPurchaseProtocol equipmentDecorShopPurchaseProtocol { get; }
         IShopPurchaseProtocol iapShopPurchaseProtocol { get; }
@@ -49,7 +44,6 @@ namespace Logic.Core
         StatisticsLogic statistics { get; }
         global::Core.Advertisement.Advertisements advertisements { get; }
 
-        event OnSaveGameCreated onSaveGameCreated;
         event OnGameStarted onGameStarted;
 
         bool isSaveEnabled { get; }

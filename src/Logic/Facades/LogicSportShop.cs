@@ -25,10 +25,6 @@ namespace Logic.Facades
             }
         }
 
-        public SportEduipData[] trainersItems { get { return shopData.trainersItems; } }
-
-        public SportResourceData[] consumablesItems { get { return shopData.consumablesItems; } }
-
         public string propertyName { get { return propertyType.Name; } }
 
         public Type propertyType { get { return typeof(SportShopData); } }

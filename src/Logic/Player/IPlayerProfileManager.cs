@@ -13,16 +13,11 @@ namespace Logic.Player
         int fitBucks { get; }
         int experience { get; }
         int fitPoints { get; }
-        Cost levelUpReward { get; }
-        global::Core.Timer.TimerFloat fatigue { get; }
-        bool alreadyRateUs { get; set; }
         bool wasFBConnected { get; set; }
         LogicStorage storage { get; }
         global::Core.Advertisement.AdvertisementsData adverticementsData { get; }
 
         bool SpendMoney(Cost cost, MoneyInfo info, bool spendBucksIfNecessary = true);
-        bool CanSpend(Cost cost, bool forceFitBucks = false);
-        Cost GetShortageCost(Cost cost);
 
         void AddCoins(int count, MoneyInfo info, bool useFx = true, bool scheduleSave = true);
         void AddFitBucks(int count, MoneyInfo info, bool useFx = true, bool scheduleSave = true);
@@ -30,7 +25,5 @@ namespace Logic.Player
         void AddFitPoints(int count);
         bool AddResource(Data.PlayerProfile.ResourceType resource, int count, MoneyInfo info, bool force = false);
         void AddReward(Cost reward, MoneyInfo info, bool useFx = true, bool scheduleSave = true);
-
-        bool IsAnyTutorial();
     }
 }

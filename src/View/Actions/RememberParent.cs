@@ -14,11 +14,6 @@ namespace View.Actions
         Transform rememberedParent;
         bool remembered;
 
-        public Transform originalParent
-        {
-            get { return rememberedParent; }
-        }
-
         void Awake()
         {
             Remember();

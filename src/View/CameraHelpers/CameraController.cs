@@ -32,14 +32,6 @@ namespace View.CameraHelpers
         int moveTweenId;
         Action<bool> moveCallback;
 
-        /// <summary>
-        /// True while an automatic move runs.
-        /// </summary>
-        public bool isMoving
-        {
-            get { return moveTweenId != 0 && LeanTween.isTweening(moveTweenId); }
-        }
-
         public Vector3 GetLookAtPoint()
         {
             return GetGroundPoint(transform.position);

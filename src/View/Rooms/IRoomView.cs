@@ -73,7 +73,5 @@ namespace View.Rooms
         bool GenerateRandomPointInsideZone(string zoneName, out Vector3 position);
 
         bool GenerateRandomPointInsideZone(string zoneName, out Vector3 position, out Quaternion rotation);
-
-        EquipmentPlacement FindFreeSpaceForEquipment(RoomCoordinates size);
     }
 }

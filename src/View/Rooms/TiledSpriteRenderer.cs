@@ -36,11 +36,6 @@ namespace View.Rooms
         /// </summary>
         public Vector2 patternShift { get; private set; }
 
-        public Vector2 tilingOffset
-        {
-            get { return offset; }
-        }
-
         void Awake()
         {
             UpdateAll();

@@ -7,7 +7,5 @@ namespace GooglePlayGames.BasicApi
     /// </summary>
     public enum ResponseStatus
     {
-        Success = 1,
-        NotAuthorized = -3
     }
 }

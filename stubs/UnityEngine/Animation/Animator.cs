@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Animator (Unity engine), for building and running off-engine.
-using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -13,7 +12,6 @@ namespace UnityEngine
         float m_Speed = 1f;
         AnimatorCullingMode m_CullingMode = AnimatorCullingMode.AlwaysAnimate;
         readonly Dictionary<int, int> integers = new Dictionary<int, int>();
-        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 
         public RuntimeAnimatorController runtimeAnimatorController
@@ -50,11 +48,6 @@ namespace UnityEngine
             return unchecked((int)hash);
         }
 
-        public void SetInteger(string name, int value)
-        {
-            SetInteger(StringToHash(name), value);
-        }
-
         public void SetInteger(int id, int value)
         {
             integers[id] = value;
@@ -71,27 +64,6 @@ namespace UnityEngine
             return integers.TryGetValue(id, out value) ? value : 0;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(StringToHash(name), value);
-        }
-
-        public void SetFloat(int id, float value)
-        {
-            floats[id] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return GetFloat(StringToHash(name));
-        }
-
-        public float GetFloat(int id)
-        {
-            float value;
-            return floats.TryGetValue(id, out value) ? value : 0f;
-        }
-
         public void SetBool(string name, bool value)
         {
             SetBool(StringToHash(name), value);
@@ -102,36 +74,10 @@ namespace UnityEngine
             bools[id] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            return GetBool(StringToHash(name));
-        }
-
-        public bool GetBool(int id)
-        {
-            bool value;
-            return bools.TryGetValue(id, out value) && value;
-        }
-
         // A trigger is a bool that stays set until reset (no state machine consumes it off-engine).
         public void SetTrigger(string name)
         {
             SetBool(name, true);
-        }
-
-        public void SetTrigger(int id)
-        {
-            SetBool(id, true);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            SetBool(name, false);
-        }
-
-        public void ResetTrigger(int id)
-        {
-            SetBool(id, false);
         }
 
         // There are no states to enter off-engine.

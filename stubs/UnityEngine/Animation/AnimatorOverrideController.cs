@@ -6,25 +6,9 @@ namespace UnityEngine
     // A controller that runs another controller with some clips replaced, by the replaced clip's name.
     public sealed class AnimatorOverrideController : RuntimeAnimatorController
     {
-        RuntimeAnimatorController m_Controller;
         // Replaced on every write, never changed in place, so a copy made by Instantiate keeps its own overrides.
         string[] names = new string[0];
         AnimationClip[] clips = new AnimationClip[0];
-
-        public AnimatorOverrideController()
-        {
-        }
-
-        public AnimatorOverrideController(RuntimeAnimatorController controller)
-        {
-            m_Controller = controller;
-        }
-
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get { return m_Controller; }
-            set { m_Controller = value; }
-        }
 
         // The clip that replaces the named one; null when it is not overridden.
         public AnimationClip this[string name]

@@ -6,9 +6,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
@@ -17,8 +15,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
 
-        public Vector2 pressPosition { get; set; }
-
         public RaycastResult pointerCurrentRaycast { get; set; }
 
         public RaycastResult pointerPressRaycast { get; set; }
@@ -26,9 +22,5 @@ namespace UnityEngine.EventSystems
         public GameObject pointerPress { get; set; }
 
         public InputButton button { get; set; }
-
-        public int clickCount { get; set; }
-
-        public bool eligibleForClick { get; set; }
     }
 }

@@ -4,9 +4,7 @@ namespace UnityEngine.EventSystems
     // What a pointer ray hit, and where.
     public struct RaycastResult
     {
-        public float distance;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
 
         public GameObject gameObject { get; set; }
     }

@@ -43,12 +43,6 @@ namespace UnityEngine.Networking
             this.method = method;
         }
 
-        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
-        {
-            this.downloadHandler = downloadHandler;
-            this.uploadHandler = uploadHandler;
-        }
-
         public string url { get; set; }
 
         public string method { get; set; }
@@ -102,11 +96,6 @@ namespace UnityEngine.Networking
             if (done && responseHeaders != null && responseHeaders.TryGetValue(name, out value))
                 return value;
             return null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            return done ? responseHeaders : null;
         }
 
         public AsyncOperation Send()

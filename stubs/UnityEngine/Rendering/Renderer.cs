@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         bool m_Enabled = true;
         Material m_SharedMaterial;
-        [NonSerialized] bool ownsMaterial;
         [NonSerialized] MaterialPropertyBlock properties;
 
         public bool enabled
@@ -20,26 +19,7 @@ namespace UnityEngine
         public Material sharedMaterial
         {
             get { return m_SharedMaterial; }
-            set
-            {
-                m_SharedMaterial = value;
-                ownsMaterial = false;
-            }
-        }
-
-        // This renderer's own copy of its material, made on first use.
-        public Material material
-        {
-            get
-            {
-                if (!ownsMaterial && m_SharedMaterial != null)
-                {
-                    m_SharedMaterial = Instantiate(m_SharedMaterial);
-                    ownsMaterial = true;
-                }
-                return m_SharedMaterial;
-            }
-            set { sharedMaterial = value; }
+            set { m_SharedMaterial = value; }
         }
 
         // Axis-aligned world bounds; a renderer without geometry is a point at its position.

@@ -12,24 +12,9 @@ namespace UnityEngine.SceneManagement
             this.handle = handle;
         }
 
-        public string name
-        {
-            get { return SceneManager.NameOf(handle); }
-        }
-
         public bool isLoaded
         {
             get { return SceneManager.NameOf(handle) != null; }
-        }
-
-        public bool IsValid()
-        {
-            return isLoaded;
-        }
-
-        public int rootCount
-        {
-            get { return GetRootGameObjects().Length; }
         }
 
         public GameObject[] GetRootGameObjects()

@@ -41,16 +41,6 @@ namespace UnityEngine.SceneManagement
             return loaded.TryGetValue(handle, out sceneName) ? sceneName : null;
         }
 
-        public static int sceneCount
-        {
-            get { return loaded.Count; }
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene(activeSceneHandle);
-        }
-
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded)
@@ -86,11 +76,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             Build(sceneName, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -7,7 +7,6 @@ namespace UnityEngine.SocialPlatforms
     /// </summary>
     public enum UserState
     {
-        Online,
         Offline
     }
 }

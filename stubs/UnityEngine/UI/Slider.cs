@@ -1,24 +1,12 @@
 // Stand-in for UnityEngine.UI.Slider (Unity engine), for building and running off-engine.
 namespace UnityEngine.UI
 {
-    // A bar whose value stays between minValue and maxValue.
+    // A bar whose value stays between 0 and 1.
     public class Slider : Selectable
     {
         float m_MinValue;
         float m_MaxValue = 1f;
         float m_Value;
-
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; m_Value = Clamp(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; m_Value = Clamp(m_Value); }
-        }
 
         public float value
         {

@@ -31,11 +31,6 @@ namespace View.UI.Base
             get { return list.items; }
         }
 
-        public T selectedItem
-        {
-            get { return list.selectedItem; }
-        }
-
         public Action<T> OnItemSelected_Callback
         {
             get { return list.OnItemSelected_Callback; }

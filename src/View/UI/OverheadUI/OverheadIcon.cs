@@ -76,14 +76,6 @@ namespace View.UI.OverheadUI
         /// </summary>
         public Vector3 worldPosition { get; private set; }
 
-        /// <summary>
-        /// Whether the icon is on screen now.
-        /// </summary>
-        public bool isShown
-        {
-            get { return gameObject.activeSelf; }
-        }
-
         protected virtual void Awake()
         {
             OverheadUIManager.instance.Register(this);

@@ -30,19 +30,6 @@ namespace View.UI.OverheadUI
             }
         }
 
-        public bool defaultDisplayMode
-        {
-            get { return defaultDisplayModeOn; }
-        }
-
-        /// <summary>
-        /// The icons now registered (created and not destroyed).
-        /// </summary>
-        public IList<OverheadIcon> registeredIcons
-        {
-            get { return icons.AsReadOnly(); }
-        }
-
         void Awake()
         {
             current = this;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Data;
 using Data.Room;
@@ -7,8 +6,8 @@ using Logic.Rooms;
 namespace Logic.Facades.Interfaces.Club
 {
     /// <summary>
-    /// What the club presenter reads and calls; its presenter binds onRoomDeactivatedEvent,
-    /// onRoomActivatedEvent and onRoomsExpandAvailabilityUpdatedEvent by name.
+    /// What the club presenter reads and calls; its presenter binds the logic component's room
+    /// events by name.
     /// </summary>
     public interface ILogicClub
     {
@@ -16,10 +15,6 @@ namespace Logic.Facades.Interfaces.Club
         bool isEditMode { get; }
         bool isAnyTutorialRunning { get; }
         RoomCapacity roomCapacity { get; }
-
-        event Action<string> onRoomDeactivatedEvent;
-        event Action<string> onRoomActivatedEvent;
-        event Action onRoomsExpandAvailabilityUpdatedEvent;
 
         void RegisterRooms(List<IRoomSetupDataInfo> roomsInfo);
         bool ActivateRoomRequest(string roomName);

@@ -6,8 +6,8 @@ using MoneyInfo = Core.Analytics.Analytics.MoneyInfo;
 namespace Logic.Facades.Interfaces.PlayerProfile
 {
     /// <summary>
-    /// What the player profile presenter reads and calls; its presenter binds the events below by
-    /// name.
+    /// What the player profile presenter reads and calls; its presenter binds the logic component's
+    /// events by name.
     /// </summary>
     public interface ILogicPlayerProfile
     {
@@ -20,13 +20,8 @@ namespace Logic.Facades.Interfaces.PlayerProfile
         LogicStorage storage { get; }
         bool alreadyRateUs { get; set; }
 
-        event Action<int, bool> onAddExpEvent;
         event Action<int, bool> onAddCoinsEvent;
-        event Action<int, bool> onAddFitBucksEvent;
         event Action onLevelUpEvent;
-        event Action onPostLoadEvent;
-        event Action onPlayerProfileUpdatedEvent;
-        event Action<Cost, bool> onNotEnoughMoneyEvent;
 
         bool SpendMoney(Cost cost, MoneyInfo info, bool spendBucksIfNecessary);
         bool CanSpend(Cost cost, bool forceFitBucks);

@@ -1,12 +1,9 @@
-using Core.Timer;
-using Data;
 using Data.Room;
 
 namespace Presentation.Facades.Interfaces.Club
 {
     /// <summary>
-    /// The club presenter as the club logic calls it: room sizes, wall and floor looks, and the gym
-    /// unlock message.
+    /// The club presenter as the club logic calls it: room sizes, and wall and floor looks.
     /// </summary>
     public interface IPresentationClub
     {
@@ -15,7 +12,5 @@ namespace Presentation.Facades.Interfaces.Club
         bool IsIdxWall(string roomName, int idx);
         void SetWall(string roomName, int idx);
         void SetFloor(string roomName, int idx);
-        void ShowGymUnlockMessage(string title, string message, string roomName, TimerFloat timer);
-        void ShowGymUnlockMessage(string title, string message, string roomName, Cost cost);
     }
 }
