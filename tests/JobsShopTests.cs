@@ -132,6 +132,8 @@ namespace Game.Tests
                 GameRun.Click("/_GUIRoot/rateUs/btnClose");
                 Assert.True(run.RunUntil(() => GameRun.Click("/_GUIRoot/overheadUI/SingleActionIcon"), 2));
                 Assert.True(Shown("/_GUIRoot/storage"));
+                // A reward goes in past the capacity.
+                Assert.True(profile.AddResource(ResourceType.Expand_02, 40, null, true));
                 Assert.Empty(run.errors);
             }
         }
