@@ -199,7 +199,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GooglePlaySignsInAtStartAndReportsScoresAndAchievements()
+        public void GooglePlaySignsInAtStartAndLinksTheAccountToTheProfile()
         {
             using (var run = Play("alice", "alice", "bob"))
             {
