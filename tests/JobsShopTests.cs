@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using AppodealAds.Unity.Api;
+using AppodealAds.Unity.Common;
+using Core.Advertisement;
 using Data.PlayerProfile;
 using Logic.Core;
 using Newtonsoft.Json.Linq;
@@ -245,6 +249,20 @@ namespace Game.Tests
                 GameRun.Click("/_GUIRoot/levelUp/btnClose");
                 GameRun.Click("/_GUIRoot/hud/btnAddFitBucks");
                 var bucks = Core().playerProfile.fitBucks;
+
+                // The player closes a video before its end: the ad network tells only that it was shown and closed.
+                // Nothing is paid or counted, and the music and sound come back.
+                var network = (IRewardedVideoAdListener)typeof(Advertisements).GetField("currentNetwork", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Advertisements.instance);
+                Appodeal.setRewardedVideoCallbacks(null);
+                Assert.True(GameRun.Click("/_GUIRoot/shopUltimate/btnRewardedVideo"));
+                Assert.False(Sound.instance.musicOn);
+                network.onRewardedVideoShown();
+                network.onRewardedVideoClosed();
+                Appodeal.setRewardedVideoCallbacks(network);
+                Appodeal.cache(Appodeal.REWARDED_VIDEO);
+                Assert.True(run.RunUntil(() => Sound.instance.musicOn && Sound.instance.soundOn, 2));
+                Assert.Equal(bucks, Core().playerProfile.fitBucks);
+
                 for (var view = 1; view <= 5; view++)
                 {
                     Assert.True(GameRun.Click("/_GUIRoot/shopUltimate/btnRewardedVideo"));

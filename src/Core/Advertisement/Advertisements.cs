@@ -159,7 +159,17 @@ namespace Core.Advertisement
 
         public bool ShowRewardedAd(System.Action<ShowResult, int, string> callback)
         {
-            var result = currentNetwork.ShowRewardedAd(callback);
+            var result = currentNetwork.ShowRewardedAd((showResult, amount, currencyName) =>
+            {
+                // A video closed before its end is not counted, but gives the sound back too.
+                if (showResult != ShowResult.Finished)
+                {
+                    Sound.instance.musicOn = wasMusicOn;
+                    Sound.instance.soundOn = wasSoundOn;
+                }
+                if (callback != null)
+                    callback(showResult, amount, currencyName);
+            });
             if(result)
             {
                 // Saves the settings only after the show succeeds, so a failed show leaves the

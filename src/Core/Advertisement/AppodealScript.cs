@@ -19,6 +19,7 @@ namespace Core.Advertisement
         private int rewardAmount = 0;
         private string rewardCurrencyName;
         private bool wasRewarded = false;
+        private bool wasSkipped = false;
         private bool wasVideoLoaded = false;
 
         private const float cRequestCoolDown = 2f;
@@ -66,6 +67,9 @@ namespace Core.Advertisement
         {
             lock (this)
             {
+                // Closed while still showing: the video was not finished.
+                if (isShowing)
+                    wasSkipped = true;
                 isShowing = false;
                 Debug.Log("Video closed");
             }
@@ -125,6 +129,12 @@ namespace Core.Advertisement
                             onRewardedVideoWatchedEvent();
                         if (callback != null)
                             callback(Advertisements.ShowResult.Finished, rewardAmount, rewardCurrencyName);
+                    }
+                    if (wasSkipped)
+                    {
+                        wasSkipped = false;
+                        if (callback != null)
+                            callback(Advertisements.ShowResult.Skipped, 0, null);
                     }
                     if (wasVideoLoaded)
                     {
