@@ -57,9 +57,7 @@ namespace Data
             if (PlayerPrefs.HasKey(PlayerPrefsLocalizationLanguage))
             {
                 var restoredLang = PlayerPrefs.GetString(PlayerPrefsLocalizationLanguage);
-                // The stored value is checked against languageId but matched to localizationId
-                // below; if they differ, currentLanguageInfo can end up null.
-                if (allSupportedLanguages.Any(i => i.languageId == restoredLang))
+                if (allSupportedLanguages.Any(i => i.localizationId == restoredLang))
                 {
                     Debug.LogFormat("Localization language restored from PlayerPrefs, language is {0}", restoredLang);
                     currentLanguageInfo = allSupportedLanguages.FirstOrDefault(i => i.localizationId == restoredLang);
