@@ -254,6 +254,7 @@ namespace Core
                 {
                     LoadMainSceneAndStartGame();
                 }
+                fullReload = false;
             }
             else if (fatalError)
             {

@@ -167,9 +167,7 @@ namespace Bridge.Binder
 
                         try
                         {
-                            MethodInfo addMethod = eventInfo.GetAddMethod();
-                            // An event without a public add accessor is silently skipped, yet
-                            // still counts as success.
+                            MethodInfo addMethod = eventInfo.GetAddMethod(true);
                             if (addMethod != null)
                             {
                                 addMethod.Invoke(bindToComponent, new object[] { eventHandlerDelegate });
@@ -232,7 +230,7 @@ namespace Bridge.Binder
 
                         try
                         {
-                            MethodInfo removeMethod = eventInfo.GetRemoveMethod();
+                            MethodInfo removeMethod = eventInfo.GetRemoveMethod(true);
                             if (removeMethod != null)
                             {
                                 removeMethod.Invoke(bindToComponent, new object[] { eventHandlerDelegate });

@@ -391,7 +391,7 @@ namespace Core.Network.Core
 			{
 				var loginStatus = LoginStatus.NotInitialized;
 				LoginData loginData = null;
-				bool isNewClientID = true;
+				bool isNewClientID = false;
 
 				if (Application.internetReachability == NetworkReachability.NotReachable)
 				{
