@@ -102,6 +102,10 @@ namespace Game.Tests
                 Assert.Equal("99999899", GameRun.Text("/_GUIRoot/hud/coins"));
                 Assert.Contains(GameObject.Find("/Club").transform.Cast<Transform>(), t => t.name.EndsWith(" equipTreadmill"));
                 Assert.True(run.RunUntil(() => (GameRun.Text(visitorIcon + "/label") ?? "").StartsWith("Desire")));
+                // The visitor comes back where it stood, its body parts with it.
+                var visitor = GameObject.Find(visitorIcon.Replace("/_GUIRoot/overheadUI/", "/Club/").Replace(" icon", "")).transform;
+                Assert.NotEqual(Vector3.zero, visitor.position);
+                Assert.All(visitor.GetComponentsInChildren<SkinnedMeshRenderer>(true), part => Assert.Equal(Vector3.zero, part.transform.localPosition));
                 Assert.InRange(TheGameCore().sportLaneQuest.currentLaneQuest.currentStateTimer.secondsToFinish, 0f, lane - 3590f);
                 Assert.Empty(run.errors);
             }

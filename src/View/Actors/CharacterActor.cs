@@ -317,7 +317,7 @@ namespace View.Actors
 			int partTypesCount = Enum.GetValues(typeof(PersonAppearance.BodyPart.PartType)).Length;
 			if (bodyParts != null)
 			{
-				int headCount = bodyParts[0].Length;
+				int headCount = bodyParts[0] != null ? bodyParts[0].Length : 0;
 				for (int i = 0; i < headCount; i++)
 				{
 					GameObject head = bodyParts[0][i];
@@ -332,7 +332,7 @@ namespace View.Actors
 				}
 				if (portraitInstance != null)
 				{
-					int portraitHeadCount = portraitBodyParts[0].Length;
+					int portraitHeadCount = portraitBodyParts[0] != null ? portraitBodyParts[0].Length : 0;
 					for (int j = 0; j < portraitHeadCount; j++)
 					{
 						GameObject portraitHead = portraitBodyParts[0][j];
@@ -346,7 +346,7 @@ namespace View.Actors
 						}
 					}
 				}
-				int torsoCount = bodyParts[1].Length;
+				int torsoCount = bodyParts[1] != null ? bodyParts[1].Length : 0;
 				for (int k = 0; k < torsoCount; k++)
 				{
 					GameObject torso = bodyParts[1][k];
@@ -361,7 +361,7 @@ namespace View.Actors
 				}
 				if (portraitInstance != null)
 				{
-					int portraitTorsoCount = portraitBodyParts[1].Length;
+					int portraitTorsoCount = portraitBodyParts[1] != null ? portraitBodyParts[1].Length : 0;
 					for (int l = 0; l < portraitTorsoCount; l++)
 					{
 						GameObject portraitTorso = portraitBodyParts[1][l];
@@ -375,7 +375,7 @@ namespace View.Actors
 						}
 					}
 				}
-				int legsCount = bodyParts[2].Length;
+				int legsCount = bodyParts[2] != null ? bodyParts[2].Length : 0;
 				for (int m = 0; m < legsCount; m++)
 				{
 					GameObject legs = bodyParts[2][m];
@@ -390,7 +390,7 @@ namespace View.Actors
 				}
 				if (portraitInstance != null)
 				{
-					int portraitLegsCount = portraitBodyParts[2].Length;
+					int portraitLegsCount = portraitBodyParts[2] != null ? portraitBodyParts[2].Length : 0;
 					for (int n = 0; n < portraitLegsCount; n++)
 					{
 						GameObject portraitLegs = portraitBodyParts[2][n];
@@ -925,7 +925,7 @@ namespace View.Actors
 			Vector3 direction = worldLookAtPosition - base.transform.position;
 			direction.y = 0f;
 			// A target straight above or below gives a zero horizontal direction. No rotation
-			// happens then, and onComplete runs at once.
+			// happens then, and onComplete runs at once, as it does when no turn is queued.
 			if (direction != Vector3.zero)
 			{
 				direction.Normalize();
@@ -936,15 +936,18 @@ namespace View.Actors
 					if (angle > 0f)
 					{
 						// Duration is angle divided by speed. For example, 45 degrees at 90
-						// degrees per second gives 0.5 s. An angle of exactly 0 queues nothing,
-						// and onComplete is then never called.
+						// degrees per second gives 0.5 s. An angle of exactly 0 queues nothing.
 						float time = 1f / rotationSpeed * angle;
 						QueueJob(LookAtJob(time, targetRotation.eulerAngles, onComplete));
 					}
+					else if (onComplete != null)
+						onComplete();
 				}
 				else
 				{
 					base.transform.rotation = targetRotation;
+					if (onComplete != null)
+						onComplete();
 				}
 			}
 			else if (onComplete != null)
@@ -1058,9 +1061,9 @@ namespace View.Actors
 						if (customMaterialPropertyBlock != null)
 							skinnedMeshRenderer.SetPropertyBlock(customMaterialPropertyBlock);
 						part.SetActive(active);
-						// SetParent keeps world position by default, so the part is attached at
-						// the origin's world offset. The active flag is set before parenting.
-						part.transform.SetParent(characterActorObject.transform);
+						// The part keeps its local zero under the actor. The active flag is set
+						// before parenting.
+						part.transform.SetParent(characterActorObject.transform, false);
 						return part;
 					}
 					UnityEngine.Object.Destroy(part);
