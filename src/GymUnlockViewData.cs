@@ -45,7 +45,7 @@ public class GymUnlockViewData
 
 			case Cost.CostType.CoinsOnly:
 				if(!hasEnought)
-					price += Cost.CoinsToFitBucks(unlockCost.value);
+					price += Cost.CoinsToFitBucks(unlockCost.value - profile.coins);
 				break;
 
 			case Cost.CostType.BucksOnly:
