@@ -73,12 +73,21 @@ public class UIAnimator : MonoBehaviour
 		
 		hiddenPos = GetHiddenPos();
 
-        // An object that starts inactive counts as Hidden, so the first Show(true) animates it in.
+        // Start runs only on an active object, so it counts as Visible here; one that starts inactive
+        // is shown in place by its first Show(true), before Start.
         state = gameObject.activeSelf ? State.Visible : State.Hidden;
 	}
 
     public void Show(bool show)
     {
+        // Inactive while Visible: Start has not run yet (or the object was switched off), so there is
+        // no position to tween from; it is only switched on or left off.
+        if (state == State.Visible && !gameObject.activeSelf)
+        {
+            gameObject.SetActive(show);
+            return;
+        }
+
         if (show)
         {
             // Requests that match the current or target state are ignored. A reversal cancels the

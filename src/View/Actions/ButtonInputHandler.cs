@@ -34,7 +34,7 @@ namespace View.Actions
                     // Each event fires at most once per frame, however many listed buttons match.
                     foreach (string buttonName in buttonNames)
 					{
-						if(Input.GetButton(buttonName)) 
+						if(!string.IsNullOrEmpty(buttonName) && Input.GetButton(buttonName)) 
 						{
 							onButtonHeld.Invoke();
                             break;
@@ -45,7 +45,7 @@ namespace View.Actions
                 {
                     foreach (string buttonName in buttonNames)
                     {
-                        if (Input.GetButtonDown(buttonName))
+                        if (!string.IsNullOrEmpty(buttonName) && Input.GetButtonDown(buttonName))
                         {
                             onButtonDown.Invoke();
                             break;
@@ -56,7 +56,7 @@ namespace View.Actions
                 {
                     foreach (string buttonName in buttonNames)
                     {
-                        if (Input.GetButtonUp(buttonName))
+                        if (!string.IsNullOrEmpty(buttonName) && Input.GetButtonUp(buttonName))
                         {
                             onButtonUp.Invoke();
                             break;
