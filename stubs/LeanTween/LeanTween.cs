@@ -71,6 +71,14 @@ public static class LeanTween
         tweens.RemoveAll(t => t.id == id);
     }
 
+    /// <summary>
+    /// Stops every tween on this object where it is, without calling onComplete.
+    /// </summary>
+    public static void cancel(GameObject gameObject)
+    {
+        tweens.RemoveAll(t => t.target == gameObject);
+    }
+
     private static LTDescr Add(LTDescr.Kind kind, GameObject gameObject, CanvasGroup canvasGroup, Vector3 to, float time)
     {
         if (driverObject == null)

@@ -89,14 +89,8 @@ namespace View.Rooms
 		}
 		public override int GetHashCode()
 		{
-			// The hash mixes every field while equality uses only state, so equal results can hash
-			// differently. Do not use this type as a dictionary or set key.
-			return state.GetHashCode()
-				^ occupationMapPosition.GetHashCode()
-				^ occupationMapOrientedSize.GetHashCode()
-				^ wallOccupationMapPosition.GetHashCode()
-				^ wallOccupationMapOrientedSize.GetHashCode()
-				;
+			// The hash uses only state, as equality does.
+			return state.GetHashCode();
 		}
 		public static bool operator ==( PlacementResult p1, PlacementResult p2 )
 		{

@@ -97,8 +97,9 @@ namespace View.UI
                
 
                 // The same pooled objects are reused on each call, so a new call restarts icons
-                // that are still flying.
+                // that are still flying, their old move and fade cancelled.
                 CanvasGroup sprite = sprites[i];
+                LeanTween.cancel(sprite.gameObject);
                 sprite.gameObject.SetActive(true);
                 RectTransform st = sprite.transform as RectTransform;
                 // A mouse start point is local to this transform, from GetMousePos; otherwise it
