@@ -236,6 +236,16 @@ namespace Game.Tests
                 GameRun.Click(work + "/btnCollect");
                 Assert.Equal(coins + reward, Game().playerProfile.coins);
                 Assert.Equal(AssistantState.Idle, assistant.assistantState);
+
+                // While a second trainer is selected, the first one's work ending leaves the panel on the second.
+                GameRun.Click(work + "/btnAddClient");
+                GameRun.Click(work + "/btnStartWork");
+                GameRun.Click("/_GUIRoot/hud/btnHireAssistants");
+                GameRun.Click("/_GUIRoot/hireAssistants/hireItems/item1/btnHire");
+                ClickPerson(run, Hired().Single(a => a.id != id).id);
+                Assert.True(run.RunUntil(() => assistant.assistantState == AssistantState.WorkMax));
+                Assert.Equal("Coach Lisa", GameRun.Text("/_GUIRoot/hud/assistantPanel/assistantName"));
+                Assert.True(Shown("/_GUIRoot/hud/assistantPanel/stateDetailsRoot/Idle"));
                 Assert.Empty(run.errors);
             }
         }

@@ -49,13 +49,13 @@ namespace View.UI.HUD.AssistantPanel
 			gameObject.SetActive (false);
 			// Subscribed in Awake so state changes refresh the view even while the panel is
 			// hidden; removed in OnDestroy.
-			StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event += UpdateView;
+			StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event += OnAssistantChangeState;
 			portraitHolder = genericView.GetTransform("portraitHolder");
 		}
 		
 		void OnDestroy()
 		{
-			StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event -= UpdateView;
+			StaticEvent<AssistantChangeStateEvent.Delegate, PersonAssistantData>.Event -= OnAssistantChangeState;
 			if(characterInteractionProvider!=null)
 			{
 				characterInteractionProvider.onCharacterSelected-=OnCharacterSelected;
@@ -113,6 +113,13 @@ namespace View.UI.HUD.AssistantPanel
 			gameObject.SetActive (false);
 
 			if(portraitObject!=null)portraitObject.SetActive(false);
+		}
+		
+		private void OnAssistantChangeState(PersonAssistantData assistantInfo)
+		{
+			// Only the selected assistant's changes refresh the panel; before Init none is selected.
+			if (characterInteractionProvider != null && assistantInfo.id == selectedPersonId)
+				UpdateView (assistantInfo);
 		}
 		
 		private void UpdateView(PersonAssistantData assistantInfo)
