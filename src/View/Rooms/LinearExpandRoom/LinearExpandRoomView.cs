@@ -143,12 +143,12 @@ namespace View.Rooms.LinearExpandRoom
 					Transform reachPointT = prevRoot.FindChild( RoomView.iconAttachmentObjectName );
 					if ( reachPointT != null )
 					{
-						if ( expandOverheadIcon != null )
+						if ( expandOverheadIcon != null && expandOverheadIcon.icon != null )
 						{
 							expandOverheadIcon.icon.worldPositionProvider = new View.UI.OverheadUI.DynamicWorldPositionProvider( reachPointT, true );
 							expandOverheadIcon.icon.worldPositionProvider.enabled = isActivated || expandLevel == 0;
 						}
-						if ( expandPendingOverheadIcon != null )
+						if ( expandPendingOverheadIcon != null && expandPendingOverheadIcon.icon != null )
 						{
 							expandPendingOverheadIcon.icon.worldPositionProvider = new View.UI.OverheadUI.DynamicWorldPositionProvider( reachPointT, true );
 							expandPendingOverheadIcon.icon.worldPositionProvider.enabled = isActivated || expandLevel == 0;
