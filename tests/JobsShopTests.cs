@@ -126,7 +126,11 @@ namespace Game.Tests
                 Assert.Equal(0, profile.storage.GetResourcesCount(ResourceType.Storage_01));
                 Assert.Equal("99999999", GameRun.Text("/_GUIRoot/hud/fitBucks"));
 
-                GameRun.Click("/_GUIRoot/confirmWnd/btnClose");
+                // A tap on the building under the notice opens the storage with the HUD's buttons back.
+                GameRun.Click("/StorageRoom");
+                Assert.True(Shown("/_GUIRoot/storage"));
+                Assert.True(Shown("/_GUIRoot/hud/btnShop"));
+                GameRun.Click("/_GUIRoot/storage/btnClose");
                 ReachLevel(run, 5);
                 GameRun.Click("/_GUIRoot/levelUp/btnClose");
                 GameRun.Click("/_GUIRoot/rateUs/btnClose");

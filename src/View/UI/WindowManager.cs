@@ -146,7 +146,11 @@ namespace View.UI
                     hud.modalMode = false;
                 }
                 else
+                {
                     hud.modalMode = wnds[id].isModal;
+                    hud.modalModeConfirm = false;
+                }
+                hud.modalModeTutorial = false;
                 // This check comes after the modal and confirmation flags are set above, so the
                 // tutorial mode overrides them.
                 if (id == WindowTypes.TutorialMsg)
