@@ -105,7 +105,7 @@ namespace View.UI
         /// </summary>
         private Rect RectTransformToScreenSpace(RectTransform rectTransform)
         {
-            var min = rectTransform.TransformPoint(rectTransform.rect.center + rectTransform.rect.min);
+            var min = rectTransform.TransformPoint(rectTransform.rect.min);
             var center = rectTransform.TransformPoint(rectTransform.rect.center);
 
             Vector2 min2 = RectTransformUtility.WorldToScreenPoint(guiCamera, min);
