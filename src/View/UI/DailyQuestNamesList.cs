@@ -50,6 +50,10 @@ namespace View.UI
 
         public void RemoveAllSeparatedItems()
         {
+            foreach (T item in separatedItems)
+            {
+                item.OnClickCallback -= this.OnItemClick;
+            }
             separatedItems.Clear();
 
             this.UpdateItemsList();

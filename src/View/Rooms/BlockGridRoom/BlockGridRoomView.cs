@@ -750,9 +750,10 @@ namespace View.Rooms.BlockGridRoom
 						foreach(var roofObject in roofObjects) {
 							var epr = roofObject.GetComponent<IPointerEventsRouter>();
 							if(epr != null) {
-								epr.onPointerClick += (ped) => {
-									this.StartTransitionToRoom();
-								};
+								// Premade roofs outside the blocks root outlive a rebuild, so the
+								// handler is taken off before it is added again.
+								epr.onPointerClick -= OnRoofClicked;
+								epr.onPointerClick += OnRoofClicked;
 							}
 						}
 					}
@@ -763,6 +764,10 @@ namespace View.Rooms.BlockGridRoom
 					floorSpriteRenderers = transform.GetComponentsInChildsForObjectsWithTag<TiledSpriteRenderer>(RoomView.roomFloorTag, blocksSetup.Length).ToArray();
 				}
 			}
+		}
+
+		private void OnRoofClicked(PointerEventData ped) {
+			this.StartTransitionToRoom();
 		}
 
 		private void OnExpandBlockClicked(int blockIdx) {
