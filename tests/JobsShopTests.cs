@@ -111,6 +111,11 @@ namespace Game.Tests
                 GameRun.Click("/_GUIRoot/storage/items/item0/delete");
                 Assert.Equal("x16", GameRun.Text("/_GUIRoot/storage/items/item0/count"));
                 Assert.Equal("19/20", GameRun.Text("/_GUIRoot/storage/capacity"));
+                // A kind new to the storage comes in while the window is open: its row follows the others.
+                Assert.True(profile.AddResource(ResourceType.Expand_02, 1, null));
+                GameRun.Click("/_GUIRoot/storage/items/item0/delete");
+                Assert.Equal("x15", GameRun.Text("/_GUIRoot/storage/items/item0/count"));
+                Assert.Equal("x1", GameRun.Text("/_GUIRoot/storage/items/item3/count"));
                 GameRun.Click("/_GUIRoot/storage/btnClose");
 
                 // The daily bonus brings a resource too many: the storage warns and offers its upgrade.

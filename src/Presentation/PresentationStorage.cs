@@ -194,6 +194,8 @@ namespace Presentation
 			if (tmpItems == null) {
 				tmpItems = items;
 			} else {
+				// Kinds that came in while the window is open get their rows after the others.
+				tmpItems.AddRange(items.FindAll(x => !tmpItems.Exists(t => t.id == x.id)));
 				// Removes zero-count entries one at a time until the snapshot matches the logic's
 				// count; the foreach restarts after each removal because modifying a List during
 				// enumeration throws.
