@@ -437,24 +437,26 @@ namespace Presentation.Facades
                             }
                             else if (assistantState == AssistantState.WorkoutIdle)
                             {
-                                // Unlike the ExerciseComplete branch, this reads currObjective
-                                // without a null check, so it relies on a WorkoutIdle assistant
-                                // always having a current objective.
                                 var currObjective = logic.GetVisitorQuestCurrentObjectiveData(actorId);
-                                var dataAssistant = new OverheadUIDataCharacter
+                                // As in the ExerciseComplete branch, with no current objective the
+                                // WorkoutIdle assistant keeps no icon, since it was cleared above.
+                                if (currObjective != null)
                                 {
-                                    state = OverheadUIDataCharacter.State.Desire,
-                                    actionIcon = currObjective.exercise.icon,
-                                    level = currObjective.exercise.tier
-                                };
-                                dataAssistant.ApplyData(iconHolder.instance);
+                                    var dataAssistant = new OverheadUIDataCharacter
+                                    {
+                                        state = OverheadUIDataCharacter.State.Desire,
+                                        actionIcon = currObjective.exercise.icon,
+                                        level = currObjective.exercise.tier
+                                    };
+                                    dataAssistant.ApplyData(iconHolder.instance);
 
-                                iconHolder.instance.onClick.RemoveAllListeners();
-                                iconHolder.icon.frontIcon = true;
+                                    iconHolder.instance.onClick.RemoveAllListeners();
+                                    iconHolder.icon.frontIcon = true;
 
-                                actor.SetOverheadUIIcon(iconHolder);
+                                    actor.SetOverheadUIIcon(iconHolder);
 
-                                iconHolder.instance.onClick.AddListener(() => OnOverheadUIClickSelectCharacter(actorId));
+                                    iconHolder.instance.onClick.AddListener(() => OnOverheadUIClickSelectCharacter(actorId));
+                                }
                             }
                             else if (assistantState == AssistantState.WorkoutSentenced)
                             {
