@@ -230,6 +230,7 @@ namespace Presentation.Base
                         this.GoBackToMyView();
                     }
                 };
+            confirmWithBucks.OnCancel = onCancel;
         }
 
         public void BuyCoinsForBucks(Cost cost, Analytics.MoneyInfo info, System.Action onSuccess, System.Action onCancel = null)
