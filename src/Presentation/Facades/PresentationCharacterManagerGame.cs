@@ -141,7 +141,7 @@ namespace Presentation.Facades
         {
             base.OnDestroy();
 
-            // Mirrors the subscriptions made in Awake.
+            // Mirrors the subscriptions made in Awake and Start.
             onCharacterSelected -= OnCharacterSelected_HUDUpdate;
             onCharacterDeselected -= OnCharacterDeselected_HUDUpdate;
             onStartExercise -= OnStartExercise_HUDUpdate;
@@ -157,6 +157,11 @@ namespace Presentation.Facades
 
                 visitorPanel.OnKickRequest -= OnVisitorPanelKickSelectedVisitor;
                 visitorPanel.OnClaimRequest -= OnVisitorPanelClaimVisitorQuest;
+            }
+
+            if (gui != null)
+            {
+                gui.windows.OnWindowOpened_Callback -= OnWindowOpened;
             }
         }
 

@@ -310,7 +310,7 @@ namespace Presentation.Facades
         public void UpdateFitPoints()
         {
             // Throws if no SportClub room exists, because GetRoomOfType then returns null.
-            gui.hud.fitPointsVisible = logic.activeRoomName == clubInteractionProvider.GetRoomOfType(RoomType.SportClub).roomConductor.name;
+            gui.hud.fitPointsVisible = logic.activeRoomName == clubInteractionProvider.GetRoomOfType(RoomType.SportClub).roomConductor.roomSetupDataInfo.name;
             int fotPoints = logic.GetPlayerFitPointsCount();
 
             if (wasFitPoints < 0)

@@ -364,9 +364,8 @@ namespace Presentation.Facades
                 foreach (var kvp in resources)
                 {
                     var item = gui.levelUp.items[offsetIdx + count];
-                    // Each resource slot shows its sprite with a quantity of 1, whatever amount is
-                    // in the reward.
-                    item.SetResource(Cost.GetSprite(kvp.Key), 1);
+                    // Each resource slot shows its sprite with the amount in the reward.
+                    item.SetResource(Cost.GetSprite(kvp.Key), kvp.Value);
                     count++;
                 }
             }

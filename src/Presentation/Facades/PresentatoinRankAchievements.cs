@@ -54,7 +54,7 @@ namespace Presentation.Facades
             // expand icons illustrate the OpenSportRoom tasks.
             sportRoom = clubbase.GetRoom("SportClub").roomConductor.gameObject.GetComponent<LinearExpandRoomView>();
         }
-        public void Destroy()
+        public void OnDestroy()
         {
             gui.hq.onShowByCityClick -= OnShowByCityClickHQ;
         }
