@@ -141,7 +141,7 @@ namespace Presentation.Facades
         {
             base.OnDestroy();
 
-            // Mirrors the subscriptions made in Awake.
+            // Mirrors the subscriptions made in Awake and Start.
             onCharacterSelected -= OnCharacterSelected_HUDUpdate;
             onCharacterDeselected -= OnCharacterDeselected_HUDUpdate;
             onStartExercise -= OnStartExercise_HUDUpdate;
@@ -157,6 +157,11 @@ namespace Presentation.Facades
 
                 visitorPanel.OnKickRequest -= OnVisitorPanelKickSelectedVisitor;
                 visitorPanel.OnClaimRequest -= OnVisitorPanelClaimVisitorQuest;
+            }
+
+            if (gui != null)
+            {
+                gui.windows.OnWindowOpened_Callback -= OnWindowOpened;
             }
         }
 
@@ -437,24 +442,26 @@ namespace Presentation.Facades
                             }
                             else if (assistantState == AssistantState.WorkoutIdle)
                             {
-                                // Unlike the ExerciseComplete branch, this reads currObjective
-                                // without a null check, so it relies on a WorkoutIdle assistant
-                                // always having a current objective.
                                 var currObjective = logic.GetVisitorQuestCurrentObjectiveData(actorId);
-                                var dataAssistant = new OverheadUIDataCharacter
+                                // As in the ExerciseComplete branch, with no current objective the
+                                // WorkoutIdle assistant keeps no icon, since it was cleared above.
+                                if (currObjective != null)
                                 {
-                                    state = OverheadUIDataCharacter.State.Desire,
-                                    actionIcon = currObjective.exercise.icon,
-                                    level = currObjective.exercise.tier
-                                };
-                                dataAssistant.ApplyData(iconHolder.instance);
+                                    var dataAssistant = new OverheadUIDataCharacter
+                                    {
+                                        state = OverheadUIDataCharacter.State.Desire,
+                                        actionIcon = currObjective.exercise.icon,
+                                        level = currObjective.exercise.tier
+                                    };
+                                    dataAssistant.ApplyData(iconHolder.instance);
 
-                                iconHolder.instance.onClick.RemoveAllListeners();
-                                iconHolder.icon.frontIcon = true;
+                                    iconHolder.instance.onClick.RemoveAllListeners();
+                                    iconHolder.icon.frontIcon = true;
 
-                                actor.SetOverheadUIIcon(iconHolder);
+                                    actor.SetOverheadUIIcon(iconHolder);
 
-                                iconHolder.instance.onClick.AddListener(() => OnOverheadUIClickSelectCharacter(actorId));
+                                    iconHolder.instance.onClick.AddListener(() => OnOverheadUIClickSelectCharacter(actorId));
+                                }
                             }
                             else if (assistantState == AssistantState.WorkoutSentenced)
                             {
