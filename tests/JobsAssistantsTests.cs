@@ -38,12 +38,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A tap on the person's figure in the club.
+        /// A tap on the person's figure in the club, once the person has walked in.
         /// </summary>
         static void ClickPerson(GameRun run, int id)
         {
             Transform actor = null;
-            Assert.True(run.RunUntil(() => (actor = GameObject.Find("/Club").transform.Cast<Transform>().FirstOrDefault(t => t.name.StartsWith("C:" + id + " "))) != null));
+            Assert.True(run.RunUntil(() => Game().personManager.GetPerson(id).data.isSelectable
+                && (actor = GameObject.Find("/Club").transform.Cast<Transform>().FirstOrDefault(t => t.name.StartsWith("C:" + id + " "))) != null));
             Assert.True(EngineHost.Click(actor.gameObject));
         }
 

@@ -117,6 +117,11 @@ namespace Game.Tests
             try
             {
                 int capacity = Core.roomManager.roomCapacity.GetStyleCapacity("Club");
+                // A new visitor walks in to the lobby before it takes work.
+                Assert.True(run.RunUntil(() => Core.quests.visitorQuests.quests.Count > 0));
+                var first = Core.personManager.GetPerson(Core.quests.visitorQuests.quests[0].visitorId);
+                Assert.Equal(PersonState.Entering, first.data.state);
+                Assert.False(first.canSetTask);
                 Assert.True(run.RunUntil(() => Core.quests.visitorQuests.quests.Count == capacity
                     && Core.quests.visitorQuests.quests.All(q => Core.personManager.GetPerson(q.visitorId).data.state == PersonState.Idle)));
                 Assert.Equal(capacity + "/" + capacity, GameRun.Text("/_GUIRoot/hud/btnVisitorQuests/counter"));

@@ -248,7 +248,8 @@ namespace Game.Tests
                 Assert.True(run.RunUntil(() => run.Started));
                 Transform visitor = null;
                 Assert.True(run.RunUntil(() => (visitor = GameObject.Find("/Club").transform.Cast<Transform>()
-                    .FirstOrDefault(c => c.name.StartsWith("C:") && Core().quests.GetVisitorQuest(int.Parse(c.name.Substring(2).Split(' ')[0])) != null)) != null));
+                    .FirstOrDefault(c => c.name.StartsWith("C:") && Core().quests.GetVisitorQuest(int.Parse(c.name.Substring(2).Split(' ')[0])) != null
+                        && Core().personManager.GetPerson(int.Parse(c.name.Substring(2).Split(' ')[0])).data.isSelectable)) != null));
                 GameRun.Click("/_GUIRoot/hud/btnVisitorQuests");
                 Assert.Equal("0/1", GameRun.Text("/_GUIRoot/visitorQuests/items/item0/objectives"));
                 Assert.True(int.Parse(GameRun.Text("/_GUIRoot/visitorQuests/items/item0/rewardCoins")) > 0);

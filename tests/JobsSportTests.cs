@@ -238,6 +238,9 @@ namespace Game.Tests
                 Click("/SportLaneQuestBoard");
                 Click("/_GUIRoot/sportLaneQuest/btnHelp");
                 Assert.Equal("1/1", GameRun.Text("/_GUIRoot/sportLaneQuest/objectives/item0/objectiveCount"));
+                // The event has its sportsman now: help brings no one more.
+                Click("/_GUIRoot/sportLaneQuest/btnHelp");
+                Assert.Equal(1, Core.sportsmen.GetSportsmanCount(SportsmanType.Sportsman_1, null));
                 int coins = Core.playerProfile.coins;
                 Click("/_GUIRoot/sportLaneQuest/btnClaim");
                 Assert.Equal(coins + 80, Core.playerProfile.coins);

@@ -440,6 +440,9 @@ namespace Logic.Characters
 				Action<Task> action =
 					delegate(Task task)
 					{
+						// Entering ends here, unless the person was sent away meanwhile.
+						if (task.person.state == PersonState.Entering)
+							personManager.SetCharacterState(task.person, PersonState.Idle);
 						StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Send(task.person);
 					};
 
@@ -460,10 +463,6 @@ namespace Logic.Characters
 				// set already.
 				StaticEvent<CharacterEnteredRoomEvent.Delegate, Person>.Send(this.task.person);
 			}
-
-			// Both branches end with the state set to Idle, so the Entering state set above lasts
-			// only during this call.
-			personManager.SetCharacterState(this, PersonState.Idle);
 		}
 
 		protected virtual void Leave()

@@ -26,9 +26,9 @@ namespace Logic.Facades
 
         private void OnDestroy()
         {
-            // Unsubscribes only what TryToSubscribeToSocialLoginEvents added, under the same
-            // game-mode check, so the handler never outlives this component.
-            if (subscribed && PersistentCore.gameMode == GameMode.AssistantsGame)
+            // Unsubscribes only what TryToSubscribeToSocialLoginEvents added, whatever the game
+            // mode is by now, so the handler never outlives this component.
+            if (subscribed)
             {
                 PersistentCore.instance.socialManager.onLoginStateChanged -= OnSocialNetworkLoginStateChanged;
                 subscribed = false;

@@ -476,7 +476,7 @@ namespace Logic.Facades
         {
             var moneyInfo = new Analytics.MoneyInfo("SportResource", item.name);
             // Money is spent before the resource is added; if AddResource then fails, the spent
-            // cost is not returned, only logged.
+            // cost is given back and the failure logged.
             if (gameCore.playerProfile.SpendMoney(item.cost, moneyInfo))
             {
                 // Adds exactly one unit; forceBuySportResource is true during any tutorial.
@@ -487,7 +487,10 @@ namespace Logic.Facades
                     return true;
                 }
                 else
+                {
+                    gameCore.playerProfile.AddReward(item.cost, moneyInfo, false);
                     UnityEngine.Debug.LogError("Can't add buyed resource " + item.id + " to storage");
+                }
             }
 
             return false;

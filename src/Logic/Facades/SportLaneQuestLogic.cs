@@ -308,11 +308,11 @@ namespace Logic.Facades
 					int sportsmanCount = manager.GetSportsmanCount(new SportsmanType?(current.sportsmanType), this.gameCore.roomManager.GetRoomNameOfType(RoomType.SportClub), new PersonState[]
 					{
 						PersonState.Idle,
+						PersonState.Entering,
 						PersonState.ExerciseComplete
 					});
-					// Picks the first objective whose club sportsmen count is at or below its
-					// goal, including one exactly met.
-					if (sportsmanCount - current.iterationsGoal <= 0)
+					// Picks the first objective whose club sportsmen count is below its goal.
+					if (sportsmanCount - current.iterationsGoal < 0)
 					{
 						sportObjectiveLogic = current;
 						break;

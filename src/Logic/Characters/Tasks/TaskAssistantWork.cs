@@ -29,6 +29,8 @@ namespace Logic.Characters.Tasks
         protected override bool isInterruptable => true;
 
         protected override bool OnStart() {
+            // Deactivation clears assistant; a reactivated task takes it back.
+            assistant = (PersonAssistant)person;
             person.idleType = Person.IdleType.Idle;
             return true;
         }
