@@ -325,9 +325,9 @@ namespace Logic
 					if (gameCore.equipmentManager != null && gameCore.equipmentManager.equipment != null)
 					{
 						// Sport-subtype items and items being repaired count as now, so only other
-						// items still assembling can produce a later time. Max throws on an empty
-						// collection, and the catch below would then absorb it.
-						var maxEquipAssemblyTime = gameCore.equipmentManager.equipment.Max(e => e.Value.data.estateType.itemType != Data.Estate.EstateType.Subtype.Sport && !e.Value.data.isRepairing ? e.Value.data.assemblyEndTime : System.DateTime.UtcNow);
+						// items still assembling can produce a later time. With no equipment this
+						// is now too.
+						var maxEquipAssemblyTime = gameCore.equipmentManager.equipment.Count == 0 ? System.DateTime.UtcNow : gameCore.equipmentManager.equipment.Max(e => e.Value.data.estateType.itemType != Data.Estate.EstateType.Subtype.Sport && !e.Value.data.isRepairing ? e.Value.data.assemblyEndTime : System.DateTime.UtcNow);
 						if (maxEquipAssemblyTime > System.DateTime.UtcNow)
 						{
 							SetEquipAssemblyNotification(maxEquipAssemblyTime - System.DateTime.UtcNow);
@@ -347,9 +347,8 @@ namespace Logic
 
 					if (gameCore.shopUltimate != null && gameCore.shopUltimate.itemsSportResources != null)
 					{
-						// Max throws if itemsSportResources is empty. Items without a timer count
-						// as 0.
-						var maxSportResourceCooldownTime = gameCore.shopUltimate.itemsSportResources.Max(res => gameCore.shopUltimate.GetTimeForItem(res)?.secondsToFinish ?? 0f);
+						// Items without a timer count as 0, and so does an empty list.
+						var maxSportResourceCooldownTime = gameCore.shopUltimate.itemsSportResources.Count > 0 ? gameCore.shopUltimate.itemsSportResources.Max(res => gameCore.shopUltimate.GetTimeForItem(res)?.secondsToFinish ?? 0f) : 0f;
 						if (maxSportResourceCooldownTime > 0)
 						{
 							SetResourceCooldownFinishNotification(System.TimeSpan.FromSeconds(maxSportResourceCooldownTime));

@@ -209,8 +209,7 @@ namespace Logic.Estate
 
 				if (!abort)
 				{
-                    // This sends the start-pending event, not the cancel event.
-                    global::Core.EventSystem.StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Equipment>.Send(this);
+                    global::Core.EventSystem.StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Equipment>.Send(this);
 				}
 			}
 		}
@@ -443,10 +442,7 @@ namespace Logic.Estate
 		public delegate void Delegate(Estate.Equipment equipment);
 	}
 	
-	/// <summary>
-	/// The base type uses the start-pending delegate and not this class's own Delegate.
-	/// </summary>
-	public class EquipmentCancelPendingExerciseEvent : global::Core.EventSystem.StaticEvent<EquipmentStartPendingExerciseEvent.Delegate, Estate.Equipment>
+	public class EquipmentCancelPendingExerciseEvent : global::Core.EventSystem.StaticEvent<EquipmentCancelPendingExerciseEvent.Delegate, Estate.Equipment>
 	{
 		public delegate void Delegate(Estate.Equipment equipment);
 	}

@@ -143,10 +143,12 @@ public class LogicCharacterManagerGame : LogicCharacterManagerBase
 		if (currentSelectionId != PersonData.InvalidId)
 			persons.TryGetValue(currentSelectionId, out currentPerson);
 
-		// Passing InvalidId clears the selection and always returns true, without sending a
-		// deselect event.
+		// Passing InvalidId clears the selection and always returns true; the person it was on
+		// gets the deselect event.
 		if (id == PersonData.InvalidId)
 		{
+			if (currentPerson != null)
+				DoDeselectIfSelected(currentPerson);
 			selectedCharacterId_ = PersonData.InvalidId;
 		}
 		else if (currentSelectionId == PersonData.InvalidId || id != selectedCharacterId_)

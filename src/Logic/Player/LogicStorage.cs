@@ -119,9 +119,11 @@ namespace Logic.Player
 					data.Add(id, value);
 				else
 				{
-					// Adds only what fits, for example 7 free capacity at cost 2 adds 3 items; the
-					// method still returns true and analytics still get the full requested value.
-					data.Add(id, UnityEngine.Mathf.FloorToInt(availableCapacity * (1f / resourceBalance.capacityCost)));
+					// Adds only what fits, for example 7 free capacity at cost 2 adds 3 items, and
+					// analytics get that count; when not one item fits, nothing is added.
+					value = UnityEngine.Mathf.FloorToInt(availableCapacity * (1f / resourceBalance.capacityCost));
+					if (value == 0) return false;
+					data.Add(id, value);
 					UnityEngine.Debug.LogWarning("Added resource partially");
 				}
 			}
@@ -178,6 +180,9 @@ namespace Logic.Player
 
 			if (info != null)
 				PersistentCore.instance.analytics.SpendMoneyEvent(analyticsString, count, info.itemType, info.itemId);
+
+			StorageUpdatedEvent.Send(countTotal, capacity, capacityRatio);
+			onStorageUpdated?.Invoke(countTotal, capacity, capacityRatio, data.haveNewItem);
 
 			return true;
 		}

@@ -79,8 +79,7 @@ namespace Logic.Characters.Tasks
 						break;
                     case 2:	// Look for someone to interact with and begin an conversation
 						var persons = person.personManager.persons;
-						// The loop does not stop at the first match, so several interactions may
-						// be queued in one frame.
+						// The loop stops at the first match, so one interaction is queued at a time.
 						foreach (var occupant in persons.Values)
 							if (!ReferenceEquals(occupant, person) && occupant.canSetTask && TaskInteraction.IsInteractionPossible(person, occupant) && occupant.idleType == Person.IdleType.Idle)
 							{
@@ -88,6 +87,7 @@ namespace Logic.Characters.Tasks
 								// lasts longer than zero seconds.
 								AddTask(new TaskInteraction(person, occupant, AnimationSocial.Dialog_Random, UnityEngine.Random.Range(Math.Max(Mathf.Epsilon, idleSettings.idleInteractionMinEmoteTime), idleSettings.idleInteractionMaxEmoteTime)));
 								timeIdleNoSelect = idleSettings.timeIdleUnselectedToDoSomething - idleSettings.timeIdleUnselectedToDoNextAction;
+								break;
 							}
 						break;
 					}
