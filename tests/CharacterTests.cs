@@ -17,8 +17,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// The character manager's rules: state changes, sportsmen leaving, a killed person leaving the
-    /// save, sportsmen restored from it. Each test builds the logic object as the game-mode prefab
-    /// holds it, on a new game, with the shipped tables.
+    /// save, sportsmen restored from it, idle people chatting (after time away too). Each test
+    /// builds the logic object as the game-mode prefab holds it, on a new game, with the shipped
+    /// tables.
     /// </summary>
     [Collection("Engine")]
     public class CharacterTests : IDisposable
@@ -118,6 +119,59 @@ namespace Game.Tests
             Assert.Equal("SportClub", restoredSportsman.roomName);
             Assert.Null(restored.GetPerson(preview));
             Assert.Equal(1, restored.sportsmenCapacityLevel);
+        }
+
+        [Fact]
+        public void IdlePeopleChatAndAfterTimeAwayOnlyWithPeopleAlreadyBack()
+        {
+            var born = new List<int>();
+            var walks = new List<string>();
+            Action<int, bool> arrive = null;
+            Action<Person, bool, Data.Room.CharacterDestination> onBirth = (p, restored, at) => born.Add(p.id);
+            Action<Person, Data.Room.CharacterDestination, bool, int, Action<int, bool>> onMove = (p, to, run, priority, done) =>
+            {
+                // A walk to a person who is not back in the world yet never arrives.
+                walks.Add(p.name + " to " + characters.GetPerson(to.characterId).name + (born.Contains(to.characterId) ? "" : " before she is back"));
+                arrive = done;
+            };
+            StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Event += onBirth;
+            StaticEvent<MoveCharacterEvent.Delegate, Person, Data.Room.CharacterDestination, bool, int, Action<int, bool>>.Event += onMove;
+            try
+            {
+                characters.idleSettings.idleGreetingEmoteChancePerSecond = 0f;
+                characters.idleSettings.idleWalkChancePerSecond = 0f;
+                var ann = characters.GetPerson(characters.CreateSportsman(SportsmanType.Sportsman_0, PersonAppearance.Gender.Female, "Ann", false));
+                var bea = characters.GetPerson(characters.CreateSportsman(SportsmanType.Sportsman_0, PersonAppearance.Gender.Female, "Bea", false));
+                ann.data.position = new Data.Room.RoomCoordinates(1, 1);
+                bea.data.position = new Data.Room.RoomCoordinates(2, 2);
+
+                // Idle long enough, Ann walks to Bea; once there both chat until the emote time is over.
+                ann.UpdateTask(20f);
+                Assert.Equal(new[] { "Ann to Bea" }, walks);
+                arrive(ann.id, true);
+                Assert.Equal(Person.IdleType.IdleInteraction, bea.idleType);
+                ann.UpdateTask(characters.idleSettings.idleInteractionMaxEmoteTime);
+                Assert.Equal(Person.IdleType.Idle, ann.idleType);
+                Assert.Equal(Person.IdleType.Idle, bea.idleType);
+
+                // An hour away: both come back idle, and Ann walks to Bea once Bea is back too.
+                fixture.saveGame.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
+                fixture.saveGame.TrySave();
+                var file = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, "save.json");
+                var save = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(file));
+                save["saveTime"] = DateTime.UtcNow.AddHours(-1).ToString("o");
+                System.IO.File.WriteAllText(file, save.ToString());
+                born.Clear();
+                walks.Clear();
+                Assert.Equal(SaveGame.LoadResult.Success, fixture.saveGame.Load(false, false, null));
+                Assert.Equal(new[] { ann.id, bea.id }, born);
+                Assert.Equal(new[] { "Ann to Bea" }, walks);
+            }
+            finally
+            {
+                StaticEvent<CharacterBirthEvent.Delegate, Person, bool, Data.Room.CharacterDestination>.Event -= onBirth;
+                StaticEvent<MoveCharacterEvent.Delegate, Person, Data.Room.CharacterDestination, bool, int, Action<int, bool>>.Event -= onMove;
+            }
         }
 
         // One frame of the character manager: every person's tasks, then the removal of the

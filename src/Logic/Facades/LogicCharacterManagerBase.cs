@@ -622,8 +622,12 @@ namespace Logic.Facades
 
         public virtual void OnPostLoad(TimeSpan timePassedSinceSave)
         {
+            // Every person is back in the world before any spends the time away, so no task walks
+            // to a person whose actor is not created yet.
             foreach (Person person in persons.Values.ToArray())
-                person.OnPostLoad(timePassedSinceSave);
+                person.OnPostLoad(TimeSpan.Zero);
+            foreach (Person person in persons.Values.ToArray())
+                person.UpdateTask((float)timePassedSinceSave.TotalSeconds);
         }
 
         public void OnLoadSkipped()

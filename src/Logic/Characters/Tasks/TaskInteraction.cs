@@ -43,8 +43,9 @@ namespace Logic.Characters.Tasks
 				Person person = this.person.personManager.GetPerson(otherPersonId);
 				if (person != null)
 				{
-					// Both must still be plain Idle; the partner is only claimed after arrival.
-					if (IsInteractionPossible(this.person, person) && this.person.idleType == Person.IdleType.Idle && person.idleType == Person.IdleType.Idle)
+					// This person is in the IdleInteraction state its constructor set and the partner
+					// still plain Idle; the partner is only claimed after arrival.
+					if (IsInteractionPossible(this.person, person) && this.person.idleType == Person.IdleType.IdleInteraction && person.idleType == Person.IdleType.Idle)
 					{
 						walking = true;
 						// Walks to the partner with priority delta -1; no emote time passes while
