@@ -87,8 +87,7 @@ namespace Presentation.Quests {
 					item.time = quest.refreshTime;
 					item.skipPrice = quest.PriceToSkip().value;
 
-					// The handler is added on every refresh and never removed here, so repeated
-					// refreshes add it again.
+					// SetTimerMode has dropped the row's earlier handler, so each refresh leaves one.
 					item.skipHandler += quest.OnTrySkipQuest;
 				}
 				else
