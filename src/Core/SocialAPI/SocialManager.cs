@@ -42,67 +42,67 @@ namespace Core.SocialAPI
 
 		SocialNetworkState ISocialManager.GetNetworkState(SocialNetwork networkId)
 		{
-			return GetSocilalNetwork(networkId).GetNetworkState();
+			return GetSocialNetwork(networkId).GetNetworkState();
 		}
 
 		void ISocialManager.TryLogin(SocialNetwork networkId, OnLoginComplete onComplete)
 		{
-			GetSocilalNetwork(networkId).TryLogin(onComplete);
+			GetSocialNetwork(networkId).TryLogin(onComplete);
 		}
 
 		void ISocialManager.Logout(SocialNetwork networkId)
 		{
-			GetSocilalNetwork(networkId).Logout();
+			GetSocialNetwork(networkId).Logout();
 		}
 
 		UserData ISocialManager.GetSelfUserData(SocialNetwork networkId, bool emailIsOptional)
 		{
-			return GetSocilalNetwork(networkId).GetSelfUserData(emailIsOptional);
+			return GetSocialNetwork(networkId).GetSelfUserData(emailIsOptional);
 		}
 
 		void ISocialManager.GetFriends(SocialNetwork networkId, OnGetFriendsComplete onComplete)
 		{
-			GetSocilalNetwork(networkId).GetFriends(onComplete);
+			GetSocialNetwork(networkId).GetFriends(onComplete);
 		}
 
 		void ISocialManager.GetAvatarPicture(SocialNetwork networkId, string userId, OnGetFriendAvatarImageComplete onComplete)
 		{
-			GetSocilalNetwork(networkId).GetAvatarPicture(userId, onComplete);
+			GetSocialNetwork(networkId).GetAvatarPicture(userId, onComplete);
 		}
 
 		void ISocialManager.ShowInviteDialog(SocialNetwork networkId)
 		{
-			GetSocilalNetwork(networkId).ShowInviteDialog();
+			GetSocialNetwork(networkId).ShowInviteDialog();
 		}
 
 		void ISocialManager.ShowAchievementsWindow(SocialNetwork networkId)
 		{
-			GetSocilalNetwork(networkId).ShowAchievementsWindow();
+			GetSocialNetwork(networkId).ShowAchievementsWindow();
 		}
 
 		void ISocialManager.ReportAchievement(SocialNetwork networkId, string achievementId, float progress)
 		{
-			GetSocilalNetwork(networkId).ReportAchievement(achievementId, progress);
+			GetSocialNetwork(networkId).ReportAchievement(achievementId, progress);
 		}
 
 		void ISocialManager.ReportScore(SocialNetwork networkId, long score, string leaderboardId)
 		{
-			GetSocilalNetwork(networkId).ReportScore(score, leaderboardId);
+			GetSocialNetwork(networkId).ReportScore(score, leaderboardId);
 		}
 
 		void ISocialManager.ReportScore(SocialNetwork networkId, long score, string leaderboardId, int context)
 		{
-			GetSocilalNetwork(networkId).ReportScore(score, leaderboardId, context);
+			GetSocialNetwork(networkId).ReportScore(score, leaderboardId, context);
 		}
 
 		void ISocialManager.ShowLeaderboardWindow(SocialNetwork networkId, LeaderboardTimeRange timeRange)
 		{
-			GetSocilalNetwork(networkId).ShowLeaderboardWindow(timeRange);
+			GetSocialNetwork(networkId).ShowLeaderboardWindow(timeRange);
 		}
 
 		void ISocialManager.ShowLeaderboardWindow(SocialNetwork networkId, string leaderboardId, LeaderboardTimeRange timeRange)
 		{
-			GetSocilalNetwork(networkId).ShowLeaderboardWindow(leaderboardId, timeRange);
+			GetSocialNetwork(networkId).ShowLeaderboardWindow(leaderboardId, timeRange);
 		}
 
 		#endregion
@@ -111,7 +111,7 @@ namespace Core.SocialAPI
 		/// Returns null for an unsupported network, so each forwarding call throws a
 		/// NullReferenceException; Array.Find throws ArgumentNullException if networks is null.
 		/// </summary>
-		private ISocialNetwork GetSocilalNetwork(SocialNetwork network)
+		private ISocialNetwork GetSocialNetwork(SocialNetwork network)
 		{
 			return Array.Find(networks, n => n.networkType == network);
 		}
