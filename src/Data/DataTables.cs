@@ -93,7 +93,7 @@ namespace Data
 			else Debug.LogErrorFormat("Failed to parse person's last names  data file \"{0}\".", ResourcePaths.BalanceTables.personLastNames);
 			
 			sportResources = ParserCSV.ParseToArray<SportResourceData>(ResourcePaths.BalanceTables.sportResourceData);
-			sportEquipment = ParserCSV.ParseToArray<SportEduipData>(ResourcePaths.BalanceTables.sportEquipData);
+			sportEquipment = ParserCSV.ParseToArray<SportEquipData>(ResourcePaths.BalanceTables.sportEquipData);
 			sportExercises = ParserCSV.ParseToArray<SportExercise>(ResourcePaths.BalanceTables.sportExercises);
 			sportsmen = ParserCSV.ParseToDictionary<SportsmanType, SportsmanData>(ResourcePaths.BalanceTables.sportsmen, "id");
 			sportsmenStorageCapacity = ParserCSV.ParseToArray<SportsmenStorageCapacity>(ResourcePaths.BalanceTables.sportsmenStorageCapacity);
@@ -144,7 +144,7 @@ namespace Data
 		public Dictionary<int, PersonName> personLastNamesFemale { get; private set; }
 		public Dictionary<string, IAPEntryData> iapEntries { get; private set; }
 		public SportResourceData[] sportResources { get; private set; }
-		public SportEduipData[] sportEquipment { get; private set; }
+		public SportEquipData[] sportEquipment { get; private set; }
 		public SportExercise[] sportExercises { get; private set; }
 		public Dictionary<SportsmanType,SportsmanData> sportsmen { get; private set; }
 		public SportsmenStorageCapacity[] sportsmenStorageCapacity { get; private set; }

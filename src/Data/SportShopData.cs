@@ -20,7 +20,7 @@ namespace Data
 		{
 		}
 
-		public SportEduipData[] trainersItems
+		public SportEquipData[] trainersItems
 		{
 			get
 			{

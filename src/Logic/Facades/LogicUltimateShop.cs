@@ -261,7 +261,7 @@ namespace Logic.Facades
             for (int i = 0; i < equipment.Length; i++)
             {
                 UltimateShopItemData item = new UltimateShopItemData();
-                SportEduipData eq = equipment[i];
+                SportEquipData eq = equipment[i];
                 item.name = Loc.Get(eq.name);
                 item.id = eq.id;
                 item.cost = eq.cost;

@@ -7,7 +7,7 @@ namespace Data
     /// sport club stage it needs. The price comes from price, price_type ("Coins" or bucks) and
     /// level.
     /// </summary>
-    public class SportEduipData
+    public class SportEquipData
     {
         public int id;
         public string name;
