@@ -119,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void AnObjectiveStopsAtItsGoal()
         {
-            var data = new VisitorQuestObjectiveData { type = VisitorQuestType.Stats, exerciseType = ExersiseType.Cardio, iterationsGoal = 3 };
+            var data = new VisitorQuestObjectiveData { type = VisitorQuestType.Stats, exerciseType = ExerciseType.Cardio, iterationsGoal = 3 };
             var objective = new VisitorQuestObjectiveLogic(data);
             var reached = 0;
             objective.OnObjectiveCompletedCallback = o => reached++;

@@ -9,10 +9,10 @@ namespace Data
     }
 
     /// <summary>
-    /// Unknown is last, with value 4, so a default-initialised ExersiseType reads as Cardio, not
+    /// Unknown is last, with value 4, so a default-initialised ExerciseType reads as Cardio, not
     /// Unknown.
     /// </summary>
-    public enum ExersiseType
+    public enum ExerciseType
     {
         Cardio,
         Torso,

@@ -14,14 +14,14 @@ namespace Data
         public int legs;
 
         /// <summary>
-        /// One stat and its value; statIndex is the stat's ExersiseType as a number.
+        /// One stat and its value; statIndex is the stat's ExerciseType as a number.
         /// </summary>
         public struct SortedStat
         {
             public int statIndex;
             public int statValue;
 
-            public SortedStat(ExersiseType stat, int value)
+            public SortedStat(ExerciseType stat, int value)
             {
                 statIndex = (int)stat;
                 statValue = value;
@@ -36,10 +36,10 @@ namespace Data
         {
             List<SortedStat> all = new List<SortedStat>
             {
-                new SortedStat(ExersiseType.Torso, torso),
-                new SortedStat(ExersiseType.Cardio, cardio),
-                new SortedStat(ExersiseType.Arms, arms),
-                new SortedStat(ExersiseType.Legs, legs),
+                new SortedStat(ExerciseType.Torso, torso),
+                new SortedStat(ExerciseType.Cardio, cardio),
+                new SortedStat(ExerciseType.Arms, arms),
+                new SortedStat(ExerciseType.Legs, legs),
             };
             return all.OrderByDescending(stat => stat.statValue).ToList();
         }

@@ -18,7 +18,7 @@ namespace Data.Quests
         public int iterationsGoal = 1;
 
         /// <summary>
-        /// The exercise tier (ExerciseTier) or the stat as an ExersiseType number (Stats).
+        /// The exercise tier (ExerciseTier) or the stat as an ExerciseType number (Stats).
         /// </summary>
         [JsonProperty]
         public int relatedId;

@@ -12,7 +12,7 @@ namespace Data.Quests {
         public int accumulatedExperienceReward = 0;
         public int accumulatedCoinsReward = 0;
 
-        public ExersiseType exerciseType;
+        public ExerciseType exerciseType;
         public Exercise exercise;
         public Logic.Quests.QuestRewardType rewardType;
         public int equipmentUpgradeLevel;

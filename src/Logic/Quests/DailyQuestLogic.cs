@@ -98,7 +98,7 @@ namespace Logic.Quests
                         subject = relatedId.ToString();
                         break;
                     case DailyQuestType.Stats:
-                        subject = ((ExersiseType)relatedId).ToString();
+                        subject = ((ExerciseType)relatedId).ToString();
                         break;
                 }
                 return Loc.Get("dailyQuestDescription_" + dailyQuestType, iterationsGoal, subject);

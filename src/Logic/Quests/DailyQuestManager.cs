@@ -180,7 +180,7 @@ namespace Logic.Quests
             }
         }
 
-        public void OnStatisticsUpdated_StatsUp(ExersiseType stat, int points)
+        public void OnStatisticsUpdated_StatsUp(ExerciseType stat, int points)
         {
             foreach (DailyQuestLogic quest in ActiveQuests())
             {
@@ -353,7 +353,7 @@ namespace Logic.Quests
 
             // A quest about an exercise or machine that cannot be had becomes a plain count.
             if ((kind == DailyQuestType.Exercise && data.exercise == null) || (kind == DailyQuestType.Equipment && data.equipment == null)
-                || (kind == DailyQuestType.Stats && data.relatedId == (int)ExersiseType.Unknown))
+                || (kind == DailyQuestType.Stats && data.relatedId == (int)ExerciseType.Unknown))
             {
                 data.dailyQuestType = DailyQuestType.ExerciseTotal;
                 data.iterationsGoal = 5 + level / 2;

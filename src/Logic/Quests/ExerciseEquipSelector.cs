@@ -38,7 +38,7 @@ namespace Logic.Quests
 
         static List<RandomEquipItem> equipmentRelevancy = new List<RandomEquipItem>();
         static List<Data.Estate.EstateType> equipmentAvailable = new List<EstateType>();
-        static List<Data.ExersiseType> availableExerciseTypes = new List<ExersiseType>();
+        static List<Data.ExerciseType> availableExerciseTypes = new List<ExerciseType>();
         static int equipmentAvailableLevel;
 
         public delegate Boolean Relevancy(Data.Estate.EstateType equip);
@@ -187,14 +187,14 @@ namespace Logic.Quests
             if (Data.DataTables.instance == null || Data.DataTables.instance.exercises.Count == 0)
                 Debug.LogError("ExerciseEquipSelector used before initializaion");
 
-            Dictionary<ExersiseType, bool> availableTypes = new Dictionary<ExersiseType, bool>();
+            Dictionary<ExerciseType, bool> availableTypes = new Dictionary<ExerciseType, bool>();
 
             availableExerciseTypes.Clear();
 
-            availableTypes.Add(ExersiseType.Torso, false);
-            availableTypes.Add(ExersiseType.Cardio, false);
-            availableTypes.Add(ExersiseType.Arms, false);
-            availableTypes.Add(ExersiseType.Legs, false);
+            availableTypes.Add(ExerciseType.Torso, false);
+            availableTypes.Add(ExerciseType.Cardio, false);
+            availableTypes.Add(ExerciseType.Arms, false);
+            availableTypes.Add(ExerciseType.Legs, false);
 
             foreach (var pair in DataTables.instance.exercises)
             {
@@ -203,10 +203,10 @@ namespace Logic.Quests
                 {
                     // A type counts as available if any reachable equipment has a positive stat
                     // for it. The types are added in Torso, Cardio, Arms, Legs insertion order.
-                    if (ex.equipment.stats.arms > 0) availableTypes[ExersiseType.Arms] = true;
-                    if (ex.equipment.stats.cardio > 0) availableTypes[ExersiseType.Cardio] = true;
-                    if (ex.equipment.stats.legs > 0) availableTypes[ExersiseType.Legs] = true;
-                    if (ex.equipment.stats.torso > 0) availableTypes[ExersiseType.Torso] = true;
+                    if (ex.equipment.stats.arms > 0) availableTypes[ExerciseType.Arms] = true;
+                    if (ex.equipment.stats.cardio > 0) availableTypes[ExerciseType.Cardio] = true;
+                    if (ex.equipment.stats.legs > 0) availableTypes[ExerciseType.Legs] = true;
+                    if (ex.equipment.stats.torso > 0) availableTypes[ExerciseType.Torso] = true;
                 }
             }
 
@@ -262,7 +262,7 @@ namespace Logic.Quests
             return equipmentAvailable[rand];
         }
 
-        public static ExersiseType RandomExerciseType(IGameCore gameCore)
+        public static ExerciseType RandomExerciseType(IGameCore gameCore)
         {
             if (availableExerciseTypes.Count == 0)
                 UpdateAvailableExercises(gameCore);
@@ -271,7 +271,7 @@ namespace Logic.Quests
             if (availableExerciseTypes.Count == 0)
             {
                 Debug.LogError("FATAL ERROR: no available exercise type to select");
-                return ExersiseType.Unknown;
+                return ExerciseType.Unknown;
             }
 
             if (availableExerciseTypes.Count == 1)

@@ -25,7 +25,7 @@ namespace Logic.Quests
             get { return data.exercise; }
         }
 
-        public ExersiseType exerciseType
+        public ExerciseType exerciseType
         {
             get { return data.exerciseType; }
         }
@@ -99,17 +99,17 @@ namespace Logic.Quests
             return true;
         }
 
-        public static int StatPoints(Stats stats, ExersiseType statType)
+        public static int StatPoints(Stats stats, ExerciseType statType)
         {
             switch (statType)
             {
-                case ExersiseType.Cardio:
+                case ExerciseType.Cardio:
                     return stats.cardio;
-                case ExersiseType.Torso:
+                case ExerciseType.Torso:
                     return stats.torso;
-                case ExersiseType.Arms:
+                case ExerciseType.Arms:
                     return stats.arms;
-                case ExersiseType.Legs:
+                case ExerciseType.Legs:
                     return stats.legs;
                 default:
                     return 0;

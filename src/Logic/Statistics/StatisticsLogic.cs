@@ -15,7 +15,7 @@ namespace Logic.Statistics
         public event Action<Person, Exercise> OnStatisticsUpdated_EndExercise;
 
         /// <summary>(stat, points) for each stat a finished exercise raised.</summary>
-        public event Action<ExersiseType, int> OnStatisticsUpdated_StatsUp;
+        public event Action<ExerciseType, int> OnStatisticsUpdated_StatsUp;
 
         public event Action<QuestType> OnStatisticsUpdated_QuestCompleted;
 
@@ -43,13 +43,13 @@ namespace Logic.Statistics
             if (OnStatisticsUpdated_EndExercise != null)
                 OnStatisticsUpdated_EndExercise(person, exercise);
 
-            ReportStat(ExersiseType.Cardio, exercise.stats.cardio);
-            ReportStat(ExersiseType.Torso, exercise.stats.torso);
-            ReportStat(ExersiseType.Arms, exercise.stats.arms);
-            ReportStat(ExersiseType.Legs, exercise.stats.legs);
+            ReportStat(ExerciseType.Cardio, exercise.stats.cardio);
+            ReportStat(ExerciseType.Torso, exercise.stats.torso);
+            ReportStat(ExerciseType.Arms, exercise.stats.arms);
+            ReportStat(ExerciseType.Legs, exercise.stats.legs);
         }
 
-        void ReportStat(ExersiseType type, int points)
+        void ReportStat(ExerciseType type, int points)
         {
             if (points > 0 && OnStatisticsUpdated_StatsUp != null)
                 OnStatisticsUpdated_StatsUp(type, points);

@@ -381,16 +381,16 @@ namespace Presentation.Facades
                                 {
                                     switch (visitorQuestCurrentObjective.exerciseType)
                                     {
-                                        case ExersiseType.Arms:
+                                        case ExerciseType.Arms:
                                             data.state = OverheadUIDataCharacter.State.Arms;
                                             break;
-                                        case ExersiseType.Cardio:
+                                        case ExerciseType.Cardio:
                                             data.state = OverheadUIDataCharacter.State.Cardio;
                                             break;
-                                        case ExersiseType.Legs:
+                                        case ExerciseType.Legs:
                                             data.state = OverheadUIDataCharacter.State.Legs;
                                             break;
-                                        case ExersiseType.Torso:
+                                        case ExerciseType.Torso:
                                             data.state = OverheadUIDataCharacter.State.Torso;
                                             break;
                                     }

@@ -371,7 +371,7 @@ namespace Presentation.Quests {
 
 				break;
 			case DailyQuestType.Stats:
-				var statIcon = SingletonResource<GUICollections>.instance.stateSpritesList.array[GUICollections.GetIconIdxForExerciseType((ExersiseType)quest.relatedId)];
+				var statIcon = SingletonResource<GUICollections>.instance.stateSpritesList.array[GUICollections.GetIconIdxForExerciseType((ExerciseType)quest.relatedId)];
 				view.SetActive("stats", !quest.claimed);
 				view.SetActive("attentionIcon", quest.claimed);
 				view.SetSprite("statsIcon", statIcon);

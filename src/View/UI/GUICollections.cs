@@ -30,7 +30,7 @@ namespace View.UI
             var exercises = DataTables.instance.exercises.Values;
             int exerciseIcons = exercises.Any() ? exercises.Max(e => e.icon) + 1 : 0;
             int exerciseTiers = exercises.Any() ? exercises.Max(e => e.tier) + 1 : 0;
-            var stats = Enum.GetNames(typeof(ExersiseType));
+            var stats = Enum.GetNames(typeof(ExerciseType));
 
             exerciseSpritesList = CreateSpritesList("UI/Icons/Exercises/", Enumerable.Range(0, exerciseIcons).Select(i => i.ToString()).ToArray());
             exerciseLevelSpritesList = CreateSpritesList("UI/Icons/ExerciseTiers/", Enumerable.Range(0, exerciseTiers).Select(i => i.ToString()).ToArray());
@@ -54,7 +54,7 @@ namespace View.UI
         /// <summary>
         /// Index of the exercise type's icon in stateSpritesList.
         /// </summary>
-        public static int GetIconIdxForExerciseType(ExersiseType type)
+        public static int GetIconIdxForExerciseType(ExerciseType type)
         {
             return (int)type;
         }

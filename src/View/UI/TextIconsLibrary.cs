@@ -4,7 +4,7 @@ using UnityEngine;
 namespace View.UI
 {
     /// <summary>
-    /// Small icons shown next to text: one per stat, indexed by the stat's ExersiseType value.
+    /// Small icons shown next to text: one per stat, indexed by the stat's ExerciseType value.
     /// </summary>
     [Serializable]
     public class TextIconsLibrary

@@ -79,20 +79,20 @@ namespace View.UI.OverheadUI.Data
 
         Sprite GetStatSprite()
         {
-            ExersiseType type;
+            ExerciseType type;
             switch (state)
             {
                 case State.Arms:
-                    type = ExersiseType.Arms;
+                    type = ExerciseType.Arms;
                     break;
                 case State.Cardio:
-                    type = ExersiseType.Cardio;
+                    type = ExerciseType.Cardio;
                     break;
                 case State.Legs:
-                    type = ExersiseType.Legs;
+                    type = ExerciseType.Legs;
                     break;
                 default:
-                    type = ExersiseType.Torso;
+                    type = ExerciseType.Torso;
                     break;
             }
             int idx = GUICollections.GetIconIdxForExerciseType(type);
