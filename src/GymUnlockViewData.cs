@@ -63,7 +63,7 @@ public class GymUnlockViewData
 					          needMoreCount = Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key))
 				          }
 				         into a where a.needMoreCount != 0
-				         select a.needMoreCount*Cost.RecourcePriceInFitbucks(a.resource.Key)).Sum();
+				         select a.needMoreCount*Cost.ResourcePriceInFitbucks(a.resource.Key)).Sum();
 				break;
 
 			case Cost.CostType.ResourcesAndCoins:
@@ -74,7 +74,7 @@ public class GymUnlockViewData
 							  needMoreCount = Mathf.Max(0, resource.Value - profile.storage.GetResourcesCount(resource.Key))
 						  }
 							 into a where a.needMoreCount != 0
-							 select a.needMoreCount * Cost.RecourcePriceInFitbucks(a.resource.Key)).Sum();
+							 select a.needMoreCount * Cost.ResourcePriceInFitbucks(a.resource.Key)).Sum();
 				// Coins are charged only for the missing part, converted to fitbucks.
 				if(profile.coins < unlockCost.value)
 					price += Cost.CoinsToFitBucks(unlockCost.value - profile.coins);

@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.False(profile.CanSpend(resourceCost));
             var bucksBefore = profile.fitBucks;
             Assert.True(profile.SpendMoney(resourceCost, new MoneyInfo("Test", "Resource")));
-            Assert.Equal(bucksBefore - 2 * Cost.RecourcePriceInFitbucks(ResourceType.Equip_01), profile.fitBucks);
+            Assert.Equal(bucksBefore - 2 * Cost.ResourcePriceInFitbucks(ResourceType.Equip_01), profile.fitBucks);
         }
 
         [Fact]

@@ -140,7 +140,7 @@ namespace Data
         /// <summary>
         /// Bucks for one unit of the resource, from the resource shop table.
         /// </summary>
-        public static int RecourcePriceInFitbucks(ResourceType resource)
+        public static int ResourcePriceInFitbucks(ResourceType resource)
         {
             ResourceShopInfo info;
             if (DataTables.instance.resourceShop != null && DataTables.instance.resourceShop.TryGetValue(resource, out info))

@@ -249,7 +249,7 @@ namespace Logic.Estate
 				// If the player lacks enough of the resource, the cost becomes a bucks price for
 				// that resource type; e.g. needing 5 with 3 available switches to bucks.
 				Cost finalRepairCost = ((repairCost.value > 0) && (repairCost.value > repairResourcesAvailable)) ? 
-					new Cost(Cost.CostType.BucksOnly, Cost.RecourcePriceInFitbucks(repairCost.resourceType), 1) : repairCost;
+					new Cost(Cost.CostType.BucksOnly, Cost.ResourcePriceInFitbucks(repairCost.resourceType), 1) : repairCost;
 
 				if (finalRepairCost.value <= 0 || equipmentManager.gameCore.playerProfile.SpendMoney(finalRepairCost, new Analytics.MoneyInfo("Repair", data.estateType.locNameId), false))
 				{

@@ -207,7 +207,7 @@ namespace Logic.Player
 					}
 					else
 					{
-						bucks += Cost.RecourcePriceInFitbucks(resId) * count;
+						bucks += Cost.ResourcePriceInFitbucks(resId) * count;
 					}
 					// Each short resource is appended, so a caller that reuses the list gets
 					// duplicates.

@@ -66,7 +66,7 @@ namespace Presentation.Helpers
                 .Where(a => a.resNeeded > a.a.resInStorage)
                 .Select(a => new { a, priceOn = true })
                 .Where(a => a.priceOn)
-                .Select(a => Cost.RecourcePriceInFitbucks(a.a.a.res.Key) * (a.a.resNeeded - a.a.a.resInStorage))
+                .Select(a => Cost.ResourcePriceInFitbucks(a.a.a.res.Key) * (a.a.resNeeded - a.a.a.resInStorage))
                 .Sum();
 
             // show Fitbucks price
