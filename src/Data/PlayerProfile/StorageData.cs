@@ -111,9 +111,9 @@ namespace Data.PlayerProfile {
         /// <summary>
         /// False once capacityIdx is at or past the last tier.
         /// </summary>
-        public bool canUpdgrade {
+        public bool canUpgrade {
             get {
-                return GetCanUpdgrade();
+                return GetCanUpgrade();
             }
         }
 
@@ -258,7 +258,7 @@ namespace Data.PlayerProfile {
 
             return CreateCost(storageCapacity[nextIdx]);
         }
-        private bool GetCanUpdgrade() {
+        private bool GetCanUpgrade() {
             if (capacityIdx + 1 >= DataTables.instance.storageCapacity.Length) return false;
             return true;
         }

@@ -33,7 +33,7 @@ namespace Logic.Player
 		/// </summary>
 		public int                                      capacityAvailable { get { return System.Math.Max(capacity - countTotal, 0); } }
 		public Cost                                     capacityUpgradeCost => data.capacityUpgradeCost;
-		public bool                                     canUpgrade => data.canUpdgrade;
+		public bool                                     canUpgrade => data.canUpgrade;
 
 		public LogicStorage(Logic.Core.IGameCore gameCore, StorageData data) : base(gameCore)
 		{
