@@ -18,7 +18,7 @@ namespace Data
         public Loc()
         {
             LocalizationTextItem[] localizationTextItems = FileSystem.ParserCSV.ParseToArray<LocalizationTextItem>(FileSystem.ResourcePaths.BalanceTables.localizationText);
-            Func<LocalizationTextItem, string> getter = CreateCurrentLenguageGetter();
+            Func<LocalizationTextItem, string> getter = CreateCurrentLanguageGetter();
             foreach (LocalizationTextItem item in localizationTextItems)
             {
                 if (texts.ContainsKey(item.id))
@@ -30,7 +30,7 @@ namespace Data
             }
         }
 
-        private Func<LocalizationTextItem, string> CreateCurrentLenguageGetter()
+        private Func<LocalizationTextItem, string> CreateCurrentLanguageGetter()
         {
             var lang = GetCurrentLanguage();
             Debug.LogFormat("System language {0}. Select {1} language from localization.", Application.systemLanguage, lang);
