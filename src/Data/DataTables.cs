@@ -108,7 +108,7 @@ namespace Data
 			LinkDailyBonusTables();
 			BindEstateTypesToExercises();
 			BindExercisesToEstateTypes();
-			BindShopDatatoEstates();
+			BindShopDataToEstates();
 			BindSportExerciseNames();
 			// The balance asset must exist, because its text is read without a null check. It is
 			// JSON, unlike the CSV tables.
@@ -204,7 +204,7 @@ namespace Data
 			}
 		}
 
-		void BindShopDatatoEstates()
+		void BindShopDataToEstates()
 		{
 			foreach (KeyValuePair<int, EstateType> keyValuePair in estateTypes)
 			{
