@@ -11,7 +11,7 @@ namespace Data {
     }
 
 
-    public class RankAchievment {
+    public class RankAchievement {
     }
 
     
