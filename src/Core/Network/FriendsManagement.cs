@@ -14,7 +14,7 @@ namespace Core.Network
     /// This differs from the one-argument OnSendFriendsComplete in Core.Network.Core. The namespace
     /// a file imports decides which of the two it binds to.
     /// </summary>
-    public delegate void OnSendFriendsComplete(SendFriendsStatus status, LinkSocialNetworkStatus linkStatus, LinkSocialNetworkAction actionChoosen = LinkSocialNetworkAction.SaveCurrent);
+    public delegate void OnSendFriendsComplete(SendFriendsStatus status, LinkSocialNetworkStatus linkStatus, LinkSocialNetworkAction actionChosen = LinkSocialNetworkAction.SaveCurrent);
     public delegate void OnDownloadFriendSaveComplete(DownloadFriendSaveStatus status);
 
 }
