@@ -77,8 +77,7 @@ namespace Core
         {
             get
             {
-                var result = (guiRoot != null ? guiRoot.GetComponentInChildren<SplashScreenView>(true) : null);
-                return result;
+                return (guiRoot != null ? guiRoot.GetComponentInChildren<SplashScreenView>(true) : null);
             }
         }
 

@@ -48,9 +48,7 @@ namespace Core.Timer
 
 				// A backwards clock change is only logged, so the result can drop below the
 				// initial reading.
-				float realtime = context.initialTimeAfterStartup + (float)deltaDifferenceTime;
-
-				return realtime;
+				return context.initialTimeAfterStartup + (float)deltaDifferenceTime;
 			}
 		}
 	}

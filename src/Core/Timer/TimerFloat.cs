@@ -144,9 +144,7 @@ namespace Core.Timer
 		{
 			Normalize();
 
-			float result = secondsTotal - secondsToFinish;
-
-			return result;
+			return secondsTotal - secondsToFinish;
 		}
 
 		private float Ratio()
@@ -161,18 +159,14 @@ namespace Core.Timer
 
 			Normalize();
 
-			float result = secondsPassed / secondsTotal;
-
-			return result;
+			return secondsPassed / secondsTotal;
 		}
 
 		private TimeSpan GetTimeSpan()
 		{
 			Normalize();
 
-			TimeSpan span = TimeSpan.FromSeconds(secondsToFinish);
-
-			return span;
+			return TimeSpan.FromSeconds(secondsToFinish);
 		}
 	}
 }
