@@ -96,7 +96,7 @@ namespace Core.SocialAPI.Networks
 			{
 				// The int context is widened to long as the third argument; zero is passed when no
 				// context is given.
-				GameCenterManager.ReportScore((long)score, leaderboardId, (long)0);
+				GameCenterManager.ReportScore(score, leaderboardId, 0);
 			}
 		}
 
@@ -104,7 +104,7 @@ namespace Core.SocialAPI.Networks
 		{
 			if (GameCenterManager.IsInitialized && GameCenterManager.IsPlayerAuthenticated)
 			{
-				GameCenterManager.ReportScore((long)score, leaderboardId, (long)context);
+				GameCenterManager.ReportScore(score, leaderboardId, context);
 			}
 		}
 
