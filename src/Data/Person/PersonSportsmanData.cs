@@ -12,7 +12,7 @@ namespace Data.Person {
         /// </summary>
         public PersonSportsmanData(int id, int level, string roomName, SportsmanType sportsmenType) : base(id, level, roomName) {
             this.sportsmanType = sportsmenType;
-            this.currentSportExerciseId = -1;
+            this.currentSportExerciseId = SportExercise.InvalidId;
         }
 
         /// <summary>
