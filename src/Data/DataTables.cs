@@ -245,12 +245,12 @@ namespace Data
 			dailyBonusDays = new DailyBonusDay[_dailyBonusDays.rows.Length];
 			// Every column except "day" and "level" is taken as a box column, named box1, box2 and
 			// so on. For example, 12 columns give 10 box columns, box1 to box10.
-			int mask = _dailyBonusDays.keys.Length - 2;
+			int boxColumnCount = _dailyBonusDays.keys.Length - 2;
 			for(int i = 0; i < dailyBonusDays.Length; ++i)
 			{
 				DailyBonusDay day = dailyBonusDays[i] = new DailyBonusDay();
 
-				for (int j = 0; j < mask; j++)
+				for (int j = 0; j < boxColumnCount; j++)
 				{
 					string key = "box" + (j + 1);
 					TableDataRow row = _dailyBonusDays.rows[i];
