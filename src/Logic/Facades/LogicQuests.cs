@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using Data.Person;
 using Data.Quests;
 using Logic.Characters;
@@ -25,22 +24,10 @@ namespace Logic.Facades
 		private StatisticsLogic statistics;
 		private NextDayDetector nextDayDetector;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private VisitorQuestsManager dtc;
-		public VisitorQuestsManager visitorQuests
-		{ get { return dtc; } private set { dtc = value; } }
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DailyQuestManager dtd;
-		public DailyQuestManager dailyQuests
-		{ get { return dtd; } private set { dtd = value; } }
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private TutorManager dte;
-		public TutorManager tutorial
-		{ get { return dte; } private set { dte = value; } }
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DailyBonusLogic dtf;
-		public DailyBonusLogic dailyBonus
-		{ get { return dtf; } private set { dtf = value; } }
+		public VisitorQuestsManager visitorQuests { get; private set; }
+		public DailyQuestManager dailyQuests { get; private set; }
+		public TutorManager tutorial { get; private set; }
+		public DailyBonusLogic dailyBonus { get; private set; }
 
 		private IPersistent[] persistentInterfaces;
 		private int persistentEnumeratorIdx = 0;
