@@ -51,14 +51,14 @@ namespace Logic.Facades
         }
 
         #region Queries
-        public PersonAssistant GetAsstant(int assistantId)
+        public PersonAssistant GetAssistant(int assistantId)
         {
             return personManager.GetPerson(assistantId) as PersonAssistant;
         }
 
         public PersonAssistantData GetAssistantData(int assistantId)
         {
-            PersonAssistant assistant = GetAsstant(assistantId);
+            PersonAssistant assistant = GetAssistant(assistantId);
             return assistant != null ? DataOf(assistant) : null;
         }
 
@@ -150,7 +150,7 @@ namespace Logic.Facades
         /// </summary>
         public bool TryStartWork(int assistantId, int clientsCount)
         {
-            PersonAssistant assistant = GetAsstant(assistantId);
+            PersonAssistant assistant = GetAssistant(assistantId);
             if (assistant == null)
                 return false;
             PersonAssistantData data = DataOf(assistant);
@@ -194,7 +194,7 @@ namespace Logic.Facades
         /// </summary>
         public bool TryCollectReward(int assistantId)
         {
-            PersonAssistant assistant = GetAsstant(assistantId);
+            PersonAssistant assistant = GetAssistant(assistantId);
             if (assistant == null)
                 return false;
             PersonAssistantData data = DataOf(assistant);
@@ -376,7 +376,7 @@ namespace Logic.Facades
 
         public bool TryCancelTrainAssistant(int assistantId)
         {
-            PersonAssistant assistant = GetAsstant(assistantId);
+            PersonAssistant assistant = GetAssistant(assistantId);
             if (assistant == null)
                 return false;
             PersonAssistantData data = DataOf(assistant);

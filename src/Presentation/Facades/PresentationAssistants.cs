@@ -68,7 +68,7 @@ namespace Presentation.Facades
             var assistantData = logic.GetAssistantData(id);
             if (assistantData != null && assistantData.assistantState == AssistantState.Work)
             {
-                var assistant = logic.GetAsstant(id);
+                var assistant = logic.GetAssistant(id);
                 if (assistant != null)
                 {
                     assistant.StartWork();
