@@ -84,7 +84,7 @@ namespace Logic.Facades
             });
         }
 
-        public int GetColletcedCoinsReward(int assistantId)
+        public int GetCollectedCoinsReward(int assistantId)
         {
             PersonAssistantData data = GetAssistantData(assistantId);
             return data != null && data.workData != null ? data.workData.rewardCoins : 0;

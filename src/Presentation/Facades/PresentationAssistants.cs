@@ -124,7 +124,7 @@ namespace Presentation.Facades
 
         public int GetColletcedCoinsReward(int assistantId)
         {
-            return logic.GetColletcedCoinsReward(assistantId);
+            return logic.GetCollectedCoinsReward(assistantId);
         }
 
         public PersonAssistantClient GetAssistantClient(int clientId)
