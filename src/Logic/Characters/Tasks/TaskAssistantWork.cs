@@ -64,7 +64,7 @@ namespace Logic.Characters.Tasks
                 if (result && (currentClient.state == PersonState.Idle || currentClient.state == PersonState.Workout) && currentClient.idleType == Person.IdleType.Idle) {
                     person.idleType = Person.IdleType.IdleInteraction;
                     var isClientWorking = currentClient.state == PersonState.Workout;
-                    var animation = GetRandomAmotion(isClientWorking);                    
+                    var animation = GetRandomEmotion(isClientWorking);                    
                     CharacterLookAtEvent.Send(person, new CharacterDestination((IPersonInfo)currentClient), null);
                     PlayEmoteAnimationEvent.Send(person, animation, 1, false, OnEmotionCompleted);
                     // A working client is not interrupted. Only an idle client looks back and
@@ -85,7 +85,7 @@ namespace Logic.Characters.Tasks
             interactionWithClient.idleType = Person.IdleType.Idle;
         }
 
-        private AnimationSocial GetRandomAmotion(bool isClientWorking) {
+        private AnimationSocial GetRandomEmotion(bool isClientWorking) {
             // Random.Range with int bounds excludes the upper bound, so every index is valid.
             return !isClientWorking ? 
              clientIdleEmotions[Random.Range(0, clientIdleEmotions.Length)] : 
