@@ -357,7 +357,7 @@ namespace Logic.Facades
 
 		public void StartTutorQuest()
 		{
-			this.questManager.SartTutorialQuest();
+			this.questManager.StartTutorialQuest();
 		}
 
 		void IPersistent.InitDefaultData()

@@ -165,7 +165,7 @@ namespace Logic.Facades.LaneQuest
             state.FastForwardTimer((float) timeSpan.TotalSeconds);
         }
 
-        public void SartTutorialQuest()
+        public void StartTutorialQuest()
         {
             SwitchQuestState(LaneQuestState.Tutorial, null);
         }
