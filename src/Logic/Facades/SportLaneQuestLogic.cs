@@ -80,7 +80,7 @@ namespace Logic.Facades
 		{
 			get
 			{
-				return this.questManager.isCurentQuestTutorial;
+				return this.questManager.isCurrentQuestTutorial;
 			}
 		}
 

@@ -50,7 +50,7 @@ namespace Logic.Facades.LaneQuest
         /// </summary>
         public Func<bool> canAutoFinishCooldown = () => false;
 
-        bool readyToFininshCooldownState = false;
+        bool readyToFinishCooldownState = false;
 
         private readonly Dictionary<LaneQuestState, LaneQuestManagerState> states =
                                                                new Dictionary<LaneQuestState, LaneQuestManagerState>();
@@ -80,7 +80,7 @@ namespace Logic.Facades.LaneQuest
                         if (canAutoFinishCooldown != null && canAutoFinishCooldown.Invoke())
                             SwitchQuestState();
                         else
-                            readyToFininshCooldownState = true;
+                            readyToFinishCooldownState = true;
 
                         onQuestsUpdated.Invoke();
                     });
@@ -97,7 +97,7 @@ namespace Logic.Facades.LaneQuest
             SwitchQuestState(LaneQuestState.Tutorial, null);
         }
 
-        public bool isCurentQuestTutorial => currentState == LaneQuestState.Tutorial;
+        public bool isCurrentQuestTutorial => currentState == LaneQuestState.Tutorial;
 
         private LaneQuestState currentState = LaneQuestState.Tutorial;
         /// <summary>
@@ -116,9 +116,9 @@ namespace Logic.Facades.LaneQuest
             lock (this)
             {
                 if (currentState != LaneQuestState.WaitForNewQuests) return;
-                if (!readyToFininshCooldownState) return;
+                if (!readyToFinishCooldownState) return;
 
-                readyToFininshCooldownState = false;
+                readyToFinishCooldownState = false;
                 SwitchQuestState();
             }
         }
