@@ -16,7 +16,7 @@ namespace Logic.Facades
 		/// finished sportsmen, each with the shortfall. Example: goal 5 with 3 available gives
 		/// count 2.
 		/// </summary>
-		public SportsmanCostUnit[] GetRequiredSporsmen(LogicSportsmen sportsmanManager)
+		public SportsmanCostUnit[] GetRequiredSportsmen(LogicSportsmen sportsmanManager)
 		{
 			// Only objectives with a positive shortfall are kept, so every count below is at least
 			// 1.

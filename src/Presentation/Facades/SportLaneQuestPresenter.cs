@@ -236,7 +236,7 @@ namespace Presentation.Facades {
             // If sportsmen are still missing, the player is offered to buy them, and Claim is
             // passed as the continuation so the claim is retried after the purchase. The retry
             // reads selectedQuestIndex again at that moment.
-            var requiredSportsmen = curQuest.GetRequiredSporsmen( logic.sportsmen );
+            var requiredSportsmen = curQuest.GetRequiredSportsmen( logic.sportsmen );
             if( requiredSportsmen.Length > 0 ) {
 
                 BuySportsmenForBucks( requiredSportsmen, Claim );
