@@ -336,7 +336,7 @@ namespace Logic.Quests
                     data.iterationsGoal = 5 + level / 2;
                     break;
                 case DailyQuestType.Equipment:
-                    data.equipment = ExerciseEquipSelector.RandomEqipment(gameCore);
+                    data.equipment = ExerciseEquipSelector.RandomEquipment(gameCore);
                     data.iterationsGoal = 3;
                     break;
                 case DailyQuestType.Stats:

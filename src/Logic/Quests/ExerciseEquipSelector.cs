@@ -96,7 +96,7 @@ namespace Logic.Quests
                 
                 for (int i = filteredEquip.Count; i < count; i++)
                 {
-                    result.Add(RandomEqipment(gameCore));
+                    result.Add(RandomEquipment(gameCore));
                 }
             }
 
@@ -127,7 +127,7 @@ namespace Logic.Quests
 
         public static Exercise RandomExercise(IGameCore gameCore)
         {
-            Data.Estate.EstateType equip = RandomEqipment(gameCore);
+            Data.Estate.EstateType equip = RandomEquipment(gameCore);
 
             int tier = RandomTier(gameCore);
 
@@ -216,7 +216,7 @@ namespace Logic.Quests
             }
         }
 
-        public static Data.Estate.EstateType RandomEqipment(IGameCore gameCore)
+        public static Data.Estate.EstateType RandomEquipment(IGameCore gameCore)
         {
             if (equipmentAvailable.Count == 0)
                 UpdateAvailableEquipment(gameCore);
