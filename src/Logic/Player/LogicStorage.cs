@@ -150,7 +150,7 @@ namespace Logic.Player
 			return true;
 		}
 
-		public bool SpendResource(ResourceType id, Analytics.MoneyInfo info = null, int count = 1, bool force = false, bool buyWithConvertion = false)
+		public bool SpendResource(ResourceType id, Analytics.MoneyInfo info = null, int count = 1, bool force = false, bool buyWithConversion = false)
 		{
 			var analyticsStringRealName		= id == ResourceType.Platinum ? "Platinum" : "GameRes";
 			var analyticsStringConvertedName= id == ResourceType.Platinum ? "Platinum" : "GameRes";
@@ -159,7 +159,7 @@ namespace Logic.Player
 			{
 				// A missing resource with conversion still reports the spend to analytics before
 				// returning false.
-				if (buyWithConvertion && info != null)
+				if (buyWithConversion && info != null)
 					PersistentCore.instance.analytics.SpendMoneyEvent(analyticsStringConvertedName, count, info.itemType, info.itemId);
 				return false;
 			}
@@ -174,7 +174,7 @@ namespace Logic.Player
 			// Entries at zero or below are removed, so a missing key means none in stock.
 			if (data.resources[id] <= 0) data.resources.Remove(id);
 
-			var analyticsString = !buyWithConvertion ? analyticsStringRealName : analyticsStringConvertedName;
+			var analyticsString = !buyWithConversion ? analyticsStringRealName : analyticsStringConvertedName;
 
 			gameCore.ScheduleSave(ScheduledSaveType.SaveOnThisFrame);
 
@@ -186,7 +186,7 @@ namespace Logic.Player
 
 			return true;
 		}
-		public Cost GetExtraBucksPrice(Cost cost, List<ResourceType> outlackRes, bool includeCoins = true)
+		public Cost GetExtraBucksPrice(Cost cost, List<ResourceType> lackingRes, bool includeCoins = true)
 		{
 			var bucks = 0;
 
@@ -211,7 +211,7 @@ namespace Logic.Player
 					}
 					// Each short resource is appended, so a caller that reuses the list gets
 					// duplicates.
-					if (outlackRes != null) outlackRes.Add(resourceCost.Key);
+					if (lackingRes != null) lackingRes.Add(resourceCost.Key);
 				}
 			}
 
