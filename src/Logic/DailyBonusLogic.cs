@@ -36,7 +36,7 @@ namespace Logic
 	    private PersistentData persistentData;
 	    
         public int currentDay { get { return persistentData.data.dayIdx; } }
-        public bool accepedByUser { get {return persistentData.data.acceptedByUser; } }
+        public bool acceptedByUser { get {return persistentData.data.acceptedByUser; } }
         
         public Data.Cost mandatoryReward { get { return GetMandatoryReward(); } }
         

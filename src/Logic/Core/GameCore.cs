@@ -350,7 +350,7 @@ namespace Logic.Core
 					// After the player accepts today's bonus the next day is reported, so with
 					// currentDay 3 it returns 4 once accepted and 3 before. Returns 0 while the
 					// bonus is locked by level.
-					return dailyBonus.accepedByUser ? dailyBonus.currentDay + 1 : dailyBonus.currentDay;
+					return dailyBonus.acceptedByUser ? dailyBonus.currentDay + 1 : dailyBonus.currentDay;
 				}
 
 				return 0;
