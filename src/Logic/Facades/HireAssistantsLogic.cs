@@ -28,7 +28,7 @@ namespace Logic.Facades
         {
             // Nothing is created unless the money was spent; a failed payment returns false.
             if (!playerProfile.SpendMoney(assistantHireInfo.hireCost, new Analytics.MoneyInfo("Assistant", assistantHireInfo.locName), false)) return false;
-            assistants.CreateAssistant(assistantHireInfo, GetApperance(assistantHireInfo), new Analytics.MoneyInfo("Assistant", assistantHireInfo.locName), Loc.Get(assistantHireInfo.locName));
+            assistants.CreateAssistant(assistantHireInfo, GetAppearance(assistantHireInfo), new Analytics.MoneyInfo("Assistant", assistantHireInfo.locName), Loc.Get(assistantHireInfo.locName));
             return true;
         }
 
@@ -38,7 +38,7 @@ namespace Logic.Facades
             return DataTables.instance.assistentSkillInfos.FirstOrDefault(i => trainer.mySkillTypes.Contains(i.effectType));
         }
 
-        private PersonAppearance GetApperance(AssistentHireInfo trainer)
+        private PersonAppearance GetAppearance(AssistentHireInfo trainer)
         {
             // Body part slots: 0 is head, 1 is torso, 2 is legs. Only torso and legs get clothes.
             var appearance = new PersonAppearance
@@ -68,8 +68,8 @@ namespace Logic.Facades
         /// </summary>
         public int CreateAssistantTmp(AssistentHireInfo trainerInfo)
         {
-            PersonAppearance apperance = GetApperance(trainerInfo);
-            int id = gameCore.personManager.CreateTmpAssistant(apperance);
+            PersonAppearance appearance = GetAppearance(trainerInfo);
+            int id = gameCore.personManager.CreateTmpAssistant(appearance);
             tmpAssistants.Add(id);
             return id;
         }
