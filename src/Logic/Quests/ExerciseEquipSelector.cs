@@ -18,12 +18,12 @@ namespace Logic.Quests
         /// Percent chances of tier 1 and tier 2 at fatigue 0, 0.5 and 1. Tier 3 takes whatever
         /// remains up to 100.
         /// </summary>
-        private static readonly float TEIR_1_PROBABILITY_FATIGUE_0 = 90f;
-        private static readonly float TEIR_2_PROBABILITY_FATIGUE_0 = 5f;
-        private static readonly float TEIR_1_PROBABILITY_FATIGUE_50 = 35f;
-        private static readonly float TEIR_2_PROBABILITY_FATIGUE_50 = 35f;
-        private static readonly float TEIR_1_PROBABILITY_FATIGUE_100 = 5f;
-        private static readonly float TEIR_2_PROBABILITY_FATIGUE_100 = 15f;
+        private static readonly float TIER_1_PROBABILITY_FATIGUE_0 = 90f;
+        private static readonly float TIER_2_PROBABILITY_FATIGUE_0 = 5f;
+        private static readonly float TIER_1_PROBABILITY_FATIGUE_50 = 35f;
+        private static readonly float TIER_2_PROBABILITY_FATIGUE_50 = 35f;
+        private static readonly float TIER_1_PROBABILITY_FATIGUE_100 = 5f;
+        private static readonly float TIER_2_PROBABILITY_FATIGUE_100 = 15f;
 
         private class RandomEquipItem
         {
@@ -319,32 +319,32 @@ namespace Logic.Quests
                 return 1;
             }
             
-            float tirePerc1 = 0f;
-            float tirePerc2 = 0f;
+            float tierPerc1 = 0f;
+            float tierPerc2 = 0f;
 
             if (playerFatigue <= 0.5)
             {
-                tirePerc1 = Mathf.Lerp(TEIR_1_PROBABILITY_FATIGUE_0, TEIR_1_PROBABILITY_FATIGUE_50, playerFatigue*2f);
-                tirePerc2 = Mathf.Lerp(TEIR_2_PROBABILITY_FATIGUE_0, TEIR_2_PROBABILITY_FATIGUE_50, playerFatigue*2f);
+                tierPerc1 = Mathf.Lerp(TIER_1_PROBABILITY_FATIGUE_0, TIER_1_PROBABILITY_FATIGUE_50, playerFatigue*2f);
+                tierPerc2 = Mathf.Lerp(TIER_2_PROBABILITY_FATIGUE_0, TIER_2_PROBABILITY_FATIGUE_50, playerFatigue*2f);
             }
             else
             {
-                tirePerc1 = Mathf.Lerp(TEIR_1_PROBABILITY_FATIGUE_50, TEIR_1_PROBABILITY_FATIGUE_100, (playerFatigue - 0.5f)*2f);
-                tirePerc2 = Mathf.Lerp(TEIR_2_PROBABILITY_FATIGUE_50, TEIR_2_PROBABILITY_FATIGUE_100, (playerFatigue - 0.5f)*2f);
+                tierPerc1 = Mathf.Lerp(TIER_1_PROBABILITY_FATIGUE_50, TIER_1_PROBABILITY_FATIGUE_100, (playerFatigue - 0.5f)*2f);
+                tierPerc2 = Mathf.Lerp(TIER_2_PROBABILITY_FATIGUE_50, TIER_2_PROBABILITY_FATIGUE_100, (playerFatigue - 0.5f)*2f);
             }
 
             // Range with integer bounds excludes 100, so rand is 1 to 99. Example at fatigue 0.5:
             // 1 to 35 gives tier 1, 36 to 70 gives tier 2, and 71 to 99 gives tier 3.
             int rand = UnityEngine.Random.Range(1, 100);
-            int maxTear = 1;
-            if (rand <= tirePerc1) maxTear = 1;
-            else if (rand <= tirePerc1 + tirePerc2) maxTear = 2;
-            else maxTear = 3;
+            int maxTier = 1;
+            if (rand <= tierPerc1) maxTier = 1;
+            else if (rand <= tierPerc1 + tierPerc2) maxTier = 2;
+            else maxTier = 3;
 
             //Для 7 и ниже уровней искусственно занизим вероятность выпадания 3 тира
-            if (playerLevel <= 7) maxTear = Mathf.Min(maxTear, 2);
+            if (playerLevel <= 7) maxTier = Mathf.Min(maxTier, 2);
 
-            return maxTear;
+            return maxTier;
         }
     }
 }
