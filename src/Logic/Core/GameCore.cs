@@ -412,7 +412,7 @@ namespace Logic.Core
 				// Timestamps of downloaded files come from the network controller, so it must
 				// exist before Start runs; both logging flags are off, so a missing save or a
 				// newly created persistent is not logged.
-				var loadResult = saveGame.Load(logNewPerisentCreating: false, logWhenSourseIsNotFound: false, downloadedFileTimeStamps: global::Core.PersistentCore.instance.networkController.downloadedFileTimeStamps);
+				var loadResult = saveGame.Load(logNewPersistentCreating: false, logWhenSourceIsNotFound: false, downloadedFileTimeStamps: global::Core.PersistentCore.instance.networkController.downloadedFileTimeStamps);
 				switch (loadResult)
 				{
 					case SaveGame.LoadResult.Success:

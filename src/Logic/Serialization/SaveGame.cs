@@ -73,13 +73,13 @@ namespace Logic.Serialization
             return File.Exists(fullPath);
         }
 
-        public LoadResult Load(bool logNewPerisentCreating, bool logWhenSourseIsNotFound, NetworkFileTimeStamps downloadedFileTimeStamps)
+        public LoadResult Load(bool logNewPersistentCreating, bool logWhenSourceIsNotFound, NetworkFileTimeStamps downloadedFileTimeStamps)
         {
             pending = Pending.None;
 
             if (bundledSave == null && !File.Exists(fullPath))
             {
-                if (logWhenSourseIsNotFound)
+                if (logWhenSourceIsNotFound)
                 {
                     Debug.LogFormat("SaveGame: '{0}' not found, starting with default data.", fullPath);
                 }
@@ -112,7 +112,7 @@ namespace Logic.Serialization
                 var token = root[p.propertyName];
                 if (token == null)
                 {
-                    if (logNewPerisentCreating)
+                    if (logNewPersistentCreating)
                     {
                         Debug.LogFormat("SaveGame: no '{0}' block in the save, creating it with default data.", p.propertyName);
                     }
