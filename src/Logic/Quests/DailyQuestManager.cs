@@ -108,7 +108,7 @@ namespace Logic.Quests
         /// resources (the other quests pay no resources), after the reward of every level its
         /// experience reaches, which is paid first.
         /// </summary>
-        public bool CanCliamQuest(DailyQuestLogic quest)
+        public bool CanClaimQuest(DailyQuestLogic quest)
         {
             if (quest == null || !quest.completed || quest.claimed)
                 return false;

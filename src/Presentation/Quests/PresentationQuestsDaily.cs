@@ -456,7 +456,7 @@ namespace Presentation.Quests {
 
 			if (quest.completed && !quest.claimed) 
 			{
-				if (this.logic.CanCliamQuest(quest))
+				if (this.logic.CanClaimQuest(quest))
 				{
 					// For the main daily quest the present is moved under the root GUI and the
 					// window hidden so the reward can fly to the fake storage button.
