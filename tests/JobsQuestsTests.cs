@@ -318,8 +318,8 @@ namespace Game.Tests
                 var bucks = int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks"));
                 // Neither a claimed task nor the rank before its last task pays.
                 var rank = Core().GetComponent<Logic.Facades.LogicRankAchievements>();
-                rank.OnCliam(0);
-                rank.OnCliamLevelUp();
+                rank.OnClaim(0);
+                rank.OnClaimLevelUp();
                 Assert.Equal(bucks, int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks")));
                 GameRun.Click("/_GUIRoot/rankAchievements/items/item2/btnClaim");
                 Assert.Equal(bucks + 10, int.Parse(GameRun.Text("/_GUIRoot/hud/fitBucks")));

@@ -150,7 +150,7 @@ namespace Logic.Facades
         /// Claims a completed task once: pays its reward; when it was the rank's last task the rank
         /// level-up window is shown.
         /// </summary>
-        public void OnCliam(int idx)
+        public void OnClaim(int idx)
         {
             if (idx < 0 || idx >= tasks_.Count)
                 return;
@@ -174,7 +174,7 @@ namespace Logic.Facades
         /// With every task of the rank claimed: pays the rank reward and moves to the next rank's
         /// tasks.
         /// </summary>
-        public void OnCliamLevelUp()
+        public void OnClaimLevelUp()
         {
             if (!allClaimed)
                 return;

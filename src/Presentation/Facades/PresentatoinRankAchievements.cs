@@ -30,7 +30,7 @@ namespace Presentation.Facades
         {
             this.logic = logic;
 
-            gui.rankLvlUp.OnClaim = logic.OnCliamLevelUp;
+            gui.rankLvlUp.OnClaim = logic.OnClaimLevelUp;
             gui.hud.btnAchievementsEnabler.CanVisible_Callback = logic.isVisibleBtnHUD;
         }
          
@@ -175,7 +175,7 @@ namespace Presentation.Facades
                     // Claim is offered only once the task is completed; progress remains visible
                     // until it is claimed.
                     viewItem.claimOn = logicItem.completed;
-                    viewItem.OnClaim_Callback = logic.OnCliam;
+                    viewItem.OnClaim_Callback = logic.OnClaim;
 
                     if (firstUnclaimedItem == null && logicItem.completed )
                     {
