@@ -42,13 +42,13 @@ namespace Logic
 			}
 		}
 
-		public bool isVisitorFininshExerciseNotificationEnabled {
+		public bool isVisitorFinishExerciseNotificationEnabled {
 			get {
 				return true;
 			}
 		}
 
-		public float visitorFininshExerciseNotificationDenominator {
+		public float visitorFinishExerciseNotificationDenominator {
 			get {
 				return 1;
 			}
@@ -179,9 +179,9 @@ namespace Logic
 			Debug.LogFormat("Set local notification for event '{0}' to (local time) {1}", "equip assembly finished", System.DateTime.Now + System.TimeSpan.FromSeconds(duration.TotalSeconds / equipAssemblyNotificationDenominator));
 		}
 
-		void SetVisitorFininshExerciseNotification (System.TimeSpan duration)
+		void SetVisitorFinishExerciseNotification (System.TimeSpan duration)
 		{
-			if (!isVisitorFininshExerciseNotificationEnabled)
+			if (!isVisitorFinishExerciseNotificationEnabled)
 			{
 				Debug.LogWarning("VisitorFininshExerciseNotification setting is disabled, skip notification installation...");
 				return;
@@ -190,8 +190,8 @@ namespace Logic
 			if (duration.TotalSeconds <= 0)
 				return;
 
-			SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("My Gym", "Your Clients have finished all their exercises!", (int) (duration.TotalSeconds / visitorFininshExerciseNotificationDenominator));
-			Debug.LogFormat("Set local notification for event '{0}' to (local time) {1}", "exercise finished", System.DateTime.Now + System.TimeSpan.FromSeconds(duration.TotalSeconds / visitorFininshExerciseNotificationDenominator));
+			SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("My Gym", "Your Clients have finished all their exercises!", (int) (duration.TotalSeconds / visitorFinishExerciseNotificationDenominator));
+			Debug.LogFormat("Set local notification for event '{0}' to (local time) {1}", "exercise finished", System.DateTime.Now + System.TimeSpan.FromSeconds(duration.TotalSeconds / visitorFinishExerciseNotificationDenominator));
 		}
 
 		void SetResourceCooldownFinishNotification (System.TimeSpan duration)
@@ -272,7 +272,7 @@ namespace Logic
 			SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("My Gym", "How are things going in Your Gym? Today is good day to work-out!", (int)(duration.TotalSeconds / dailyActiveNotificationDenominator));
 		}
 
-		void SetRoomUnlockedNotification(System.TimeSpan duration, string unlcokRoomName)
+		void SetRoomUnlockedNotification(System.TimeSpan duration, string unlockRoomName)
 		{
 			if (!isRoomUnlockActiveNotificationEnabled)
 			{
@@ -286,7 +286,7 @@ namespace Logic
 				return;
 
 			Debug.LogFormat("Set local notification for event '{0}' to (local time) {1}", "room unlocked", System.DateTime.Now + System.TimeSpan.FromSeconds(duration.TotalSeconds / roomUnlockNotificationDenominator));
-			SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("My Gym", string.Format("Congratulation! {0} unlocked and ready to use", unlcokRoomName), (int)(duration.TotalSeconds / roomUnlockNotificationDenominator));
+			SA_Singleton<UM_NotificationController>.Instance.ScheduleLocalNotification("My Gym", string.Format("Congratulation! {0} unlocked and ready to use", unlockRoomName), (int)(duration.TotalSeconds / roomUnlockNotificationDenominator));
 		}
 
 		public void OnApplicationPause (bool pause)
@@ -318,7 +318,7 @@ namespace Logic
 						var maxTrainingTime = !persons.Any() ? System.DateTime.UtcNow : persons.Max(p => p.data.exerciseEndTime);
 						if (maxTrainingTime > System.DateTime.UtcNow)
 						{
-							SetVisitorFininshExerciseNotification(maxTrainingTime - System.DateTime.UtcNow);
+							SetVisitorFinishExerciseNotification(maxTrainingTime - System.DateTime.UtcNow);
 						}
 					}
 
