@@ -69,7 +69,7 @@ namespace Logic.Rooms
         /// <summary>
         /// Player level at which the room's first expand stage unlocks; -1 when it has none.
         /// </summary>
-        public int GetFirsExpandLevel(string roomName)
+        public int GetFirstExpandLevel(string roomName)
         {
             var info = roomManager.GetExpandInfo(roomName, 1);
             return info != null ? info.unlockLevel : -1;

@@ -269,7 +269,7 @@ namespace Presentation.Facades
             string roomName = logic.GetRoomNameOfType(RoomType.Club);
             // The style counter is shown only in the Club room, and only once the player level
             // reaches that room's first expand level.
-            gui.hud.styleVisible = logic.activeRoomName == roomName && playerProfileInteractionProvider.level >= logic.roomCapacity.GetFirsExpandLevel(roomName);
+            gui.hud.styleVisible = logic.activeRoomName == roomName && playerProfileInteractionProvider.level >= logic.roomCapacity.GetFirstExpandLevel(roomName);
             if (logic.activeRoomName == roomName)
             {
                 int styleLevel = logic.roomCapacity.GetTotalStylePoints(roomName);

@@ -50,7 +50,7 @@ namespace Presentation.Quests {
 
             // This extra item sits after all quest items, so view.items then has one more entry
             // than logic.quests.
-            if (logic.playerProfile.level >= logic.roomManager.roomCapacity.GetFirsExpandLevel(roomName))
+            if (logic.playerProfile.level >= logic.roomManager.roomCapacity.GetFirstExpandLevel(roomName))
             {
                 view.UpdateItemsCount(view.items.Count + 1);
 
@@ -163,7 +163,7 @@ namespace Presentation.Quests {
 
 				// The idx -1 item opens the style window; every other item asks for that visitor
 				// to be selected.
-				if (this.logic.playerProfile.level >= this.logic.roomManager.roomCapacity.GetFirsExpandLevel(roomName)
+				if (this.logic.playerProfile.level >= this.logic.roomManager.roomCapacity.GetFirstExpandLevel(roomName)
 					&& item.idx == -1)
 				{
 					gui.styleWindow.Show();
