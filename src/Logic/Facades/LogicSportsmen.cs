@@ -200,7 +200,7 @@ namespace Logic.Facades
             return -1;
         }
 
-        public void ShowExpandMemebersLimit()
+        public void ShowExpandMembersLimit()
         {
             presenter.ExpandMembersLimit();
         }

@@ -714,7 +714,7 @@ namespace Presentation.Facades
                 {
                     gui.confirmWnd.OnCantAddSportsmen();
 
-                    gui.confirmWnd.OnConfirm = logic.sportsmen.ShowExpandMemebersLimit;
+                    gui.confirmWnd.OnConfirm = logic.sportsmen.ShowExpandMembersLimit;
                     gui.confirmWnd.OnCancel = () => { OnKickVisitorById(actorId); };
                     return;
                 }
@@ -770,7 +770,7 @@ namespace Presentation.Facades
         public override void WarnSportRoomFull()
         {
             gui.confirmWnd.OnCantAddSportsmen();
-            gui.confirmWnd.OnConfirm = logic.sportsmen.ShowExpandMemebersLimit;
+            gui.confirmWnd.OnConfirm = logic.sportsmen.ShowExpandMembersLimit;
         }
 
         void OnCharacterSelected_HUDUpdate(int id, IPersonInfo personInfo)
