@@ -78,14 +78,14 @@ namespace Logic.Facades
 			return sportsmanCount > 0 && consumableCount > 0;
 		}
 
-		public bool Train(SportExercise sportExercise, Data.Estate.Static.StaticEquipmentID staticEquipmentId, int? preferedCharacterId, bool noResourceSpending = false)
+		public bool Train(SportExercise sportExercise, Data.Estate.Static.StaticEquipmentID staticEquipmentId, int? preferredCharacterId, bool noResourceSpending = false)
 		{
 			PersonSportsman sportsman = null;
 			// A preferred character is used only if it is exactly Idle and of the exercise's sport
 			// type; otherwise falls back to a search.
-			if (preferedCharacterId != null)
+			if (preferredCharacterId != null)
 			{
-				sportsman = sportsmanManager.GetMember(preferedCharacterId.Value);
+				sportsman = sportsmanManager.GetMember(preferredCharacterId.Value);
 				if (sportsman != null)
 				{
 					if(sportsman.data.state != PersonState.Idle || sportsman.sportsmanType != sportExercise.trainFrom)
