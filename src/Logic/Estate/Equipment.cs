@@ -223,9 +223,9 @@ namespace Logic.Estate
                 TimeSpan assemblyTimeRemaining = (data.assemblyEndTime - DateTime.UtcNow);
 				if (assemblyTimeRemaining > TimeSpan.Zero)
                 {
-                    int assemblyTimeRemainigInt = Mathf.RoundToInt((float)assemblyTimeRemaining.TotalSeconds);
+                    int assemblyTimeRemainingInt = Mathf.RoundToInt((float)assemblyTimeRemaining.TotalSeconds);
 
-                    int bucksCost = DynamicPrice.GetSkipCost(assemblyTimeRemainigInt);
+                    int bucksCost = DynamicPrice.GetSkipCost(assemblyTimeRemainingInt);
                     // A zero or negative price skips without spending; otherwise the skip happens
                     // only if the spend succeeds.
                     if (bucksCost <= 0 || equipmentManager.gameCore.playerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, bucksCost, 1), new Analytics.MoneyInfo("Skip", "Assembly"), false))
