@@ -87,8 +87,8 @@ namespace Logic.Facades
 
 			global::Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event += dailyQuests.DailyBonusClaimed;
 
-			global::Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += SubsciribeTimeUpdate;
-			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += UnSubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.SubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += SubscribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += UnSubscribeTimeUpdate;
 		}
 
 		private List<IBaseQuestLogicTime> questTimers = new List<IBaseQuestLogicTime>();
@@ -126,8 +126,8 @@ namespace Logic.Facades
 
 			global::Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event -= dailyQuests.DailyBonusClaimed;
 
-			global::Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= SubsciribeTimeUpdate;
-			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= UnSubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.SubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= SubscribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= UnSubscribeTimeUpdate;
 
 			gameCore.advertisements.onRewardedVideoWatched -= dailyQuests.VideoAdWatched;
 		}
@@ -136,7 +136,7 @@ namespace Logic.Facades
 		/// Ignores and logs a second subscription of the same timer, so a quest is never ticked
 		/// twice per frame.
 		/// </summary>
-		private void SubsciribeTimeUpdate(IBaseQuestLogicTime quest)
+		private void SubscribeTimeUpdate(IBaseQuestLogicTime quest)
 		{
 			foreach (var baseQuestLogicTime in questTimers)
 			{
@@ -154,7 +154,7 @@ namespace Logic.Facades
 		/// Removing inside the foreach is allowed only because the method returns right after,
 		/// before the enumerator advances again.
 		/// </summary>
-		private void UnSubsciribeTimeUpdate(IBaseQuestLogicTime quest)
+		private void UnSubscribeTimeUpdate(IBaseQuestLogicTime quest)
 		{
 			foreach (var baseQuestLogicTime in questTimers)
 			{

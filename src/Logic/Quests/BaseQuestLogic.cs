@@ -187,7 +187,7 @@ namespace Logic.Quests
                 return;
 
             timeUpdateSubscribed = true;
-            StaticEvent<SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Send(this);
+            StaticEvent<QuestsEvents.SubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Send(this);
         }
 
         public void UnSubscribeTimeUpdate()
@@ -196,7 +196,7 @@ namespace Logic.Quests
                 return;
 
             timeUpdateSubscribed = false;
-            StaticEvent<UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Send(this);
+            StaticEvent<QuestsEvents.UnSubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Send(this);
         }
 
         /// <summary>

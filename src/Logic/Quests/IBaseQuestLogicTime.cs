@@ -2,7 +2,7 @@ namespace Logic.Quests
 {
     /// <summary>
     /// A quest whose timer is ticked every frame while it is subscribed through
-    /// QuestsEvents.SubsciribeTimeUpdate.
+    /// QuestsEvents.SubscribeTimeUpdate.
     /// </summary>
     public interface IBaseQuestLogicTime
     {

@@ -4,9 +4,9 @@ using Logic.Quests;
 namespace Logic.QuestsEvents
 {
     /// <summary>
-    /// Stops the per-frame UpdateTime calls asked for with SubsciribeTimeUpdate.
+    /// Stops the per-frame UpdateTime calls asked for with SubscribeTimeUpdate.
     /// </summary>
-    public class UnSubsciribeTimeUpdate : StaticEvent<UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>
+    public class UnSubscribeTimeUpdate : StaticEvent<UnSubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>
     {
         public delegate void Delegate(IBaseQuestLogicTime quest);
     }
