@@ -77,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void LevelRisesAtTheTableThresholdsWithTheirRewards()
         {
-            var levels = ExpirienceLevels.levelUpsData;
+            var levels = ExperienceLevels.levelUpsData;
             var presenterLevelUps = 0;
             var sentLevels = new List<int>();
             Action<int> onLevel = l => sentLevels.Add(l);

@@ -324,9 +324,9 @@ namespace Logic.Player
             if (onAddExpEvent != null)
                 onAddExpEvent(count, useFx);
 
-            var tableLevel = ExpirienceLevels.GetLevelByTable(data.experience);
+            var tableLevel = ExperienceLevels.GetLevelByTable(data.experience);
             // Past the last threshold the player stays at the table's last level.
-            var reachedLevel = tableLevel < 0 ? ExpirienceLevels.levelUpsData.Length : tableLevel;
+            var reachedLevel = tableLevel < 0 ? ExperienceLevels.levelUpsData.Length : tableLevel;
 
             while (data.level < reachedLevel)
             {

@@ -119,7 +119,7 @@ namespace Logic.Quests
             var resources = new Dictionary<ResourceType, int>();
             AddCount(resources, quest.rewardResource, quest.reward.coins);
             AddCount(resources, quest.GetRepairResource(), quest.reward.experience);
-            var levels = ExpirienceLevels.levelUpsData;
+            var levels = ExperienceLevels.levelUpsData;
             for (int level = playerProfile.level + 1; level <= levels.Length && levels[level - 1] <= playerProfile.experience + quest.reward.experience; level++)
             {
                 foreach (var resource in Player.PlayerProfileManager.GetLevelUpReward(level).resources)

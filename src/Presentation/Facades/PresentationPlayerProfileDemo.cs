@@ -39,8 +39,8 @@ namespace Presentation.Facades
         private void OnPlayerProfileUpdatedEvent()
         {
             gui.hud.profileLevel = logic.level.ToString();
-            gui.hud.profileExpTxt = ExpirienceLevels.GetExpRatioStr(logic.experience, logic.level);
-            gui.hud.profileExpProgress = ExpirienceLevels.GetExpRatio(logic.experience, logic.level);
+            gui.hud.profileExpTxt = ExperienceLevels.GetExpRatioStr(logic.experience, logic.level);
+            gui.hud.profileExpProgress = ExperienceLevels.GetExpRatio(logic.experience, logic.level);
         }
     }
 }

@@ -70,8 +70,8 @@ namespace Presentation.Facades
             // level-up. Example: 90 to 130 shows 90, then 100 and so on up to 130.
             LeanTween.value(gameObject, v =>
             {
-                gui.hud.profileExpTxt = ExpirienceLevels.GetExpRatioStr((int)v, ExpirienceLevels.GetLevelByTable((int)v));
-                var f = ExpirienceLevels.GetExpRatio(v, ExpirienceLevels.GetLevelByTable((int)v));
+                gui.hud.profileExpTxt = ExperienceLevels.GetExpRatioStr((int)v, ExperienceLevels.GetLevelByTable((int)v));
+                var f = ExperienceLevels.GetExpRatio(v, ExperienceLevels.GetLevelByTable((int)v));
                 gui.hud.profileExpProgress = f;
             },
                 logic.experience - valueDelta,
@@ -120,8 +120,8 @@ namespace Presentation.Facades
             gui.hud.fitBucks = logic.fitBucks;
 
             gui.hud.profileLevel = logic.level.ToString();
-            gui.hud.profileExpTxt = ExpirienceLevels.GetExpRatioStr(logic.experience, logic.level);
-            gui.hud.profileExpProgress = ExpirienceLevels.GetExpRatio(logic.experience, logic.level);
+            gui.hud.profileExpTxt = ExperienceLevels.GetExpRatioStr(logic.experience, logic.level);
+            gui.hud.profileExpProgress = ExperienceLevels.GetExpRatio(logic.experience, logic.level);
         }
 
         [BindBridgeEvent("onNotEnoughMoneyEvent")]

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Logic.Helpers
 {
-	public class ExpirienceLevels
+	public class ExperienceLevels
 	{
 		/// <summary>
 		/// Lazily loaded once from the "exp" column and cached for the process lifetime; later
@@ -24,14 +24,14 @@ namespace Logic.Helpers
 
 		public static string GetExpRatioStr(int expValue_, int curLevel)
 		{
-			if (ExpirienceLevels.levelUpsData.Length > curLevel)
+			if (ExperienceLevels.levelUpsData.Length > curLevel)
 			{
 				int userExp = expValue_;
 				int level = curLevel;
 				// Index level - 1 needs curLevel >= 1. For thresholds [0, 100, 250], level 1 and
 				// 130 exp give "130/100"; level 2 gives "30/150".
-				int levelUpExp = ExpirienceLevels.levelUpsData[level - 1];
-				int nextlevelUpExp = ExpirienceLevels.levelUpsData[level];
+				int levelUpExp = ExperienceLevels.levelUpsData[level - 1];
+				int nextlevelUpExp = ExperienceLevels.levelUpsData[level];
 				int progressInCurLevel = userExp - levelUpExp;
 				int tableProgressInCurLevel = nextlevelUpExp - levelUpExp;
 				return progressInCurLevel.ToString() + "/" + tableProgressInCurLevel.ToString();
@@ -44,22 +44,22 @@ namespace Logic.Helpers
 			float userExp = expValue_;
 			int level = curLevel;
 			// Levels at or past the table end report a full bar.
-			if (level >= ExpirienceLevels.levelUpsData.Length)
+			if (level >= ExperienceLevels.levelUpsData.Length)
 				return 1.0f;
 			// The upper bound comes from the exp value, not the level, so both must agree.
 			// Thresholds [0, 100, 250], level 2, exp 175 give (175-100)/(250-100) = 0.5.
-			return (userExp - ExpirienceLevels.GetPrevExpThreshold(level)) / (ExpirienceLevels.GetCurrentExpThreshold((int)userExp) - ExpirienceLevels.GetPrevExpThreshold(level));
+			return (userExp - ExperienceLevels.GetPrevExpThreshold(level)) / (ExperienceLevels.GetCurrentExpThreshold((int)userExp) - ExperienceLevels.GetPrevExpThreshold(level));
 		}
 
 		public static int GetPrevExpThreshold(int level)
 		{
 			int prevThreshold = 0;
-			for (int i = 0; i < ExpirienceLevels.levelUpsData.Length; ++i)
+			for (int i = 0; i < ExperienceLevels.levelUpsData.Length; ++i)
 			{
 				// Returns levelUpsData[level - 1], or 0 for level 0 or one past the table.
 				if (level == i)
 					return prevThreshold;
-				prevThreshold = ExpirienceLevels.levelUpsData[i];
+				prevThreshold = ExperienceLevels.levelUpsData[i];
 			}
 			return 0;
 		}
@@ -92,9 +92,9 @@ namespace Logic.Helpers
 		/// </summary>
 		public static int GetCurrentExpThreshold(int expValue)
 		{
-			for (int i = 0; i < ExpirienceLevels.levelUpsData.Length; ++i)
+			for (int i = 0; i < ExperienceLevels.levelUpsData.Length; ++i)
 			{
-				int val = ExpirienceLevels.levelUpsData[i];
+				int val = ExperienceLevels.levelUpsData[i];
 				if (expValue < val)
 					return val;
 			}
