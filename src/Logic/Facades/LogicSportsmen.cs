@@ -163,7 +163,7 @@ namespace Logic.Facades
         /// members still contains Leaving athletes, so they are subtracted to free their slots.
         /// With capacity 10, 10 members and 2 Leaving, there is room for one more.
         /// </summary>
-        public bool CanAdd() { var sentensedCount = GetSportsmanCount(null, null, PersonState.Leaving); return GetSportsmenCapacity() > members.Length - sentensedCount; }
+        public bool CanAdd() { var leavingCount = GetSportsmanCount(null, null, PersonState.Leaving); return GetSportsmenCapacity() > members.Length - leavingCount; }
 
         public struct SportsmenSelection
         {
