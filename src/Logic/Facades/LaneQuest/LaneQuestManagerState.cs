@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using Potato = UnityEngine.Random;
 
 namespace Logic.Facades.LaneQuest
 {
@@ -122,7 +121,7 @@ namespace Logic.Facades.LaneQuest
       // Range with int bounds excludes the upper bound, so the index stays in the array; if no
       // resource is enabled and marked as a lane quest reward, the array is empty and this index
       // throws.
-      ResourceType resourceType = array[Potato.Range(0, array.Length)];
+      ResourceType resourceType = array[UnityEngine.Random.Range(0, array.Length)];
       int num4 = objectives.Sum(o => o.iterationsGoal);
       // Platinum is one per four total iterations, rounded up; 5 iterations give 2, 1 iteration
       // gives 1.
