@@ -278,10 +278,10 @@ namespace Logic.Facades
             for (int i = 0; i < sportResources.Length; i++)
             {
                 UltimateShopItemData item = new UltimateShopItemData();
-                SportResourceData sprite = sportResources[i];
-                item.name = Loc.Get(sprite.name);
-                item.id = (int)sprite.id;
-                item.cost = sprite.cost;
+                SportResourceData resource = sportResources[i];
+                item.name = Loc.Get(resource.name);
+                item.id = (int)resource.id;
+                item.cost = resource.cost;
                 // The resource id doubles as the index into storageIcons, so the icon list must
                 // cover every resource id.
                 item.icon = SingletonResource<GUICollections>.instance.storageIcons.items[item.id].sprite;
