@@ -278,8 +278,8 @@ namespace Logic.Facades
 				throw new NullReferenceException();
 			}
 			int neededSportsmensCount = this.GetNeededSportsmensCount(quest);
-			int num = neededSportsmensCount * 10;
-			if (num > this.playerProfile.fitBucks)
+			int price = neededSportsmensCount * 10;
+			if (price > this.playerProfile.fitBucks)
 			{
 				throw new NeedMoreBucksException();
 			}
@@ -294,7 +294,7 @@ namespace Logic.Facades
 				throw new NeedMoreStorageException();
 			}
 			Analytics.MoneyInfo info = new Analytics.MoneyInfo("LaneQuest", quest.questTypeId);
-			this.playerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, num, 0), info, false);
+			this.playerProfile.SpendMoney(new Cost(Cost.CostType.BucksOnly, price, 0), info, false);
 			this.ClaimReward(quest);
 		}
 
@@ -418,28 +418,28 @@ namespace Logic.Facades
 				this.sportsmanManager.RemoveSportsmen(current.sportsmanType, current.iterationsGoal, new Analytics.MoneyInfo("LaneQuest", current.sportsmanType.ToString()));
 			}
 			Analytics.MoneyInfo info = new Analytics.MoneyInfo("LaneQuest", quest.questTypeId);
-			foreach (SportQuestReward current2 in quest.rewards)
+			foreach (SportQuestReward reward in quest.rewards)
 			{
-				switch (current2.rewardType)
+				switch (reward.rewardType)
 				{
 				case SportQuestRewardType.Coin:
-					this.playerProfile.AddCoins(current2.count, info, false, false);
+					this.playerProfile.AddCoins(reward.count, info, false, false);
 					continue;
 				case SportQuestRewardType.Resource:
-					this.playerProfile.AddResource(current2.itemId, current2.count, info, true);
+					this.playerProfile.AddResource(reward.itemId, reward.count, info, true);
 					continue;
 				case SportQuestRewardType.Experience:
-					this.playerProfile.AddExperience(current2.count, false);
+					this.playerProfile.AddExperience(reward.count, false);
 					continue;
 				case SportQuestRewardType.FitPoints:
-					this.playerProfile.AddFitPoints(current2.count);
+					this.playerProfile.AddFitPoints(reward.count);
 					continue;
 				case SportQuestRewardType.Fitbucks:
-					this.playerProfile.AddFitBucks(current2.count, new Analytics.MoneyInfo("LaneQuest", "Reward"), false, false);
+					this.playerProfile.AddFitBucks(reward.count, new Analytics.MoneyInfo("LaneQuest", "Reward"), false, false);
 					continue;
 				}
 				// Reached only for reward types not handled above; the reward is skipped.
-				Debug.LogError("Error RewardType " + current2.rewardType);
+				Debug.LogError("Error RewardType " + reward.rewardType);
 			}
 			LaneQuestLogic laneQuest = this.currentLaneQuest;
 			int index = this.currentLaneQuest.GetQuestList().IndexOf(quest);
@@ -480,13 +480,13 @@ namespace Logic.Facades
 			int total = Enumerable.Count<SingleSportLaneQuest>(this.quests);
 			// An empty list logs an error and reports full progress (1), so there is no division
 			// by zero.
-			int num = Enumerable.Count<SingleSportLaneQuest>(this.quests, (SingleSportLaneQuest q) => q.claimed);
+			int claimed = Enumerable.Count<SingleSportLaneQuest>(this.quests, (SingleSportLaneQuest q) => q.claimed);
 			if (total == 0)
 			{
 				Debug.LogError("SportLaneQuestLogic::GetProgress total quests count == 0");
 				return 1f;
 			}
-			return (float)num / (float)total;
+			return (float)claimed / (float)total;
 		}
 
 		/// <summary>

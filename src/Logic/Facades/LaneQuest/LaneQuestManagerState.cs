@@ -104,7 +104,7 @@ namespace Logic.Facades.LaneQuest
       ResourceType[] array = source.Select(x => x.Key).ToArray();
       // Coin reward is the sum over objectives of goal count times the sportsman's coin cost; e.g.
       // 3 iterations of a 40-coin sportsman plus 2 of a 50-coin one give 220.
-      int num1 = DataTables.instance.sportsmen
+      int coins = DataTables.instance.sportsmen
         .Where(p => objectives.Any(o => o.sportsmanType == p.Key))
         .Select(p => new
         {
@@ -115,30 +115,30 @@ namespace Logic.Facades.LaneQuest
         .Sum(p => p.goalCount * p.cost);
       // Fit points are about 1% of the coin reward and never below 1; e.g. 250 coins gives
       // (int)(251 * 0.01) = 2, and anything under 199 coins gives 1.
-      int num2 = Mathf.Max((int) ((num1 + 1) * 0.01f), 1);
+      int fitPoints = Mathf.Max((int) ((coins + 1) * 0.01f), 1);
       // Experience is the coin total divided by 3.2 and truncated; 220 coins gives 68.
-      int num3 = (int) (num1 / 3.2);
+      int experience = (int) (coins / 3.2);
       // Range with int bounds excludes the upper bound, so the index stays in the array; if no
       // resource is enabled and marked as a lane quest reward, the array is empty and this index
       // throws.
       ResourceType resourceType = array[UnityEngine.Random.Range(0, array.Length)];
-      int num4 = objectives.Sum(o => o.iterationsGoal);
+      int totalIterations = objectives.Sum(o => o.iterationsGoal);
       // Platinum is one per four total iterations, rounded up; 5 iterations give 2, 1 iteration
       // gives 1.
-      int num5 = Mathf.CeilToInt(num4 / 4f);
+      int platinum = Mathf.CeilToInt(totalIterations / 4f);
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num1,
+        count = coins,
         rewardType = SportQuestRewardType.Coin
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num2,
+        count = fitPoints,
         rewardType = SportQuestRewardType.FitPoints
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num3,
+        count = experience,
         rewardType = SportQuestRewardType.Experience
       });
       sportQuestRewardList.Add(new SportQuestReward()
@@ -149,7 +149,7 @@ namespace Logic.Facades.LaneQuest
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num5,
+        count = platinum,
         rewardType = SportQuestRewardType.Resource,
         itemId = ResourceType.Platinum
       });

@@ -92,7 +92,7 @@ namespace Logic.Facades.LaneQuest
         .Where(x => !x.Value.disabled && x.Value.availableAsSportLaneQuestReward)
         .Select(x => x.Key)
         .ToArray();
-      int num1 = DataTables.instance.sportsmen
+      int coins = DataTables.instance.sportsmen
         .Where(p => objectives.Any(o => o.sportsmanType == p.Key))
         .Select(p => new
         {
@@ -102,16 +102,16 @@ namespace Logic.Facades.LaneQuest
         })
         .Sum(p => p.goalCount * p.cost);
       // Tutorial experience is one eighth of the coin reward; 40 coins gives 5.
-      int num2 = num1 / 8;
+      int experience = coins / 8;
       ResourceType resourceType = array[UnityEngine.Random.Range(0, array.Length)];
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num1,
+        count = coins,
         rewardType = SportQuestRewardType.Coin
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num2,
+        count = experience,
         rewardType = SportQuestRewardType.Experience
       });
       sportQuestRewardList.Add(new SportQuestReward()
