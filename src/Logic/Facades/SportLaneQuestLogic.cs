@@ -323,7 +323,7 @@ namespace Logic.Facades
 			{
 				return;
 			}
-			this.gameCore.personManager.sportsmen.CreateSportsman(sportObjectiveLogic.sportsmanType, PersonAppearance.Gender.Female, new Analytics.MoneyInfo("", ""), (string)null, true);
+			this.gameCore.personManager.sportsmen.CreateSportsman(sportObjectiveLogic.sportsmanType, PersonAppearance.Gender.Female, new Analytics.MoneyInfo("", ""), null, true);
 		}
 
 		public bool SkipCooldown()

@@ -43,9 +43,9 @@ namespace Logic.Characters.Tasks
                     // For a client in a workout, the assistant targets the point a quarter of the
                     // way through the client's animation.
                     var pointFrom0To1OfClientAnimation = 0.25f;
-                    MoveCharacterEvent.Send(person, new CharacterDestination((IPersonInfo)currentClient, pointFrom0To1OfClientAnimation), false, -1, OnMoveComplete);
+                    MoveCharacterEvent.Send(person, new CharacterDestination(currentClient, pointFrom0To1OfClientAnimation), false, -1, OnMoveComplete);
                 } else {
-                    MoveCharacterEvent.Send(person, new CharacterDestination((IPersonInfo)currentClient), false, -1, OnMoveComplete);
+                    MoveCharacterEvent.Send(person, new CharacterDestination(currentClient), false, -1, OnMoveComplete);
                 }
             }
         }
@@ -65,7 +65,7 @@ namespace Logic.Characters.Tasks
                     person.idleType = Person.IdleType.IdleInteraction;
                     var isClientWorking = currentClient.state == PersonState.Workout;
                     var animation = GetRandomEmotion(isClientWorking);                    
-                    CharacterLookAtEvent.Send(person, new CharacterDestination((IPersonInfo)currentClient), null);
+                    CharacterLookAtEvent.Send(person, new CharacterDestination(currentClient), null);
                     PlayEmoteAnimationEvent.Send(person, animation, 1, false, OnEmotionCompleted);
                     // A working client is not interrupted. Only an idle client looks back and
                     // mirrors the emote.
@@ -74,7 +74,7 @@ namespace Logic.Characters.Tasks
                         // This is kept separately so that the completion callback resets the
                         // client that actually emoted.
                         interactionWithClient = currentClient;
-                        CharacterLookAtEvent.Send(currentClient, new CharacterDestination(person as IPersonInfo), null);
+                        CharacterLookAtEvent.Send(currentClient, new CharacterDestination(person), null);
                         PlayEmoteAnimationEvent.Send(currentClient, animation, 1, false, OnClientEmotionCompleted);
                     }
                 }

@@ -31,7 +31,7 @@ namespace Logic.Characters.Tasks
             // interruption.
             AddTask(new TaskGoto(
                 person,
-                new Data.Room.CharacterDestination((Data.Estate.Info.IEquipmentInfo)equipment, exercise.tier),
+                new Data.Room.CharacterDestination(equipment, exercise.tier),
                 true, 2, 3, 0f, true)
             );
         }

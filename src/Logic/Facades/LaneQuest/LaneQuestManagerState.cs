@@ -32,8 +32,8 @@ namespace Logic.Facades.LaneQuest
     {
       this.gameCore = gameCore;
       this.defaultDebugStateName = "AHTUNG: wrong lane quest manager state!";
-      this.onStateCompleted = (UnityEvent) new SimpleEvent();
-      this.onQuestLogicUpdated = (UnityEvent) new SimpleEvent();
+      this.onStateCompleted = new SimpleEvent();
+      this.onQuestLogicUpdated = new SimpleEvent();
     }
 
     public virtual string debugStateName
@@ -71,10 +71,10 @@ namespace Logic.Facades.LaneQuest
         // also catches a host that was destroyed.
         lock (this)
         {
-          if ((UnityEngine.Object) this.coroutinerInstance == (UnityEngine.Object) null)
+          if (this.coroutinerInstance == null)
           {
             GameObject gameObject = new GameObject("~LaneQuestsCoroutiner");
-            this.coroutinerInstance = (MonoBehaviour) gameObject.AddComponent<LaneQuestManagerState.CoroutinerDummyBehaviour>();
+            this.coroutinerInstance = gameObject.AddComponent<LaneQuestManagerState.CoroutinerDummyBehaviour>();
           }
           return this.coroutinerInstance;
         }
@@ -167,11 +167,11 @@ namespace Logic.Facades.LaneQuest
     {
       if (this.persistentData == null)
       {
-        Debug.LogError((object) "Persistent data not ready for load, we can't load lane quest!");
+        Debug.LogError("Persistent data not ready for load, we can't load lane quest!");
       }
       else
       {
-        Debug.Log((object) "Loading lane quest from persistent data...");
+        Debug.Log("Loading lane quest from persistent data...");
         int index1;
         for (index1 = 0; index1 < this.persistentData.questDatas.Length; ++index1)
         {
@@ -182,7 +182,7 @@ namespace Logic.Facades.LaneQuest
         }
         LaneQuestLogic laneQuestLogic = new LaneQuestLogic()
         {
-          currentStateTimer = this.persistentData.questStateTimer.secondsToFinish > 0.0 ? this.persistentData.questStateTimer : (global::Core.Timer.TimerFloat) null,
+          currentStateTimer = this.persistentData.questStateTimer.secondsToFinish > 0.0 ? this.persistentData.questStateTimer : null,
           state = this.persistentData.questState,
           isLastProgressAccumulationFailed = this.persistentData.isLastProgressAccumulationFailed
         };
@@ -200,7 +200,7 @@ namespace Logic.Facades.LaneQuest
         }
         // Claiming a quest fires onQuestLogicUpdated, so listeners refresh as they would when the
         // logic is replaced.
-        laneQuestLogic.onQuestClaimed += (Logic.Quests.BaseQuestLogic<SportLaneQuestData>.OnQuestClaimed_Delegate) (e => this.onQuestLogicUpdated.Invoke());
+        laneQuestLogic.onQuestClaimed += e => this.onQuestLogicUpdated.Invoke();
         // Assigning through the property also fires onQuestLogicUpdated once the fully built logic
         // is in place.
         this.laneQuestLogic = laneQuestLogic;

@@ -27,7 +27,7 @@ namespace Logic.Facades.LaneQuest
     public override void Start(LaneQuestManager.LaneQuestPersistentData oldData)
     {
       this.persistentData = new LaneQuestManager.LaneQuestPersistentData();
-      Debug.Log((object) "Set tutorial data for lane quest");
+      Debug.Log("Set tutorial data for lane quest");
       // The very long timer keeps the tutorial stage from running out on its own; it ends when the
       // quest is claimed.
       this.persistentData.questStateTimer = new global::Core.Timer.TimerFloat(999999f);
