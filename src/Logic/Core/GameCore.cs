@@ -292,8 +292,7 @@ namespace Logic.Core
 			var ets = DataTables.instance.estateTypes;
 			if (ets.ContainsKey(id))
 			{
-				var result = instance.equipmentManager.GetEquipmentsCount(id, type);
-				return result;
+				return instance.equipmentManager.GetEquipmentsCount(id, type);
 			}
 			else return 0;
 		}
@@ -319,8 +318,7 @@ namespace Logic.Core
 				var roomCapacity = instance.roomManager.roomCapacity;
 				// Style points of the Club room are added up first and then turned into a style
 				// level.
-				var level = roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(RoomType.Club)));
-				return level;
+				return roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(RoomType.Club)));
 			}
 			else Debug.LogError("GameCore::GetRoomExpandStage called while not initialized");
 

@@ -179,8 +179,7 @@ namespace Logic.Facades
 		{
 			// New visitor quests are rolled with a fixed 0.5 factor and scaled to the player's
 			// current level.
-			var nextVisitorQuest = visitorQuests.GenerateRandomQuest(visitorQuestData, 0.5f, playerProfile.level);
-			return nextVisitorQuest;
+			return visitorQuests.GenerateRandomQuest(visitorQuestData, 0.5f, playerProfile.level);
 		}
 
 		public void OnDailyQuestClaimed(BaseQuestLogic<Data.Quests.DailyQuestData> quest)

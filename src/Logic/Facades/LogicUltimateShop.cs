@@ -299,8 +299,7 @@ namespace Logic.Facades
             for (int i = 0; i < 6; i++)
             {
                 UltimateShopItemData itemCoin = new UltimateShopItemData();
-                TableData shopTable = dataTable;
-                TableDataRow shopRow = shopTable.rows[i];
+                TableDataRow shopRow = dataTable.rows[i];
                 itemCoin.type = UltimateShopItemType.Bank;
                 itemCoin.name = Loc.Get(shopRow.GetString("name", ""));
                 // The item id is the bank row index, which GetIapInfo and GetOldShopItemData use

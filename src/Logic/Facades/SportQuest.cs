@@ -42,8 +42,7 @@ namespace Logic.Facades
 		{
 			while (!base.completed)
 			{
-				TObjectiveLogic currentObjective = base.currentObjective;
-				currentObjective.CompleteSteps(10);
+				base.currentObjective.CompleteSteps(10);
 			}
 		}
 

@@ -61,8 +61,7 @@ namespace Logic.Facades
 
 		public List<SportExercise> GetExercisesForEquip(int estateEquipId)
 		{
-			List<SportExercise> items = new List<SportExercise>(DataTables.instance.sportExercises.Where(e => e.equipmentId == estateEquipId));
-			return items;
+			return new List<SportExercise>(DataTables.instance.sportExercises.Where(e => e.equipmentId == estateEquipId));
 		}
 
 		/// <summary>

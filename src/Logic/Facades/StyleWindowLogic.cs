@@ -39,16 +39,14 @@ namespace Logic.Facades
         public int GetDecorsCount()
         {
              // Only Idle decor items are counted, so items in any other state are excluded.
-             var count = gameCore.equipmentManager.equipment.Count(i => i.Value.estateType.itemType == EstateType.Subtype.Decor && i.Value.state == EquipmentState.Idle);
-             return count;
+             return gameCore.equipmentManager.equipment.Count(i => i.Value.estateType.itemType == EstateType.Subtype.Decor && i.Value.state == EquipmentState.Idle);
         }
 
         public int GetDecorsStyle()
         {
             // Sums the style of the same Idle decor set that GetDecorsCount counts; an empty set
             // gives 0.
-            var dStyle = gameCore.equipmentManager.equipment.Where(i => i.Value.estateType.itemType == EstateType.Subtype.Decor && i.Value.state == EquipmentState.Idle).Sum(i => i.Value.estateType.style);
-            return dStyle;
+            return gameCore.equipmentManager.equipment.Where(i => i.Value.estateType.itemType == EstateType.Subtype.Decor && i.Value.state == EquipmentState.Idle).Sum(i => i.Value.estateType.style);
         }
     }
 

@@ -102,8 +102,7 @@ namespace Logic.Characters.Tasks
             // With no clients, this returns null and idleType stays Idle, so the next update tries
             // again.
             if (!clients.Any()) return null;
-            var randomClient = clients[Random.Range(0, clients.Count)] as PersonAssistantClient;
-            return randomClient;
+            return clients[Random.Range(0, clients.Count)] as PersonAssistantClient;
         }
 
         protected override void OnDeactivated() {

@@ -53,8 +53,7 @@ namespace Logic.Facades.LaneQuest
         if (this.persistentData.questDatas[0].rewards[index].rewardType == SportQuestRewardType.Experience || this.persistentData.questDatas[0].rewards[index].rewardType == SportQuestRewardType.FitPoints)
         {
           SportQuestReward[] rewards = this.persistentData.questDatas[0].rewards;
-          int index1 = index;
-          rewards[index1].count = rewards[index1].count * objectives.Sum(o => o.iterationsGoal);
+          rewards[index].count = rewards[index].count * objectives.Sum(o => o.iterationsGoal);
         }
       }
       this.persistentData.objectiveDatas = new Data.SportObjectiveData[1][]
