@@ -55,11 +55,11 @@ namespace Logic.Facades
                     new PersonAppearance.BodyPart()
                 }
             };
-            appearance.bodyParts[2].meshIdx = trainer.bodyPartLegsId;
-            appearance.bodyParts[1].meshIdx = trainer.bodyPartTorsoId;
-            appearance.bodyParts[0].meshIdx = trainer.bodyPartHeadId;
-            appearance.bodyParts[1].clothesIdx = trainer.costumeTorsoId;
-            appearance.bodyParts[2].clothesIdx = trainer.costumeLegsId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].meshIdx = trainer.bodyPartLegsId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].meshIdx = trainer.bodyPartTorsoId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].meshIdx = trainer.bodyPartHeadId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].clothesIdx = trainer.costumeTorsoId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].clothesIdx = trainer.costumeLegsId;
             return appearance;
         }
 
