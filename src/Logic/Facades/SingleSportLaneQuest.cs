@@ -20,7 +20,7 @@ namespace Logic.Facades
 		{
 			// Only objectives with a positive shortfall are kept, so every count below is at least
 			// 1.
-			SportObjectiveLogic<SportObjectiveData>[] array = Enumerable.Where<SportObjectiveLogic<SportObjectiveData>>(this.objectives, (SportObjectiveLogic<SportObjectiveData> o) => o.iterationsGoal > sportsmanManager.GetSportsmanCount(new SportsmanType?(o.sportsmanType), null, new PersonState[]
+			SportObjectiveLogic<SportObjectiveData>[] array = Enumerable.Where<SportObjectiveLogic<SportObjectiveData>>(this.objectives, (SportObjectiveLogic<SportObjectiveData> o) => o.iterationsGoal > sportsmanManager.GetSportsmanCount(o.sportsmanType, null, new PersonState[]
 			{
 				PersonState.Idle,
 				PersonState.Entering,
@@ -29,7 +29,7 @@ namespace Logic.Facades
 			SportsmanCostUnit[] array2 = new SportsmanCostUnit[array.Length];
 			for (int i = 0; i < array.Length; i++)
 			{
-				int sportsmanCount = sportsmanManager.GetSportsmanCount(new SportsmanType?(array[i].sportsmanType), null, new PersonState[]
+				int sportsmanCount = sportsmanManager.GetSportsmanCount(array[i].sportsmanType, null, new PersonState[]
 				{
 					PersonState.Idle,
 					PersonState.Entering,

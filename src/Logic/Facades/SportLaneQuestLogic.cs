@@ -231,7 +231,7 @@ namespace Logic.Facades
 		/// </summary>
 		public int GetNeededSportsmensCount(SingleSportLaneQuest quest)
 		{
-			return Enumerable.Sum<SportObjectiveLogic<SportObjectiveData>>(quest.objectives, (SportObjectiveLogic<SportObjectiveData> o) => Mathf.Max(0, o.iterationsGoal - this.sportsmanManager.GetSportsmanCount(new SportsmanType?(o.sportsmanType), null, new PersonState[]
+			return Enumerable.Sum<SportObjectiveLogic<SportObjectiveData>>(quest.objectives, (SportObjectiveLogic<SportObjectiveData> o) => Mathf.Max(0, o.iterationsGoal - this.sportsmanManager.GetSportsmanCount(o.sportsmanType, null, new PersonState[]
 			{
 				PersonState.Idle,
 				PersonState.Entering,
@@ -305,7 +305,7 @@ namespace Logic.Facades
 			{
 				foreach (SportObjectiveLogic<SportObjectiveData> current in quest.objectives)
 				{
-					int sportsmanCount = manager.GetSportsmanCount(new SportsmanType?(current.sportsmanType), this.gameCore.roomManager.GetRoomNameOfType(RoomType.SportClub), new PersonState[]
+					int sportsmanCount = manager.GetSportsmanCount(current.sportsmanType, this.gameCore.roomManager.GetRoomNameOfType(RoomType.SportClub), new PersonState[]
 					{
 						PersonState.Idle,
 						PersonState.Entering,
