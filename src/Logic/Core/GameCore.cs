@@ -292,8 +292,7 @@ namespace Logic.Core
 			var ets = DataTables.instance.estateTypes;
 			if (ets.ContainsKey(id))
 			{
-				var result = instance.equipmentManager.GetEquipmentsCount(id, type);
-				return result;
+				return instance.equipmentManager.GetEquipmentsCount(id, type);
 			}
 			else return 0;
 		}
@@ -319,8 +318,7 @@ namespace Logic.Core
 				var roomCapacity = instance.roomManager.roomCapacity;
 				// Style points of the Club room are added up first and then turned into a style
 				// level.
-				var level = roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(RoomType.Club)));
-				return level;
+				return roomCapacity.GetStyleLevel(roomCapacity.GetTotalStylePoints(instance.roomManager.GetRoomNameOfType(RoomType.Club)));
 			}
 			else Debug.LogError("GameCore::GetRoomExpandStage called while not initialized");
 
@@ -350,7 +348,7 @@ namespace Logic.Core
 					// After the player accepts today's bonus the next day is reported, so with
 					// currentDay 3 it returns 4 once accepted and 3 before. Returns 0 while the
 					// bonus is locked by level.
-					return dailyBonus.accepedByUser ? dailyBonus.currentDay + 1 : dailyBonus.currentDay;
+					return dailyBonus.acceptedByUser ? dailyBonus.currentDay + 1 : dailyBonus.currentDay;
 				}
 
 				return 0;
@@ -412,7 +410,7 @@ namespace Logic.Core
 				// Timestamps of downloaded files come from the network controller, so it must
 				// exist before Start runs; both logging flags are off, so a missing save or a
 				// newly created persistent is not logged.
-				var loadResult = saveGame.Load(logNewPerisentCreating: false, logWhenSourseIsNotFound: false, downloadedFileTimeStamps: global::Core.PersistentCore.instance.networkController.downloadedFileTimeStamps);
+				var loadResult = saveGame.Load(logNewPersistentCreating: false, logWhenSourceIsNotFound: false, downloadedFileTimeStamps: global::Core.PersistentCore.instance.networkController.downloadedFileTimeStamps);
 				switch (loadResult)
 				{
 					case SaveGame.LoadResult.Success:

@@ -28,7 +28,7 @@ namespace Logic.Facades
         {
             // Nothing is created unless the money was spent; a failed payment returns false.
             if (!playerProfile.SpendMoney(assistantHireInfo.hireCost, new Analytics.MoneyInfo("Assistant", assistantHireInfo.locName), false)) return false;
-            assistants.CreateAssistant(assistantHireInfo, GetApperance(assistantHireInfo), new Analytics.MoneyInfo("Assistant", assistantHireInfo.locName), Loc.Get(assistantHireInfo.locName));
+            assistants.CreateAssistant(assistantHireInfo, GetAppearance(assistantHireInfo), new Analytics.MoneyInfo("Assistant", assistantHireInfo.locName), Loc.Get(assistantHireInfo.locName));
             return true;
         }
 
@@ -38,7 +38,7 @@ namespace Logic.Facades
             return DataTables.instance.assistentSkillInfos.FirstOrDefault(i => trainer.mySkillTypes.Contains(i.effectType));
         }
 
-        private PersonAppearance GetApperance(AssistentHireInfo trainer)
+        private PersonAppearance GetAppearance(AssistentHireInfo trainer)
         {
             // Body part slots: 0 is head, 1 is torso, 2 is legs. Only torso and legs get clothes.
             var appearance = new PersonAppearance
@@ -55,11 +55,11 @@ namespace Logic.Facades
                     new PersonAppearance.BodyPart()
                 }
             };
-            appearance.bodyParts[2].meshIdx = trainer.bodyPartLegsId;
-            appearance.bodyParts[1].meshIdx = trainer.bodyPartTorsoId;
-            appearance.bodyParts[0].meshIdx = trainer.bodyPartHeadId;
-            appearance.bodyParts[1].clothesIdx = trainer.costumeTorsoId;
-            appearance.bodyParts[2].clothesIdx = trainer.costumeLegsId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].meshIdx = trainer.bodyPartLegsId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].meshIdx = trainer.bodyPartTorsoId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Head].meshIdx = trainer.bodyPartHeadId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Torso].clothesIdx = trainer.costumeTorsoId;
+            appearance.bodyParts[(int)PersonAppearance.BodyPart.PartType.Legs].clothesIdx = trainer.costumeLegsId;
             return appearance;
         }
 
@@ -68,8 +68,8 @@ namespace Logic.Facades
         /// </summary>
         public int CreateAssistantTmp(AssistentHireInfo trainerInfo)
         {
-            PersonAppearance apperance = GetApperance(trainerInfo);
-            int id = gameCore.personManager.CreateTmpAssistant(apperance);
+            PersonAppearance appearance = GetAppearance(trainerInfo);
+            int id = gameCore.personManager.CreateTmpAssistant(appearance);
             tmpAssistants.Add(id);
             return id;
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using Data.Person;
 using Data.Quests;
 using Logic.Characters;
@@ -25,22 +24,10 @@ namespace Logic.Facades
 		private StatisticsLogic statistics;
 		private NextDayDetector nextDayDetector;
 
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private VisitorQuestsManager dtc;
-		public VisitorQuestsManager visitorQuests
-		{ get { return dtc; } private set { dtc = value; } }
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DailyQuestManager dtd;
-		public DailyQuestManager dailyQuests
-		{ get { return dtd; } private set { dtd = value; } }
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private TutorManager dte;
-		public TutorManager tutorial
-		{ get { return dte; } private set { dte = value; } }
-		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private DailyBonusLogic dtf;
-		public DailyBonusLogic dailyBonus
-		{ get { return dtf; } private set { dtf = value; } }
+		public VisitorQuestsManager visitorQuests { get; private set; }
+		public DailyQuestManager dailyQuests { get; private set; }
+		public TutorManager tutorial { get; private set; }
+		public DailyBonusLogic dailyBonus { get; private set; }
 
 		private IPersistent[] persistentInterfaces;
 		private int persistentEnumeratorIdx = 0;
@@ -100,8 +87,8 @@ namespace Logic.Facades
 
 			global::Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event += dailyQuests.DailyBonusClaimed;
 
-			global::Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += SubsciribeTimeUpdate;
-			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += UnSubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.SubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += SubscribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event += UnSubscribeTimeUpdate;
 		}
 
 		private List<IBaseQuestLogicTime> questTimers = new List<IBaseQuestLogicTime>();
@@ -139,8 +126,8 @@ namespace Logic.Facades
 
 			global::Core.EventSystem.StaticEvent<Player.DailyBonusClaimed.Delegate>.Event -= dailyQuests.DailyBonusClaimed;
 
-			global::Core.EventSystem.StaticEvent<QuestsEvents.SubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= SubsciribeTimeUpdate;
-			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubsciribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= UnSubsciribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.SubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= SubscribeTimeUpdate;
+			global::Core.EventSystem.StaticEvent<QuestsEvents.UnSubscribeTimeUpdate.Delegate, IBaseQuestLogicTime>.Event -= UnSubscribeTimeUpdate;
 
 			gameCore.advertisements.onRewardedVideoWatched -= dailyQuests.VideoAdWatched;
 		}
@@ -149,7 +136,7 @@ namespace Logic.Facades
 		/// Ignores and logs a second subscription of the same timer, so a quest is never ticked
 		/// twice per frame.
 		/// </summary>
-		private void SubsciribeTimeUpdate(IBaseQuestLogicTime quest)
+		private void SubscribeTimeUpdate(IBaseQuestLogicTime quest)
 		{
 			foreach (var baseQuestLogicTime in questTimers)
 			{
@@ -167,7 +154,7 @@ namespace Logic.Facades
 		/// Removing inside the foreach is allowed only because the method returns right after,
 		/// before the enumerator advances again.
 		/// </summary>
-		private void UnSubsciribeTimeUpdate(IBaseQuestLogicTime quest)
+		private void UnSubscribeTimeUpdate(IBaseQuestLogicTime quest)
 		{
 			foreach (var baseQuestLogicTime in questTimers)
 			{
@@ -192,8 +179,7 @@ namespace Logic.Facades
 		{
 			// New visitor quests are rolled with a fixed 0.5 factor and scaled to the player's
 			// current level.
-			var nextVisitorQuest = visitorQuests.GenerateRandomQuest(visitorQuestData, 0.5f, playerProfile.level);
-			return nextVisitorQuest;
+			return visitorQuests.GenerateRandomQuest(visitorQuestData, 0.5f, playerProfile.level);
 		}
 
 		public void OnDailyQuestClaimed(BaseQuestLogic<Data.Quests.DailyQuestData> quest)

@@ -108,7 +108,7 @@ namespace Logic.Quests
         /// resources (the other quests pay no resources), after the reward of every level its
         /// experience reaches, which is paid first.
         /// </summary>
-        public bool CanCliamQuest(DailyQuestLogic quest)
+        public bool CanClaimQuest(DailyQuestLogic quest)
         {
             if (quest == null || !quest.completed || quest.claimed)
                 return false;
@@ -119,7 +119,7 @@ namespace Logic.Quests
             var resources = new Dictionary<ResourceType, int>();
             AddCount(resources, quest.rewardResource, quest.reward.coins);
             AddCount(resources, quest.GetRepairResource(), quest.reward.experience);
-            var levels = ExpirienceLevels.levelUpsData;
+            var levels = ExperienceLevels.levelUpsData;
             for (int level = playerProfile.level + 1; level <= levels.Length && levels[level - 1] <= playerProfile.experience + quest.reward.experience; level++)
             {
                 foreach (var resource in Player.PlayerProfileManager.GetLevelUpReward(level).resources)
@@ -336,7 +336,7 @@ namespace Logic.Quests
                     data.iterationsGoal = 5 + level / 2;
                     break;
                 case DailyQuestType.Equipment:
-                    data.equipment = ExerciseEquipSelector.RandomEqipment(gameCore);
+                    data.equipment = ExerciseEquipSelector.RandomEquipment(gameCore);
                     data.iterationsGoal = 3;
                     break;
                 case DailyQuestType.Stats:

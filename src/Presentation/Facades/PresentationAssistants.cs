@@ -68,7 +68,7 @@ namespace Presentation.Facades
             var assistantData = logic.GetAssistantData(id);
             if (assistantData != null && assistantData.assistantState == AssistantState.Work)
             {
-                var assistant = logic.GetAsstant(id);
+                var assistant = logic.GetAssistant(id);
                 if (assistant != null)
                 {
                     assistant.StartWork();
@@ -124,7 +124,7 @@ namespace Presentation.Facades
 
         public int GetColletcedCoinsReward(int assistantId)
         {
-            return logic.GetColletcedCoinsReward(assistantId);
+            return logic.GetCollectedCoinsReward(assistantId);
         }
 
         public PersonAssistantClient GetAssistantClient(int clientId)

@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using Potato = UnityEngine.Random;
 
 namespace Logic.Facades.LaneQuest
 {
@@ -33,8 +32,8 @@ namespace Logic.Facades.LaneQuest
     {
       this.gameCore = gameCore;
       this.defaultDebugStateName = "AHTUNG: wrong lane quest manager state!";
-      this.onStateCompleted = (UnityEvent) new SimpleEvent();
-      this.onQuestLogicUpdated = (UnityEvent) new SimpleEvent();
+      this.onStateCompleted = new SimpleEvent();
+      this.onQuestLogicUpdated = new SimpleEvent();
     }
 
     public virtual string debugStateName
@@ -72,10 +71,10 @@ namespace Logic.Facades.LaneQuest
         // also catches a host that was destroyed.
         lock (this)
         {
-          if ((UnityEngine.Object) this.coroutinerInstance == (UnityEngine.Object) null)
+          if (this.coroutinerInstance == null)
           {
             GameObject gameObject = new GameObject("~LaneQuestsCoroutiner");
-            this.coroutinerInstance = (MonoBehaviour) gameObject.AddComponent<LaneQuestManagerState.CoroutinerDummyBehaviour>();
+            this.coroutinerInstance = gameObject.AddComponent<LaneQuestManagerState.CoroutinerDummyBehaviour>();
           }
           return this.coroutinerInstance;
         }
@@ -105,7 +104,7 @@ namespace Logic.Facades.LaneQuest
       ResourceType[] array = source.Select(x => x.Key).ToArray();
       // Coin reward is the sum over objectives of goal count times the sportsman's coin cost; e.g.
       // 3 iterations of a 40-coin sportsman plus 2 of a 50-coin one give 220.
-      int num1 = DataTables.instance.sportsmen
+      int coins = DataTables.instance.sportsmen
         .Where(p => objectives.Any(o => o.sportsmanType == p.Key))
         .Select(p => new
         {
@@ -116,30 +115,30 @@ namespace Logic.Facades.LaneQuest
         .Sum(p => p.goalCount * p.cost);
       // Fit points are about 1% of the coin reward and never below 1; e.g. 250 coins gives
       // (int)(251 * 0.01) = 2, and anything under 199 coins gives 1.
-      int num2 = Mathf.Max((int) ((num1 + 1) * 0.01f), 1);
+      int fitPoints = Mathf.Max((int) ((coins + 1) * 0.01f), 1);
       // Experience is the coin total divided by 3.2 and truncated; 220 coins gives 68.
-      int num3 = (int) (num1 / 3.2);
+      int experience = (int) (coins / 3.2);
       // Range with int bounds excludes the upper bound, so the index stays in the array; if no
       // resource is enabled and marked as a lane quest reward, the array is empty and this index
       // throws.
-      ResourceType resourceType = array[Potato.Range(0, array.Length)];
-      int num4 = objectives.Sum(o => o.iterationsGoal);
+      ResourceType resourceType = array[UnityEngine.Random.Range(0, array.Length)];
+      int totalIterations = objectives.Sum(o => o.iterationsGoal);
       // Platinum is one per four total iterations, rounded up; 5 iterations give 2, 1 iteration
       // gives 1.
-      int num5 = Mathf.CeilToInt(num4 / 4f);
+      int platinum = Mathf.CeilToInt(totalIterations / 4f);
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num1,
+        count = coins,
         rewardType = SportQuestRewardType.Coin
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num2,
+        count = fitPoints,
         rewardType = SportQuestRewardType.FitPoints
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num3,
+        count = experience,
         rewardType = SportQuestRewardType.Experience
       });
       sportQuestRewardList.Add(new SportQuestReward()
@@ -150,7 +149,7 @@ namespace Logic.Facades.LaneQuest
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num5,
+        count = platinum,
         rewardType = SportQuestRewardType.Resource,
         itemId = ResourceType.Platinum
       });
@@ -168,11 +167,11 @@ namespace Logic.Facades.LaneQuest
     {
       if (this.persistentData == null)
       {
-        Debug.LogError((object) "Persistent data not ready for load, we can't load lane quest!");
+        Debug.LogError("Persistent data not ready for load, we can't load lane quest!");
       }
       else
       {
-        Debug.Log((object) "Loading lane quest from persistent data...");
+        Debug.Log("Loading lane quest from persistent data...");
         int index1;
         for (index1 = 0; index1 < this.persistentData.questDatas.Length; ++index1)
         {
@@ -183,7 +182,7 @@ namespace Logic.Facades.LaneQuest
         }
         LaneQuestLogic laneQuestLogic = new LaneQuestLogic()
         {
-          currentStateTimer = this.persistentData.questStateTimer.secondsToFinish > 0.0 ? this.persistentData.questStateTimer : (global::Core.Timer.TimerFloat) null,
+          currentStateTimer = this.persistentData.questStateTimer.secondsToFinish > 0.0 ? this.persistentData.questStateTimer : null,
           state = this.persistentData.questState,
           isLastProgressAccumulationFailed = this.persistentData.isLastProgressAccumulationFailed
         };
@@ -201,7 +200,7 @@ namespace Logic.Facades.LaneQuest
         }
         // Claiming a quest fires onQuestLogicUpdated, so listeners refresh as they would when the
         // logic is replaced.
-        laneQuestLogic.onQuestClaimed += (Logic.Quests.BaseQuestLogic<SportLaneQuestData>.OnQuestClaimed_Delegate) (e => this.onQuestLogicUpdated.Invoke());
+        laneQuestLogic.onQuestClaimed += e => this.onQuestLogicUpdated.Invoke();
         // Assigning through the property also fires onQuestLogicUpdated once the fully built logic
         // is in place.
         this.laneQuestLogic = laneQuestLogic;

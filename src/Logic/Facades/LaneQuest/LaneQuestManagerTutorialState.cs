@@ -27,7 +27,7 @@ namespace Logic.Facades.LaneQuest
     public override void Start(LaneQuestManager.LaneQuestPersistentData oldData)
     {
       this.persistentData = new LaneQuestManager.LaneQuestPersistentData();
-      Debug.Log((object) "Set tutorial data for lane quest");
+      Debug.Log("Set tutorial data for lane quest");
       // The very long timer keeps the tutorial stage from running out on its own; it ends when the
       // quest is claimed.
       this.persistentData.questStateTimer = new global::Core.Timer.TimerFloat(999999f);
@@ -53,8 +53,7 @@ namespace Logic.Facades.LaneQuest
         if (this.persistentData.questDatas[0].rewards[index].rewardType == SportQuestRewardType.Experience || this.persistentData.questDatas[0].rewards[index].rewardType == SportQuestRewardType.FitPoints)
         {
           SportQuestReward[] rewards = this.persistentData.questDatas[0].rewards;
-          int index1 = index;
-          rewards[index1].count = rewards[index1].count * objectives.Sum(o => o.iterationsGoal);
+          rewards[index].count = rewards[index].count * objectives.Sum(o => o.iterationsGoal);
         }
       }
       this.persistentData.objectiveDatas = new Data.SportObjectiveData[1][]
@@ -92,7 +91,7 @@ namespace Logic.Facades.LaneQuest
         .Where(x => !x.Value.disabled && x.Value.availableAsSportLaneQuestReward)
         .Select(x => x.Key)
         .ToArray();
-      int num1 = DataTables.instance.sportsmen
+      int coins = DataTables.instance.sportsmen
         .Where(p => objectives.Any(o => o.sportsmanType == p.Key))
         .Select(p => new
         {
@@ -102,16 +101,16 @@ namespace Logic.Facades.LaneQuest
         })
         .Sum(p => p.goalCount * p.cost);
       // Tutorial experience is one eighth of the coin reward; 40 coins gives 5.
-      int num2 = num1 / 8;
+      int experience = coins / 8;
       ResourceType resourceType = array[UnityEngine.Random.Range(0, array.Length)];
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num1,
+        count = coins,
         rewardType = SportQuestRewardType.Coin
       });
       sportQuestRewardList.Add(new SportQuestReward()
       {
-        count = num2,
+        count = experience,
         rewardType = SportQuestRewardType.Experience
       });
       sportQuestRewardList.Add(new SportQuestReward()
