@@ -110,7 +110,7 @@ namespace Start
                 g.AddComponent<PresentationEquipmentManagerBase>().equipmentActorPrefab = equipment;
                 g.AddComponent<PresentationAssistants>().characterOverheadSingleActionIconPrefab = singleIcon;
                 g.AddComponent<PresentationJuiceBar>();
-                g.AddComponent<PresentatoinRankAchievements>();
+                g.AddComponent<PresentationRankAchievements>();
                 g.AddComponent<SportTimeQuestPresenter>().overheadIcon = new Holder { prefab = Icon("TimeQuestIcon") };
                 g.AddComponent<HireAssistantsPresenter>().assistantSkillTypeIcons = Sprites("UI/Icons/AssistantSkill", typeof(AssistentSkillType));
                 g.AddComponent<AssistantDetailsPresenter>().assistantSkillTypeIcons = Sprites("UI/Icons/AssistantSkill", typeof(AssistentSkillType));

@@ -22,10 +22,10 @@ namespace Logic.Facades
     /// </summary>
     [AddComponentMenu("Kingdom/Logic/Facades/Logic Rank Achievements")]
     [DisallowMultipleComponent]
-    [BindBridgeInterface(typeof(PresentatoinRankAchievements))]
+    [BindBridgeInterface(typeof(PresentationRankAchievements))]
     public class LogicRankAchievements : BaseLogicFacade, IPersistent
     {
-        PresentatoinRankAchievements presenter;
+        PresentationRankAchievements presenter;
         RankAchievementsData persistentData;
         List<LogicRankAchievementsTask> tasks_ = new List<LogicRankAchievementsTask>();
 
@@ -62,13 +62,13 @@ namespace Logic.Facades
         }
 
         [BindBridgeSubscribe]
-        void Subscribe(PresentatoinRankAchievements presenter)
+        void Subscribe(PresentationRankAchievements presenter)
         {
             this.presenter = presenter;
         }
 
         [BindBridgeUnsubscribe]
-        void Unsubscribe(PresentatoinRankAchievements presenter)
+        void Unsubscribe(PresentationRankAchievements presenter)
         {
             this.presenter = null;
         }

@@ -18,7 +18,7 @@ namespace Presentation.Facades
     /// Bound to LogicRankAchievements through the bridge; logic is set in Subscribe.
     /// </summary>
     [BindBridgeInterface(typeof(LogicRankAchievements))]
-    public class PresentatoinRankAchievements : Base.BasePresentationFacade<LogicRankAchievements> 
+    public class PresentationRankAchievements : Base.BasePresentationFacade<LogicRankAchievements> 
     {
         RankAchievmentsView view;
         LinearExpandRoomView sportRoom;
