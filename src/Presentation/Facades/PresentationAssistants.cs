@@ -117,12 +117,12 @@ namespace Presentation.Facades
             return logic.GetAssistantData(assistantId);
         }
 
-        public int[] GetAssistentClients(int assistantId)
+        public int[] GetAssistantClients(int assistantId)
         {
             return logic.GetAssistentClients(assistantId);
         }
 
-        public int GetColletcedCoinsReward(int assistantId)
+        public int GetCollectedCoinsReward(int assistantId)
         {
             return logic.GetColletcedCoinsReward(assistantId);
         }
@@ -132,7 +132,7 @@ namespace Presentation.Facades
             return logic.GetAssistantClient(clientId);
         }
 
-        public PersonAssistant GetAssistentForClient(int id)
+        public PersonAssistant GetAssistantForClient(int id)
         {
             return logic.GetAssistentForClient(id);
         }

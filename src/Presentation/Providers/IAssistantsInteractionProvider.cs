@@ -10,9 +10,9 @@ namespace Presentation.Providers
     public interface IAssistantsInteractionProvider
     {
         PersonAssistantData GetAssistantData(int assistantId);
-        int[] GetAssistentClients(int assistantId);
-        int GetColletcedCoinsReward(int assistantId);
+        int[] GetAssistantClients(int assistantId);
+        int GetCollectedCoinsReward(int assistantId);
         PersonAssistantClient GetAssistantClient(int clientId);
-        PersonAssistant GetAssistentForClient(int id);
+        PersonAssistant GetAssistantForClient(int id);
     }
 }

@@ -54,7 +54,7 @@ namespace View.UI.HUD.AssistantPanel
 		{
 			// The button jumps from the trainee to its trainer: deselect first so this panel
 			// hides, then select the trainer.
-			PersonAssistant assistant = assistantsInteractionProvider.GetAssistentForClient (selectedPersonId);
+			PersonAssistant assistant = assistantsInteractionProvider.GetAssistantForClient (selectedPersonId);
 			if (assistant == null)
 				return;
 

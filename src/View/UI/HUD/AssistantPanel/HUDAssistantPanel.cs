@@ -191,11 +191,11 @@ namespace View.UI.HUD.AssistantPanel
 			case AssistantState.Work:
 				genericView.SetText("assistantStateDescription",Loc.Get("assistantPanelDescriptionWork"));
 				// Work and WorkMax write the same reward to separate labels.
-				genericView.SetText("assistentCoinsReward",assistantsInteractionProvider.GetColletcedCoinsReward(assistantInfo.id).ToString());
+				genericView.SetText("assistentCoinsReward",assistantsInteractionProvider.GetCollectedCoinsReward(assistantInfo.id).ToString());
 				break;
 			case AssistantState.WorkMax:
 				genericView.SetText("assistantStateDescription",Loc.Get("assistantPanelDescriptionWork"));
-				genericView.SetText("assistentCoinsRewardMax",assistantsInteractionProvider.GetColletcedCoinsReward(assistantInfo.id).ToString());
+				genericView.SetText("assistentCoinsRewardMax",assistantsInteractionProvider.GetCollectedCoinsReward(assistantInfo.id).ToString());
 				break;
 			default:
 				genericView.SetText("assistantStateDescription","Wrong assistant state");
