@@ -104,7 +104,7 @@ namespace Presentation.Facades {
             logic = laneQuestLogic;
 
             view.onQuestSelected += OnQuestSelected;
-            view.onHelpButtonPressed += HelpResponce;
+            view.onHelpButtonPressed += HelpResponse;
             view.onByCompleteButtonPressed += BuyComplete;
             view.onClaimButtonPressed += Claim;
 
@@ -279,7 +279,7 @@ namespace Presentation.Facades {
         /// <summary>
         /// Добавляем рандомного спортсмена  по не выполненным требованиям квеста
         /// </summary>
-        void HelpResponce() {
+        void HelpResponse() {
             
             logic.AddRandomNeededSportsman( selectedQuest, logic.sportsmanManager );
             

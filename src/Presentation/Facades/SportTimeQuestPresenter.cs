@@ -54,7 +54,7 @@ namespace Presentation.Facades {
             logic.onRoomSizeUpdated += OnRoomUpdated;
             logic.onLevelUp += OnLevelUp;
 
-            view.onHelpButtonPressed += HelpResponce;
+            view.onHelpButtonPressed += HelpResponse;
             view.onClaimButtonPressed += Claim;
             view.onTimerFinished += UpdateView;
             view.onSkipWaitingForNewQuest += SkipTimer;
@@ -230,7 +230,7 @@ namespace Presentation.Facades {
         }
 
 
-        void HelpResponce() {
+        void HelpResponse() {
 
             UnityEngine.Debug.Log( GetType().Name + ": Help!" );
         }
