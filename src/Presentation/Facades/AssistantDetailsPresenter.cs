@@ -226,17 +226,17 @@ namespace Presentation.Facades
                 case AssistantState.Workout:
                 case AssistantState.WorkoutIdle:
                     view.ShowQuestInfoPanel();
-                    var worokutObjectives = assistant.levelUpQuest.objectives.Select(o => o.GetData()).ToList();
+                    var workoutObjectives = assistant.levelUpQuest.objectives.Select(o => o.GetData()).ToList();
 
-                    view.SetQuestInfo(worokutObjectives);
+                    view.SetQuestInfo(workoutObjectives);
                     break;
 
                 case AssistantState.WorkoutSentenced:
                     view.ShowQuestInfoPanel();
-                    var worokutSentencedObjectives = assistant.levelUpQuest.objectives
+                    var workoutSentencedObjectives = assistant.levelUpQuest.objectives
                         .Select(o => o.GetData()).ToList();
 
-                    view.SetQuestInfo(worokutSentencedObjectives);
+                    view.SetQuestInfo(workoutSentencedObjectives);
                     break;
 
                 case AssistantState.Work:

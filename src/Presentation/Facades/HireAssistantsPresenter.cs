@@ -103,9 +103,9 @@ namespace Presentation.Facades
             return portraitObject;
         }
 
-        public Sprite GetIconForAssistantSkill(AssistentSkillInfo assistentSkillInfo)
+        public Sprite GetIconForAssistantSkill(AssistentSkillInfo assistantSkillInfo)
         {
-            int assistantSkillTypeIndex = (int) assistentSkillInfo.effectType;
+            int assistantSkillTypeIndex = (int) assistantSkillInfo.effectType;
             if (assistantSkillTypeIndex >= assistantSkillTypeIcons.Length)
                 return null;
             return assistantSkillTypeIcons[assistantSkillTypeIndex];

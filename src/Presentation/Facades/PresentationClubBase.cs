@@ -311,23 +311,23 @@ namespace Presentation.Facades
         {
             // Throws if no SportClub room exists, because GetRoomOfType then returns null.
             gui.hud.fitPointsVisible = logic.activeRoomName == clubInteractionProvider.GetRoomOfType(RoomType.SportClub).roomConductor.roomSetupDataInfo.name;
-            int fotPoints = logic.GetPlayerFitPointsCount();
+            int fitPoints = logic.GetPlayerFitPointsCount();
 
             if (wasFitPoints < 0)
             {
-                wasFitPoints = fotPoints;
-                gui.hud.fitPointsCount = fotPoints;
+                wasFitPoints = fitPoints;
+                gui.hud.fitPointsCount = fitPoints;
             }
-            else if (fotPoints != wasFitPoints)
+            else if (fitPoints != wasFitPoints)
             {
                 // The HUD count steps through whole numbers over 1 second from the previous value
                 // to the new one.
                 LeanTween.value(gameObject, (float v) =>
                 {
                     gui.hud.fitPointsCount = (int)v;
-                }, wasFitPoints, fotPoints, 1);
+                }, wasFitPoints, fitPoints, 1);
 
-                wasFitPoints = fotPoints;
+                wasFitPoints = fitPoints;
             }
         }
 

@@ -218,9 +218,9 @@ namespace Presentation.Facades {
                 if( !isSuccess )
                     gui.confirmWnd.OnNeedMoney( logic.GetSkipCooldownCost() );
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Something wrong with skipping coolodwn of lane quest: " + exeption );
+                UnityEngine.Debug.LogError( "Something wrong with skipping coolodwn of lane quest: " + exception );
             }
         }
 
@@ -253,9 +253,9 @@ namespace Presentation.Facades {
                     // only logged.
                     playerProfileInteractionProvider.WarnStorageIsFull();
                 }
-                catch( Exception exeption ) {
+                catch( Exception exception ) {
 
-                    UnityEngine.Debug.LogError( "Something wrong with claiming of lane quest: " + exeption );
+                    UnityEngine.Debug.LogError( "Something wrong with claiming of lane quest: " + exception );
                 }
 
 
@@ -269,9 +269,9 @@ namespace Presentation.Facades {
                 logic.BuyCompleteAndClaim( selectedQuestIndex );
                 UpdateQuestView();
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Something wrong with buying of lane quest: " + exeption );
+                UnityEngine.Debug.LogError( "Something wrong with buying of lane quest: " + exception );
             }
         }
 

@@ -198,9 +198,9 @@ namespace Presentation.Facades {
                 logic.SkipTimer();
                 UpdateView();
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Somethong wrong with skipping timer of time quest: " + exeption );
+                UnityEngine.Debug.LogError( "Somethong wrong with skipping timer of time quest: " + exception );
             }
         }
 
@@ -223,9 +223,9 @@ namespace Presentation.Facades {
                 // wired to UpdateView.
                 logic.Claim();
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Somethong wrong with claiming of time quest: " + exeption );
+                UnityEngine.Debug.LogError( "Somethong wrong with claiming of time quest: " + exception );
             }
         }
 

@@ -237,10 +237,10 @@ namespace Presentation.Quests {
 		{
 			selectedQuest = null;
 
-			DailyQuestViewItem dailyQeustViewItem = viewItem as DailyQuestViewItem;
-			if (dailyQeustViewItem != null)
+			DailyQuestViewItem dailyQuestViewItem = viewItem as DailyQuestViewItem;
+			if (dailyQuestViewItem != null)
 			{
-				var quest = quests [dailyQeustViewItem.idx];
+				var quest = quests [dailyQuestViewItem.idx];
 				selectedQuest = quest;
 
 				// Saving is requested only on the first view of a new quest.
@@ -248,7 +248,7 @@ namespace Presentation.Quests {
 					this.logic.SaveLazily();
 				
 				quest.WasSeen();
-				dailyQeustViewItem.SetState(this.GetViewStateForQuest(quest));
+				dailyQuestViewItem.SetState(this.GetViewStateForQuest(quest));
 
 				view.SetTextDescription(!string.IsNullOrEmpty(quest.refreshTime) ? Loc.Get("dailyQuestCooldownDescription") : quest.subTitle);
 
