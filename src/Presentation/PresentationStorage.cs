@@ -144,8 +144,8 @@ namespace Presentation
             sv.SetText("description", Loc.Get("storageExpandIncreaseCap"));
 		    view.actionButtonPrefixText = Loc.Get ("idUpgrade");
 
-		    var campos = Camera.main.GetComponent<View.CameraHelpers.CameraController>();
-		    campos.AutoMoveTo (-3.6f, 0.2f, null);
+		    var camControl = Camera.main.GetComponent<View.CameraHelpers.CameraController>();
+		    camControl.AutoMoveTo (-3.6f, 0.2f, null);
 		}
 			
 

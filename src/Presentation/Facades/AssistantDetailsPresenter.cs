@@ -77,9 +77,9 @@ namespace Presentation.Facades
 
                         if(logic.playerProfile.SpendMoney(cost, new Analytics.MoneyInfo("Assistants", "skip workout")))
                         {
-                            foreach (var qolg in adata.levelUpQuest.objectives)
+                            foreach (var objective in adata.levelUpQuest.objectives)
                             {
-                                qolg.CompleteSteps(qolg.iterationsGoal - qolg.iterationsDone);
+                                objective.CompleteSteps(objective.iterationsGoal - objective.iterationsDone);
                             }
                             OnLevelUp();
                             UpdateView();

@@ -423,14 +423,14 @@ namespace Presentation.Facades
 			}
 		}
 
-		public virtual void ShowHintOverheadUIIcon(int id, string text_)
+		public virtual void ShowHintOverheadUIIcon(int id, string text)
 		{
 			ICharacterActor character;
 			if (actors.TryGetValue(id, out character))
 			{
 				OverheadIconInstanceHolder<HintTextIcon> holder =
 					new OverheadIconInstanceHolder<HintTextIcon>(hintTextIconPrefab, (MonoBehaviour) null, false);
-				holder.instance.txtHint.text = text_;
+				holder.instance.txtHint.text = text;
 				// The hint icon is drawn in front only for the currently selected character.
 				holder.icon.frontIcon = id == logic.selectedCharacterId;
 

@@ -450,7 +450,7 @@ namespace Presentation.Facades {
                         
                         var curQuest = i >= questList.Count ? null : questList[ i ];
                         
-                        int colorSGetter = 0; // 0 - white, 1 - green, 2 - red
+                        int colorIndex = 0; // 0 - white, 1 - green, 2 - red
                         
                         if( curQuest != null ) {
                             
@@ -463,16 +463,16 @@ namespace Presentation.Facades {
                             // Green or red appear only while applications are open, that is during
                             // the Tutorial and ProgressAccumulation states. A completed quest
                             // overrides this back to white.
-                            colorSGetter = laneQuest.state == LaneQuestState.ProgressAccumulation || laneQuest.state == LaneQuestState.Tutorial
+                            colorIndex = laneQuest.state == LaneQuestState.ProgressAccumulation || laneQuest.state == LaneQuestState.Tutorial
                                 ? //если это период подачи заявок
                                 isFound ? 1 : 2 //если не найден - красным, если найден - зеленым
                                     : 0;// в противном случае - белым
                             
                             if( curQuest.completed ) // если квест закончился
-                                colorSGetter = 0; //белым
+                                colorIndex = 0; //белым
                         }
                         
-                        planksAnimator.RunTween( colorSGetter ); //установим нужный цвет и флаг
+                        planksAnimator.RunTween( colorIndex ); //установим нужный цвет и флаг
                         
                     } else {
                         

@@ -19,9 +19,9 @@ namespace Presentation.Facades
 		View.UI.StyleWindowView view { get { return gui.styleWindow; } }
 
 		[BindBridgeSubscribe]
-		private void Subscribe(StyleWindowLogic questsLogic)
+		private void Subscribe(StyleWindowLogic styleWindowLogic)
 		{
-			logic = questsLogic;
+			logic = styleWindowLogic;
 		}
 
 		/// <summary>
