@@ -99,8 +99,7 @@ namespace Presentation.Facades
             characterActor.SetDisplayMode(View.Actors.DisplayMode.Hidden);
 
             Bounds bounds;
-            var portraitObject = characterActor.GetPortraitObject(out bounds);
-            return portraitObject;
+            return characterActor.GetPortraitObject(out bounds);
         }
 
         public Sprite GetIconForAssistantSkill(AssistentSkillInfo assistantSkillInfo)

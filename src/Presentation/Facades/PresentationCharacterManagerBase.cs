@@ -747,10 +747,8 @@ namespace Presentation.Facades
 				data.bodyParts = new RuntimeCharacterSetupData.RuntimeBodyPartData[csd.bodyParts.Length];
 				for (int idx = 0; idx < csd.bodyParts.Length; ++idx)
 				{
-					RuntimeCharacterSetupData.RuntimeBodyPartData partData;
-					partData =
+					data.bodyParts[idx] =
 						PrepareAllRuntimeBodyPartData(csd, characterIdx, (Data.Person.PersonAppearance.BodyPart.PartType) idx);
-					data.bodyParts[idx] = partData;
 				}
 			}
 

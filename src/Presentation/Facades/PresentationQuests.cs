@@ -67,8 +67,7 @@ namespace Presentation.Facades
 
         public View.Rooms.IRoomView GetClubView()
         {
-            var clubView = clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club);
-            return clubView;
+            return clubInteractionProvider.GetRoomOfType(Data.Room.RoomType.Club);
         }
 
         #endregion
