@@ -429,7 +429,7 @@ namespace Presentation.Facades
 			if (actors.TryGetValue(id, out character))
 			{
 				OverheadIconInstanceHolder<HintTextIcon> holder =
-					new OverheadIconInstanceHolder<HintTextIcon>(hintTextIconPrefab, (MonoBehaviour) null, false);
+					new OverheadIconInstanceHolder<HintTextIcon>(hintTextIconPrefab, null, false);
 				holder.instance.txtHint.text = text;
 				// The hint icon is drawn in front only for the currently selected character.
 				holder.icon.frontIcon = id == logic.selectedCharacterId;
