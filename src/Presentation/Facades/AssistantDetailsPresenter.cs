@@ -77,9 +77,9 @@ namespace Presentation.Facades
 
                         if(logic.playerProfile.SpendMoney(cost, new Analytics.MoneyInfo("Assistants", "skip workout")))
                         {
-                            foreach (var qolg in adata.levelUpQuest.objectives)
+                            foreach (var objective in adata.levelUpQuest.objectives)
                             {
-                                qolg.CompleteSteps(qolg.iterationsGoal - qolg.iterationsDone);
+                                objective.CompleteSteps(objective.iterationsGoal - objective.iterationsDone);
                             }
                             OnLevelUp();
                             UpdateView();
@@ -226,17 +226,17 @@ namespace Presentation.Facades
                 case AssistantState.Workout:
                 case AssistantState.WorkoutIdle:
                     view.ShowQuestInfoPanel();
-                    var worokutObjectives = assistant.levelUpQuest.objectives.Select(o => o.GetData()).ToList();
+                    var workoutObjectives = assistant.levelUpQuest.objectives.Select(o => o.GetData()).ToList();
 
-                    view.SetQuestInfo(worokutObjectives);
+                    view.SetQuestInfo(workoutObjectives);
                     break;
 
                 case AssistantState.WorkoutSentenced:
                     view.ShowQuestInfoPanel();
-                    var worokutSentencedObjectives = assistant.levelUpQuest.objectives
+                    var workoutSentencedObjectives = assistant.levelUpQuest.objectives
                         .Select(o => o.GetData()).ToList();
 
-                    view.SetQuestInfo(worokutSentencedObjectives);
+                    view.SetQuestInfo(workoutSentencedObjectives);
                     break;
 
                 case AssistantState.Work:

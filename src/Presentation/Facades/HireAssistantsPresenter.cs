@@ -99,13 +99,12 @@ namespace Presentation.Facades
             characterActor.SetDisplayMode(View.Actors.DisplayMode.Hidden);
 
             Bounds bounds;
-            var portraitObject = characterActor.GetPortraitObject(out bounds);
-            return portraitObject;
+            return characterActor.GetPortraitObject(out bounds);
         }
 
-        public Sprite GetIconForAssistantSkill(AssistentSkillInfo assistentSkillInfo)
+        public Sprite GetIconForAssistantSkill(AssistentSkillInfo assistantSkillInfo)
         {
-            int assistantSkillTypeIndex = (int) assistentSkillInfo.effectType;
+            int assistantSkillTypeIndex = (int) assistantSkillInfo.effectType;
             if (assistantSkillTypeIndex >= assistantSkillTypeIcons.Length)
                 return null;
             return assistantSkillTypeIcons[assistantSkillTypeIndex];

@@ -423,14 +423,14 @@ namespace Presentation.Facades
 			}
 		}
 
-		public virtual void ShowHintOverheadUIIcon(int id, string text_)
+		public virtual void ShowHintOverheadUIIcon(int id, string text)
 		{
 			ICharacterActor character;
 			if (actors.TryGetValue(id, out character))
 			{
 				OverheadIconInstanceHolder<HintTextIcon> holder =
-					new OverheadIconInstanceHolder<HintTextIcon>(hintTextIconPrefab, (MonoBehaviour) null, false);
-				holder.instance.txtHint.text = text_;
+					new OverheadIconInstanceHolder<HintTextIcon>(hintTextIconPrefab, null, false);
+				holder.instance.txtHint.text = text;
 				// The hint icon is drawn in front only for the currently selected character.
 				holder.icon.frontIcon = id == logic.selectedCharacterId;
 
@@ -747,10 +747,8 @@ namespace Presentation.Facades
 				data.bodyParts = new RuntimeCharacterSetupData.RuntimeBodyPartData[csd.bodyParts.Length];
 				for (int idx = 0; idx < csd.bodyParts.Length; ++idx)
 				{
-					RuntimeCharacterSetupData.RuntimeBodyPartData partData;
-					partData =
+					data.bodyParts[idx] =
 						PrepareAllRuntimeBodyPartData(csd, characterIdx, (Data.Person.PersonAppearance.BodyPart.PartType) idx);
-					data.bodyParts[idx] = partData;
 				}
 			}
 

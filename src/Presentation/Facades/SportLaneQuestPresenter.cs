@@ -104,7 +104,7 @@ namespace Presentation.Facades {
             logic = laneQuestLogic;
 
             view.onQuestSelected += OnQuestSelected;
-            view.onHelpButtonPressed += HelpResponce;
+            view.onHelpButtonPressed += HelpResponse;
             view.onByCompleteButtonPressed += BuyComplete;
             view.onClaimButtonPressed += Claim;
 
@@ -218,9 +218,9 @@ namespace Presentation.Facades {
                 if( !isSuccess )
                     gui.confirmWnd.OnNeedMoney( logic.GetSkipCooldownCost() );
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Something wrong with skipping coolodwn of lane quest: " + exeption );
+                UnityEngine.Debug.LogError( "Something wrong with skipping coolodwn of lane quest: " + exception );
             }
         }
 
@@ -253,9 +253,9 @@ namespace Presentation.Facades {
                     // only logged.
                     playerProfileInteractionProvider.WarnStorageIsFull();
                 }
-                catch( Exception exeption ) {
+                catch( Exception exception ) {
 
-                    UnityEngine.Debug.LogError( "Something wrong with claiming of lane quest: " + exeption );
+                    UnityEngine.Debug.LogError( "Something wrong with claiming of lane quest: " + exception );
                 }
 
 
@@ -269,9 +269,9 @@ namespace Presentation.Facades {
                 logic.BuyCompleteAndClaim( selectedQuestIndex );
                 UpdateQuestView();
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Something wrong with buying of lane quest: " + exeption );
+                UnityEngine.Debug.LogError( "Something wrong with buying of lane quest: " + exception );
             }
         }
 
@@ -279,7 +279,7 @@ namespace Presentation.Facades {
         /// <summary>
         /// Добавляем рандомного спортсмена  по не выполненным требованиям квеста
         /// </summary>
-        void HelpResponce() {
+        void HelpResponse() {
             
             logic.AddRandomNeededSportsman( selectedQuest, logic.sportsmanManager );
             
@@ -450,7 +450,7 @@ namespace Presentation.Facades {
                         
                         var curQuest = i >= questList.Count ? null : questList[ i ];
                         
-                        int colorSGetter = 0; // 0 - white, 1 - green, 2 - red
+                        int colorIndex = 0; // 0 - white, 1 - green, 2 - red
                         
                         if( curQuest != null ) {
                             
@@ -463,16 +463,16 @@ namespace Presentation.Facades {
                             // Green or red appear only while applications are open, that is during
                             // the Tutorial and ProgressAccumulation states. A completed quest
                             // overrides this back to white.
-                            colorSGetter = laneQuest.state == LaneQuestState.ProgressAccumulation || laneQuest.state == LaneQuestState.Tutorial
+                            colorIndex = laneQuest.state == LaneQuestState.ProgressAccumulation || laneQuest.state == LaneQuestState.Tutorial
                                 ? //если это период подачи заявок
                                 isFound ? 1 : 2 //если не найден - красным, если найден - зеленым
                                     : 0;// в противном случае - белым
                             
                             if( curQuest.completed ) // если квест закончился
-                                colorSGetter = 0; //белым
+                                colorIndex = 0; //белым
                         }
                         
-                        planksAnimator.RunTween( colorSGetter ); //установим нужный цвет и флаг
+                        planksAnimator.RunTween( colorIndex ); //установим нужный цвет и флаг
                         
                     } else {
                         

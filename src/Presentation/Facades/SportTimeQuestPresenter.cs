@@ -54,7 +54,7 @@ namespace Presentation.Facades {
             logic.onRoomSizeUpdated += OnRoomUpdated;
             logic.onLevelUp += OnLevelUp;
 
-            view.onHelpButtonPressed += HelpResponce;
+            view.onHelpButtonPressed += HelpResponse;
             view.onClaimButtonPressed += Claim;
             view.onTimerFinished += UpdateView;
             view.onSkipWaitingForNewQuest += SkipTimer;
@@ -198,9 +198,9 @@ namespace Presentation.Facades {
                 logic.SkipTimer();
                 UpdateView();
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Somethong wrong with skipping timer of time quest: " + exeption );
+                UnityEngine.Debug.LogError( "Somethong wrong with skipping timer of time quest: " + exception );
             }
         }
 
@@ -223,14 +223,14 @@ namespace Presentation.Facades {
                 // wired to UpdateView.
                 logic.Claim();
             }
-            catch( Exception exeption ) {
+            catch( Exception exception ) {
 
-                UnityEngine.Debug.LogError( "Somethong wrong with claiming of time quest: " + exeption );
+                UnityEngine.Debug.LogError( "Somethong wrong with claiming of time quest: " + exception );
             }
         }
 
 
-        void HelpResponce() {
+        void HelpResponse() {
 
             UnityEngine.Debug.Log( GetType().Name + ": Help!" );
         }
