@@ -225,7 +225,7 @@ namespace Presentation
 			view.capacityRatio = logic.capacityRatio;
 
 		    view.genericView.SetActive("upgrade", logic.canUpgrade);
-            view.genericView.SetToggelOn("delete", deleteMode);
+            view.genericView.SetToggleOn("delete", deleteMode);
 
 
 		    TooltipPresenter tooltip = parent.gameObject.GetComponent<TooltipPresenter> ();

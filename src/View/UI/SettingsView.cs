@@ -43,12 +43,12 @@ namespace View.UI
 
         public bool musicOn
         {
-            set { mainPanel.SetToggelOn("music", value); }
+            set { mainPanel.SetToggleOn("music", value); }
         }
 
         public bool soundOn
         {
-            set { mainPanel.SetToggelOn("sound", value); }
+            set { mainPanel.SetToggleOn("sound", value); }
         }
 
         public Button btnFeedBack

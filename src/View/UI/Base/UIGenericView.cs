@@ -123,7 +123,7 @@ namespace View.UI.Base
             toggle.onValueChanged.AddListener(call);
         }
 
-        public void SetToggelOn(string partName, bool value)
+        public void SetToggleOn(string partName, bool value)
         {
             GetComponent<Toggle>(partName).isOn = value;
         }
