@@ -13,7 +13,7 @@ namespace View.UI
     {
         public static TooltipView instance;
 
-        private RectTransform magentTarget;
+        private RectTransform magnetTarget;
         private bool needUpdate;
         private Camera guiCamera;
         private CanvasGroup canvasGroup;
@@ -87,7 +87,7 @@ namespace View.UI
         {
             // Placement is put off to LateUpdate and runs once per Show call; it does not follow a
             // target that moves later.
-            magentTarget = target;
+            magnetTarget = target;
             needUpdate = true;
         }
 
@@ -115,7 +115,7 @@ namespace View.UI
 
         private void UpdateMagnet()
         {
-            var target = RectTransformToScreenSpace(magentTarget);
+            var target = RectTransformToScreenSpace(magnetTarget);
             var size = RectTransformToScreenSpace(transform as RectTransform);
             // magnetXMargin.x widens the target to the left and .y widens it to the right before
             // centering.
@@ -139,7 +139,7 @@ namespace View.UI
             Vector2 position = new Vector2
             { x = center, y = yValue };
            
-            SetPositionInSreenSpace(transform as RectTransform, position);
+            SetPositionInScreenSpace(transform as RectTransform, position);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace View.UI
         /// the tooltip is anchored at the canvas center. Example: screen 1080x1920, canvas 540x960,
         /// point (1080,1920) gives (270,480).
         /// </summary>
-        static void SetPositionInSreenSpace(RectTransform transform, Vector2 position)
+        static void SetPositionInScreenSpace(RectTransform transform, Vector2 position)
         {
             Vector2 canvasSize = ((RectTransform)transform.GetComponentInParent<Canvas>().transform).rect.size;
             position.x -= UnityEngine.Screen.width / 2f;
