@@ -124,15 +124,15 @@ namespace View.UI
             var center = target.center.x;
             // Keeps the tooltip screenMargin pixels from each side. Example: width 300, margin 10,
             // target center 50 gives center 160.
-            if (center - size.width/2 - (float) screenMargin < 0)
-                center = size.width/2 + (float) screenMargin;
-            if (center + size.width/2 + (float) screenMargin > UnityEngine.Screen.width)
-                center = UnityEngine.Screen.width - size.width/2 - (float) screenMargin;
+            if (center - size.width/2 - screenMargin < 0)
+                center = size.width/2 + screenMargin;
+            if (center + size.width/2 + screenMargin > UnityEngine.Screen.width)
+                center = UnityEngine.Screen.width - size.width/2 - screenMargin;
 
             // Placed above the target first; if that crosses the top margin it flips below the
             // target. The bottom edge is not checked.
             var yValue = target.yMax + size.height / 2;
-            if (yValue + size.height / 2 + (float)screenMargin > UnityEngine.Screen.height)
+            if (yValue + size.height / 2 + screenMargin > UnityEngine.Screen.height)
                 yValue = target.yMin - size.height / 2;
 
 
