@@ -23,7 +23,7 @@ namespace View.UI
     /// </summary>
     public class UiFx : MonoBehaviour
     {
-        #region Equiqment
+        #region Equipment
 
         const int MAX_SPRITE_COUNT = 20;
 
