@@ -7,7 +7,7 @@ namespace View.UI.Quests
     /// <summary>
     /// Relays the backpack-opened animation event to listeners through a UnityEvent.
     /// </summary>
-    public class DailyQusetBackpackAnimationListener : MonoBehaviour
+    public class DailyQuestBackpackAnimationListener : MonoBehaviour
     {
         public UnityEvent backPackOpenedEvent = new Logic.Quests.SimpleEvent();
 
