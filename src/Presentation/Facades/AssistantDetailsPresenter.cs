@@ -48,7 +48,7 @@ namespace Presentation.Facades
             view.startWorkHandler += OnStartWork;
             view.collectWorkRewardHandler += OnCollectWorkReward;
             view.assistantTrainHandler += OnAssistantTrain;
-            view.assistantCancelTraindHandler += OnAssistantCancelTrain;
+            view.assistantCancelTrainHandler += OnAssistantCancelTrain;
             view.levelUpHandler += OnLevelUp;
         }
 

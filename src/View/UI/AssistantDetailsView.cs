@@ -21,7 +21,7 @@ namespace View.UI
         public event Action startWorkHandler;
         public event Action collectWorkRewardHandler;
         public event Action assistantTrainHandler;
-        public event Action assistantCancelTraindHandler;
+        public event Action assistantCancelTrainHandler;
         public event Action levelUpHandler;
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace View.UI
             BindCloseButton();
             genericView.GetTransform("portraitHolder");
             genericView.SetButtonCallback("btnTrain", () => Raise(assistantTrainHandler));
-            genericView.SetButtonCallback("btnCancelTrain", () => Raise(assistantCancelTraindHandler));
+            genericView.SetButtonCallback("btnCancelTrain", () => Raise(assistantCancelTrainHandler));
             workPanel.SetButtonCallback("btnAddClient", () => Raise(addClientHandler));
             workPanel.SetButtonCallback("btnRemoveClient", () => Raise(removeClientHandler));
             workPanel.SetButtonCallback("btnStartWork", () => Raise(startWorkHandler));
