@@ -152,7 +152,7 @@ namespace Presentation.Facades
             int skillType = (int) assistant.skills[0].effectType;
             view.assistantSkillIcon = skillType >= assistantSkillTypeIcons.Length ? null : assistantSkillTypeIcons[skillType];
 
-            view.SetExpirienceRatio(assistant.experience, logic.GetLevelUpExp(assistant));
+            view.SetExperienceRatio(assistant.experience, logic.GetLevelUpExp(assistant));
 
             view.HideDetailPanels();
             view.HideAssistantInfoButtons();

@@ -104,7 +104,7 @@ namespace View.UI
             questPanel.SetButtonCallback("btnLevelUp", () => Raise(levelUpHandler));
         }
 
-        public void SetExpirienceRatio(int experience, int levelUpExperience)
+        public void SetExperienceRatio(int experience, int levelUpExperience)
         {
             genericView.SetText("experience", experience + "/" + levelUpExperience);
             genericView.GetComponent<Slider>("experienceBar").value = levelUpExperience > 0 ? Mathf.Clamp01((float)experience / levelUpExperience) : 1f;
