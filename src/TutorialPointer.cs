@@ -17,9 +17,7 @@ public class TutorialPointer : MonoBehaviour, IWorldPositionProvider
     {
         return this.transform.position + pointOffset;
     }
-    [System.Diagnostics.DebuggerBrowsableAttribute(System.Diagnostics.DebuggerBrowsableState.Never)]
-    bool m_allowUpdate;
-    public bool allowUpdate { get { return m_allowUpdate; } set { m_allowUpdate = value; } }
+    public bool allowUpdate { get; set; }
 
 
     #region IWorldPositionProvider
