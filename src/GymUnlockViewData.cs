@@ -36,7 +36,7 @@ public class GymUnlockViewData
 
 		// Price is the fitbucks amount needed to cover the shortfall; zero when the player can
 		// already pay.
-		var hasEnought = profile.CanSpend(unlockCost);
+		var hasEnough = profile.CanSpend(unlockCost);
 		var price = 0;
 		switch (unlockCost.type)
 		{
@@ -44,12 +44,12 @@ public class GymUnlockViewData
 				break;
 
 			case Cost.CostType.CoinsOnly:
-				if(!hasEnought)
+				if(!hasEnough)
 					price += Cost.CoinsToFitBucks(unlockCost.value - profile.coins);
 				break;
 
 			case Cost.CostType.BucksOnly:
-				if (!hasEnought)
+				if (!hasEnough)
 					price += unlockCost.value;
 				break;
 
@@ -85,8 +85,8 @@ public class GymUnlockViewData
 
 		priceText = price.ToString();
 		// Price text and currency icon are shown only when the player cannot pay outright.
-		priceTextActive = !hasEnought;
-		buttonBucksIconActive = !hasEnought;
+		priceTextActive = !hasEnough;
+		buttonBucksIconActive = !hasEnough;
 		unlockTextActive = true;
 	}
 
