@@ -6,7 +6,7 @@ namespace View.UI
     /// <summary>
     /// Day tile of the daily bonus, showing the day label and one of past, today or next.
     /// </summary>
-    public class DayilyBonusDayViewItem : MonoBehaviour
+    public class DailyBonusDayViewItem : MonoBehaviour
     {
         public enum DayType
         {
