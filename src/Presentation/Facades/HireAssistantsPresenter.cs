@@ -85,7 +85,7 @@ namespace Presentation.Facades
                 item.skillAmount = $"{firstSkill.effectAmount}%";
 
                 GameObject portraitObject = GetPortraitObject(trainerInfo);
-                item.SetPortrat(portraitObject);
+                item.SetPortrait(portraitObject);
             }
         }
 

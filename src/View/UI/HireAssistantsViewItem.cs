@@ -40,7 +40,7 @@ namespace View.UI
         /// <summary>
         /// Puts the portrait object under the portrait holder, in place of the one shown before.
         /// </summary>
-        public void SetPortrat(GameObject portraitObject)
+        public void SetPortrait(GameObject portraitObject)
         {
             if (portrait != null && portrait != portraitObject)
                 portrait.SetActive(false);
