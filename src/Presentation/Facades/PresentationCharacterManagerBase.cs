@@ -123,7 +123,7 @@ namespace Presentation.Facades
 					case CharacterDestination.Mode.Coordinates:
 						worldPosition =
 							room.roomConductor.roomObject.transform.TransformPoint(
-								room.roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(
+								room.roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(
 									spawnDestination.coordinates));
 						rotation = Quaternion.AngleAxis(spawnDestination.heading, Vector3.up);
 						DoCreateCharacter(id, personInfo, room, worldPosition, rotation);
@@ -154,7 +154,7 @@ namespace Presentation.Facades
 						// is spawned and nothing is logged.
 						worldPosition =
 							room.roomConductor.roomObject.transform.TransformPoint(
-								room.roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(
+								room.roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(
 									spawnDestination.coordinates));
 
 						if (room.GetZoneCenter(CharacterDestination.wholeRoom, out worldPosition))
@@ -198,7 +198,7 @@ namespace Presentation.Facades
 					case CharacterDestination.Mode.Coordinates:
 						Vector3 position =
 							actor.roomConductor.roomObject.transform.TransformPoint(
-								actor.roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(
+								actor.roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(
 									destination.coordinates));
 						actor.Move(position, run, priorityDelta, onComplete);
 						break;
@@ -360,7 +360,7 @@ namespace Presentation.Facades
 				{
 					case CharacterDestination.Mode.Coordinates:
 						Vector3 coordinatesPosition =
-							actor.roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(lookAtDestination
+							actor.roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(lookAtDestination
 								.coordinates);
 						Vector3 worldPoint = actor.roomConductor.roomObject.transform.TransformPoint(coordinatesPosition);
 						actor.QueueLookAt(worldPoint, onComplete);

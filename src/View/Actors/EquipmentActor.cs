@@ -67,7 +67,7 @@ namespace View.Actors
                 return;
             }
             RoomCoordinates orientedSize = placement.heading % 2 == 0 ? size : new RoomCoordinates(size.y, size.x);
-            Vector3 localPosition = roomConductor.coordsMapper.AlignPositionFromCellCooordinates(placement.position, orientedSize);
+            Vector3 localPosition = roomConductor.coordsMapper.AlignPositionFromCellCoordinates(placement.position, orientedSize);
             Transform room = roomConductor.roomObject.transform;
             transform.position = room.TransformPoint(localPosition);
             transform.rotation = room.rotation * Quaternion.Euler(0f, placement.heading * 90f, 0f);

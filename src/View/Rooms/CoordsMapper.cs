@@ -162,7 +162,7 @@ namespace View.Rooms
 		{
 			Vector2 v = Vector2.Scale( invRoomCoordsScale2, localPosInWorldScale );
 			// Shift is in cell units and uses x and z, matching the ground-plane mapping; it is
-			// subtracted here and added back in AlignPositionFromRoomCooordinates.
+			// subtracted here and added back in AlignPositionFromRoomCoordinates.
 			return new RoomCoordinates( Mathf.FloorToInt( v.x - orientedSize.x * 0.5f - shift.x ), Mathf.FloorToInt( v.y - orientedSize.y * 0.5f - shift.z ) );
 		}
 		
@@ -207,13 +207,13 @@ namespace View.Rooms
 		/// </summary>
 		/// <returns>The position in world scale.</returns>
 		/// <param name="cellCoords">Cell coords.</param>
-		public Vector3 ConvertPositionFromRoomCooordinates( RoomCoordinates cellCoords )
+		public Vector3 ConvertPositionFromRoomCoordinates( RoomCoordinates cellCoords )
 		{
 			// Returns the world position of the cell's corner, with height 0.
 			return Vector3.Scale( roomCoordsScale, new Vector3( cellCoords.x, 0f, cellCoords.y ) );
 		}
 		
-		public Vector2 ConvertPosition2DFromRoomCooordinates( RoomCoordinates cellCoords )
+		public Vector2 ConvertPosition2DFromRoomCoordinates( RoomCoordinates cellCoords )
 		{
 			return Vector2.Scale( roomCoordsScale2, new Vector2( cellCoords.x, cellCoords.y ) );
 		}
@@ -222,12 +222,12 @@ namespace View.Rooms
 		/// Inverse of AlignPositionToRoomCoordinates: corner cell plus half the size gives the item
 		/// center. Example: cell 8, size 3, cellSize 0.1 gives 0.95 m.
 		/// </summary>
-		public Vector3 AlignPositionFromCellCooordinates( RoomCoordinates cellCoords, RoomCoordinates orientedSize )
+		public Vector3 AlignPositionFromCellCoordinates( RoomCoordinates cellCoords, RoomCoordinates orientedSize )
 		{
 			return Vector3.Scale( roomCoordsScale, new Vector3( cellCoords.x + orientedSize.x * 0.5f, 0f, cellCoords.y + orientedSize.y * 0.5f ) );
 		}
 		
-		public Vector3 AlignPositionFromRoomCooordinates( RoomCoordinates cellCoords, RoomCoordinates orientedSize, Vector3 shift )
+		public Vector3 AlignPositionFromRoomCoordinates( RoomCoordinates cellCoords, RoomCoordinates orientedSize, Vector3 shift )
 		{
 			// Shift.y is multiplied by the y scale of 1, so it becomes the world height unchanged.
 			return Vector3.Scale( roomCoordsScale, new Vector3( cellCoords.x + orientedSize.x * 0.5f + shift.x, shift.y, cellCoords.y + orientedSize.y * 0.5f + shift.z ) );

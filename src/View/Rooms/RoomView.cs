@@ -256,13 +256,13 @@ namespace View.Rooms
             {
                 if (zoneName == CharacterDestination.wholeRoom)
                 {
-                    position = roomConductor.coordsMapper.AlignPositionFromCellCooordinates(RoomCoordinates.zero, roomConductor.roomSize);
+                    position = roomConductor.coordsMapper.AlignPositionFromCellCoordinates(RoomCoordinates.zero, roomConductor.roomSize);
                     return true;
                 }
                 RoomConductor.Zone zone;
                 if (roomConductor.TryGetZone(zoneName, out zone))
                 {
-                    position = roomConductor.coordsMapper.AlignPositionFromCellCooordinates(zone.origin, zone.size);
+                    position = roomConductor.coordsMapper.AlignPositionFromCellCoordinates(zone.origin, zone.size);
                     return true;
                 }
             }
@@ -311,7 +311,7 @@ namespace View.Rooms
                 {
                     if (GenerateRandomOpenCell(out cell))
                     {
-                        localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(cell);
+                        localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(cell);
                         rotation = Quaternion.AngleAxis(Random.Range(0f, 360f - Mathf.Epsilon), Vector3.up);
                         return true;
                     }
@@ -322,7 +322,7 @@ namespace View.Rooms
                     if (roomConductor.TryGetZone(zoneName, out zone))
                     {
                         cell = new RoomCoordinates(zone.origin.x + Random.Range(0, Math.Max(zone.size.x, 1)), zone.origin.y + Random.Range(0, Math.Max(zone.size.y, 1)));
-                        localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(cell);
+                        localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(cell);
                         rotation = Quaternion.AngleAxis(zone.heading, Vector3.up);
                         return true;
                     }

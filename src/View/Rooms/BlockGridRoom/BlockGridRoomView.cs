@@ -294,7 +294,7 @@ namespace View.Rooms.BlockGridRoom
 				if(blockIndex >= 0) {
 					Data.Room.RoomCoordinates centralCoords = new Data.Room.RoomCoordinates(roomConductor.roomSetupDataInfo.blockSize / 2, roomConductor.roomSetupDataInfo.blockSize / 2);
 					Data.Room.RoomCoordinates blockCenter = new Data.Room.RoomCoordinates(blocksRuntimeData[blockIndex].blockCoords.x * roomConductor.roomSetupDataInfo.blockSize, blocksRuntimeData[blockIndex].blockCoords.y * roomConductor.roomSetupDataInfo.blockSize) + centralCoords;
-					Vector3 blockCenterWorld = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(blockCenter));
+					Vector3 blockCenterWorld = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(blockCenter));
 					Vector3 offset = camController.GetWorldOffsetForNormalizedScreenPoint(gui.hud.focusPointLeft025.anchorMin);
 					camController.AutoMoveTo(blockCenterWorld.x + offset.x, blockCenterWorld.z + offset.z);
 				}
@@ -334,7 +334,7 @@ namespace View.Rooms.BlockGridRoom
 			if(zoneName == CharacterDestination.wholeRoom) {
 				Data.Room.RoomCoordinates localPosition;
 				if(GenerateRandomPointInsideUnlockedSpace(out localPosition)) {
-					position = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(localPosition));
+					position = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(localPosition));
 					return true;
 				}
 				else {
@@ -349,7 +349,7 @@ namespace View.Rooms.BlockGridRoom
 			if(zoneName == CharacterDestination.wholeRoom) {
 				Data.Room.RoomCoordinates coords;
 				if(GenerateRandomPointInsideUnlockedSpace(out coords)) {
-					localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(coords);
+					localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(coords);
 					return true;
 				}
 				else {
@@ -365,7 +365,7 @@ namespace View.Rooms.BlockGridRoom
 			if(zoneName == CharacterDestination.wholeRoom) {
 				Data.Room.RoomCoordinates localPosition;
 				if(GenerateRandomPointInsideUnlockedSpace(out localPosition)) {
-					position = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(localPosition));
+					position = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(localPosition));
 					// Gives a random heading around the vertical axis together with the point.
 					rotation = Quaternion.AngleAxis(UnityEngine.Random.Range(0f, (360f - Mathf.Epsilon)), Vector3.up);
 					return true;
@@ -383,7 +383,7 @@ namespace View.Rooms.BlockGridRoom
 			if(zoneName == CharacterDestination.wholeRoom) {
 				Data.Room.RoomCoordinates coords;
 				if(GenerateRandomPointInsideUnlockedSpace(out coords)) {
-					localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(coords);
+					localPosition = roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(coords);
 					rotation = Quaternion.AngleAxis(UnityEngine.Random.Range(0f, (360f - Mathf.Epsilon)), Vector3.up);
 					return true;
 				}
@@ -861,7 +861,7 @@ namespace View.Rooms.BlockGridRoom
 			if(blockIndex >= 0 && blockIndex < blocksRuntimeData.Length) {
 				Data.Room.RoomCoordinates centralCoords = new Data.Room.RoomCoordinates(roomConductor.roomSetupDataInfo.blockSize / 2, roomConductor.roomSetupDataInfo.blockSize / 2);
 				Data.Room.RoomCoordinates blockCenter = new Data.Room.RoomCoordinates(blocksRuntimeData[blockIndex].blockCoords.x * roomConductor.roomSetupDataInfo.blockSize, blocksRuntimeData[blockIndex].blockCoords.y * roomConductor.roomSetupDataInfo.blockSize) + centralCoords;
-				Vector3 blockCenterWorld = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCooordinates(blockCenter));
+				Vector3 blockCenterWorld = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(blockCenter));
 				return blockCenterWorld;
 			}
 			else {
