@@ -200,7 +200,7 @@ namespace Presentation.Facades
             if (characterActor != null)
                 characterActor.QueuePlayEmoteAnimation(AnimationSocial.Victory,
                     repeats: 1,
-                    cancelExcercise: true,
+                    cancelExercise: true,
                     completeCallback: onFinish);
         }
     }

@@ -37,9 +37,9 @@ namespace View.Actors
         /// <summary>
         /// Plays the emote until it has played repeats times (0 and 1: once; negative: until
         /// something else is played, without completeCallback). The third argument turns the
-        /// character to the camera first; callers name it cancelExcercise.
+        /// character to the camera first; callers name it cancelExercise.
         /// </summary>
-        void QueuePlayEmoteAnimation(AnimationSocial animationId, int repeats = 0, bool cancelExcercise = false, Action completeCallback = null);
+        void QueuePlayEmoteAnimation(AnimationSocial animationId, int repeats = 0, bool cancelExercise = false, Action completeCallback = null);
 
         GameObject GetPortraitObject(out Bounds headBounds);
 
