@@ -62,7 +62,7 @@ namespace View.UI
             // unset.
             presentView.onPresentClicked.AddListener(() => onClaimClickCallback(questsNamesList.separatedItems[0]));
 
-            this.genericView.SetButtonCallback("BtnClaim", this.OnBtnCliamClick);
+            this.genericView.SetButtonCallback("BtnClaim", this.OnBtnClaimClick);
             this.genericView.SetButtonCallback("btnClose", this.HideByUserClick);
             this.genericView.SetButtonCallback("buySkipButton", this.OnBtnSkipClick);
 
@@ -102,7 +102,7 @@ namespace View.UI
             }
         }
 
-        private void OnBtnCliamClick()
+        private void OnBtnClaimClick()
         {
             foreach (DailyQuestViewItem questViewItem in this.questsNamesList.items)
             {
