@@ -15,7 +15,7 @@ namespace View
             set { genericView.GetComponent<Button>("btnConnect").interactable = value; }
         }
 
-        public string rewardCounTxt
+        public string rewardCountTxt
         {
             set { ConnectButton.SetText("rewardCount", value); }
         }

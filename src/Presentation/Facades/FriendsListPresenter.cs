@@ -81,7 +81,7 @@ namespace Presentation.Facades
             // it.
             dummyFriend = new Core.Network.Friends.Friend(premadeCharacter);
             var reward = DataTables.instance.balanceData.Social.facebookConnectReward;
-            view.rewardCounTxt = reward.ToString();
+            view.rewardCountTxt = reward.ToString();
         }
 
         #endregion
