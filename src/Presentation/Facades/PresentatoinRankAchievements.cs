@@ -20,7 +20,7 @@ namespace Presentation.Facades
     [BindBridgeInterface(typeof(LogicRankAchievements))]
     public class PresentatoinRankAchievements : Base.BasePresentationFacade<LogicRankAchievements> 
     {
-        RankAchievmentsView view;
+        RankAchievementsView view;
         LinearExpandRoomView sportRoom;
         bool firstLaunch = true;
         RectTransform firstUnclaimedItem = null;
@@ -139,7 +139,7 @@ namespace Presentation.Facades
             for (int i = 0; i < tasks.Count; ++i)
             {
                 LogicRankAchievementsTask logicItem = tasks[i];
-                RankAchievmentsViewListItem viewItem = viewItems[i];
+                RankAchievementsViewListItem viewItem = viewItems[i];
 
                 viewItem.idx = i;
                 viewItem.title = logicItem.title;

@@ -33,7 +33,7 @@ namespace View.UI
         public HQView hq;
         public JuiceBarLockedView juiceBarLockedView;
         public LevelUpView levelUp;
-        public RankAchievmentsView rankAchievements;
+        public RankAchievementsView rankAchievements;
         public RankLevelUpView rankLvlUp;
         public RateUsView rateUs;
         public SettingsView settingsWnd;

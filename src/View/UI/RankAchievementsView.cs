@@ -8,7 +8,7 @@ namespace View.UI
     /// Achievements window of the current rank: rank name, how much of the rank is done, and a
     /// row per task. hq is the headquarters building the camera travels to when the window opens.
     /// </summary>
-    public class RankAchievmentsView : UIBaseViewList<RankAchievmentsViewListItem>
+    public class RankAchievementsView : UIBaseViewList<RankAchievementsViewListItem>
     {
         public GameObject hq;
 
@@ -50,7 +50,7 @@ namespace View.UI
         public void UglyHackFixLayout()
         {
             float y = 0f;
-            foreach (RankAchievmentsViewListItem item in items)
+            foreach (RankAchievementsViewListItem item in items)
             {
                 var row = item.transform as RectTransform;
                 if (row == null)

@@ -9,7 +9,7 @@ namespace View.UI
     /// One rank task: title, subtitle, icon, reward, and either its progress, its claim button or
     /// its done mark. The hint button opens the task's hint.
     /// </summary>
-    public class RankAchievmentsViewListItem : UIBaseViewListItem
+    public class RankAchievementsViewListItem : UIBaseViewListItem
     {
         /// <summary>
         /// The task's hint panel.
