@@ -105,7 +105,7 @@ namespace Presentation.Facades {
 
             view.onQuestSelected += OnQuestSelected;
             view.onHelpButtonPressed += HelpResponce;
-            view.onByCompleteButtonPressed += BuyComplete;
+            view.onBuyCompleteButtonPressed += BuyComplete;
             view.onClaimButtonPressed += Claim;
 
             view.OnShow_Callback += UpdateQuestView;

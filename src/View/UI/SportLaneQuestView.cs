@@ -17,7 +17,7 @@ namespace View.UI
     {
         public event Action<int> onQuestSelected;
         public event Action onHelpButtonPressed;
-        public event Action onByCompleteButtonPressed;
+        public event Action onBuyCompleteButtonPressed;
         public event Action onClaimButtonPressed;
 
         public UnityEvent onSkipCooldown = new UnityEvent();
@@ -104,7 +104,7 @@ namespace View.UI
         {
             BindCloseButton();
             genericView.SetButtonCallback("btnHelp", () => { if (onHelpButtonPressed != null) onHelpButtonPressed(); });
-            genericView.SetButtonCallback("btnBuyComplete", () => { if (onByCompleteButtonPressed != null) onByCompleteButtonPressed(); });
+            genericView.SetButtonCallback("btnBuyComplete", () => { if (onBuyCompleteButtonPressed != null) onBuyCompleteButtonPressed(); });
             genericView.SetButtonCallback("btnClaim", () => { if (onClaimButtonPressed != null) onClaimButtonPressed(); });
             genericView.SetButtonCallback("btnSkipCooldown", () => onSkipCooldown.Invoke());
         }
