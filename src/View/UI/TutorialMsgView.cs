@@ -107,8 +107,7 @@ namespace View.UI
                     var screenUnityPos = (Vector2)mainCamera.WorldToViewportPoint(worldPos);
                     screenUnityPos.x = screenUnityPos.x*rootSize.x;
                     screenUnityPos.y = screenUnityPos.y*rootSize.y;
-                    var rectPos = screenUnityPos + targetOffset;
-                    return rectPos;
+                    return screenUnityPos + targetOffset;
                 };
                 rectSizeGetter = () => targetSize;
             }
@@ -123,8 +122,7 @@ namespace View.UI
                     var unityCanvasPos = root.InverseTransformPoint(worldPosition);
                     // InverseTransformPoint gives a point relative to the root's center; adding
                     // half the root size moves the origin to its lower-left corner.
-                    var rectPos = (Vector2) unityCanvasPos + root.rect.size/2;
-                    return rectPos;
+                    return (Vector2) unityCanvasPos + root.rect.size/2;
                 };
                 // Half the size, because UpdateShadowRect subtracts it from the center and also
                 // adds it.

@@ -127,8 +127,7 @@ namespace View.Rooms.BlockGridRoom
 					int blockIdx = FindRoomBlockClosestToPosition(focusPoint, FindRoomBlockMode.Unlocked);
 					// With no unlocked block the base focus position is used.
 					if(blockIdx >= 0) {
-						Vector3 output = GetBlockCenterWorldPosition(blockIdx);
-						return output;
+						return GetBlockCenterWorldPosition(blockIdx);
 					}
 				}
 				return base.homeFocusPosition;
@@ -173,8 +172,7 @@ namespace View.Rooms.BlockGridRoom
 			// to (n+1)*(n+1)-1. On a 3x3 grid (0,0)=0, (1,0)=1, (1,1)=2, (0,1)=3, (2,0)=4,
 			// (2,1)=5, (2,2)=6, (1,2)=7, (0,2)=8. The last term is non-zero only when y is beyond
 			// maxSize.x - 1.
-			int output = Math.Min(maxSize.x - 1, x) * Math.Min(maxSize.x - 1, x) + Math.Min(maxSize.y - 1, coords.y) + (x - coords.x) + (maxSize.x - 2) * (coords.y - Math.Min(maxSize.x - 1, coords.y));
-			return output;
+			return Math.Min(maxSize.x - 1, x) * Math.Min(maxSize.x - 1, x) + Math.Min(maxSize.y - 1, coords.y) + (x - coords.x) + (maxSize.x - 2) * (coords.y - Math.Min(maxSize.x - 1, coords.y));
 		}
 
 		private Vector3 GetBlockLocalPos(Data.Room.RoomCoordinates blockCoords) {
@@ -861,8 +859,7 @@ namespace View.Rooms.BlockGridRoom
 			if(blockIndex >= 0 && blockIndex < blocksRuntimeData.Length) {
 				Data.Room.RoomCoordinates centralCoords = new Data.Room.RoomCoordinates(roomConductor.roomSetupDataInfo.blockSize / 2, roomConductor.roomSetupDataInfo.blockSize / 2);
 				Data.Room.RoomCoordinates blockCenter = new Data.Room.RoomCoordinates(blocksRuntimeData[blockIndex].blockCoords.x * roomConductor.roomSetupDataInfo.blockSize, blocksRuntimeData[blockIndex].blockCoords.y * roomConductor.roomSetupDataInfo.blockSize) + centralCoords;
-				Vector3 blockCenterWorld = roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(blockCenter));
-				return blockCenterWorld;
+				return roomConductor.roomObject.transform.TransformPoint(roomConductor.coordsMapper.ConvertPositionFromRoomCoordinates(blockCenter));
 			}
 			else {
 				// An out-of-range index, including -1 from a failed search, falls back to the room
