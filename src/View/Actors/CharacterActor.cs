@@ -116,7 +116,7 @@ namespace View.Actors
 				// Each actor gets its own copy of the controller. SetAnimation writes override
 				// clips into it, and without the copy that change would reach every character
 				// sharing the asset.
-				animator.runtimeAnimatorController = (RuntimeAnimatorController)UnityEngine.Object.Instantiate((UnityEngine.Object)animator.runtimeAnimatorController);
+				animator.runtimeAnimatorController = UnityEngine.Object.Instantiate(animator.runtimeAnimatorController);
 			}
 			// Only these states start with the NavMeshAgent enabled. A character created
 			// mid-exercise keeps it off, because a NavMeshAgent and a NavMeshObstacle must not be
@@ -410,7 +410,7 @@ namespace View.Actors
 				bodyParts = new GameObject[partTypesCount][];
 				if (portraitPrefab != null)
 				{
-					portraitInstance = (GameObject)UnityEngine.Object.Instantiate((UnityEngine.Object)portraitPrefab, Vector3.zero, Quaternion.identity);
+					portraitInstance = (GameObject)UnityEngine.Object.Instantiate(portraitPrefab, Vector3.zero, Quaternion.identity);
 					portraitInstance.SetActive(false);
 					portraitInstance.transform.SetParent(base.transform, false);
 					portraitBodyParts = new GameObject[partTypesCount][];
@@ -674,7 +674,7 @@ namespace View.Actors
 					if (workingPoint.rotationTransitionTime > 0f)
 					{
 						Quaternion originalRotation = base.transform.rotation;
-						rotationTweenId2 = LeanTween.value(base.gameObject, 0f, 1f, workingPoint.rotationTransitionTime).setOnUpdate((Action<float>)delegate(float x)
+						rotationTweenId2 = LeanTween.value(base.gameObject, 0f, 1f, workingPoint.rotationTransitionTime).setOnUpdate(delegate(float x)
 						{
 							base.transform.rotation = Quaternion.LerpUnclamped(originalRotation, workingPoint.rotation, x);
 						}).id;
@@ -732,7 +732,7 @@ namespace View.Actors
 					if (navPoint.rotationTransitionTime > 0f)
 					{
 						Quaternion originalRotation = base.transform.rotation;
-						rotationTweenId = LeanTween.value(base.gameObject, 0f, 1f, navPoint.rotationTransitionTime).setOnUpdate((Action<float>)delegate(float x)
+						rotationTweenId = LeanTween.value(base.gameObject, 0f, 1f, navPoint.rotationTransitionTime).setOnUpdate(delegate(float x)
 						{
 							base.transform.rotation = Quaternion.LerpUnclamped(originalRotation, navPoint.rotation, x);
 						}).id;
@@ -972,7 +972,7 @@ namespace View.Actors
 				{
 					if (appearancePart.meshIdx < 0 || appearancePart.meshIdx >= runtimeBodyPartData.partSets[i].Length)
 					{
-						UnityEngine.Debug.LogError((object)$"Mesh idx {appearancePart.meshIdx} is out of range (size: {runtimeBodyPartData.partSets[i].Length}).");
+						UnityEngine.Debug.LogError($"Mesh idx {appearancePart.meshIdx} is out of range (size: {runtimeBodyPartData.partSets[i].Length}).");
 						return null;
 					}
 					GameObject partPrefab = runtimeBodyPartData.partSets[i][appearancePart.meshIdx];
