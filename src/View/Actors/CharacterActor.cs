@@ -462,7 +462,7 @@ namespace View.Actors
 		{
 			// Display mode 0 moves the actor and its children to the "Hidden" layer. Any other
 			// mode restores the layer captured in Awake.
-			int layer = (displayMode != 0) ? originalLayer : LayerMask.NameToLayer("Hidden");
+			int layer = (displayMode != DisplayMode.Hidden) ? originalLayer : LayerMask.NameToLayer("Hidden");
 			base.gameObject.layer = layer;
 			foreach (Transform child in base.transform)
 			{
