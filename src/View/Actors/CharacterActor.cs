@@ -588,8 +588,7 @@ namespace View.Actors
 		{
 			while (jobCoroutine.MoveNext())
 			{
-				object current = jobCoroutine.Current;
-				yield return current;
+				yield return jobCoroutine.Current;
 			}
 			EndCurrentJob();
 		}
