@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Core.EventSystem;
 using Core.Timer;
 using Data.Quests;
-using Logic.QuestsEvents;
 
 namespace Logic.Quests
 {

@@ -1,6 +1,5 @@
 using Core.EventSystem;
 using Data.Person;
-using Data.Person.Info;
 using Data.Room;
 using UnityEngine;
 using System.Linq;
